@@ -1,0 +1,36 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using dortenor;
+using System.Web.Security;
+using System.Web.UI.WebControls;
+using DevExpress.Web;
+
+public partial class pages_account_tree2_cc : PageBase
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+
+       
+        if (!IsPostBack)
+        {
+
+            VerifyPermission(class_permision.chart);
+            if (!pageView)
+                Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
+
+
+
+
+        }
+    }
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        Session["mobile"] = null;
+        if (Request.Browser.IsMobileDevice)
+        {
+            MasterPageFile = "~/Main2.Master";
+            Session["mobile"] = "1";
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+public class pages_contact_us : PageBase
+{
+    protected userControls_contacts contacts;
+    protected void Page_Load(object sender, EventArgs e)
+    {
+
+    }
+}

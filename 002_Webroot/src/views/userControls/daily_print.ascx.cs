@@ -1,0 +1,36 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+
+public class userControls_daily_print : dortenor.ControlBase
+{
+    private string comp_id = "0";
+    private string user_id = "1";
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        reset_sessions_info();
+        comp_id = Session["comp_id"].ToString();
+        user_id = Session["user_id"].ToString();
+        if (!IsPostBack)
+        {
+            reset_sessions_info();
+            comp_id = Session["comp_id"].ToString();
+            user_id = Session["user_id"].ToString();
+            if (Session["daily_p_tr_id"] == null || Session["daily_p_tr_id"].ToString().Length == 0)
+                return;
+            load_crystal();
+        }
+    }
+    private void load_crystal()
+    {
+        print_pdf obj = new print_pdf();
+        obj.GenerateDoc(Session["daily_p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), "-2");
+        Session["daily_p_tr_id"] = null;
+    }
+}
