@@ -1,0 +1,22 @@
+using System;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+public class Account_Login : Page
+{
+    protected TextBox user_name, password;
+    protected Label message;
+
+    protected void btn_login_Click(object sender, EventArgs e)
+    {
+        if (!new CustomUserManager().Find(user_name.Text, password.Text))
+        {
+            message.Text = "اسم المستخدم أو كلمة المرور غير صحيحة";
+            return;
+        }
+        FormsAuthentication.SetAuthCookie(user_name.Text, false);
+        string url = Request.QueryString["url"];
+        Response.Redirect(string.IsNullOrEmpty(url) ? "~/Default.aspx" : url);
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using System.Data;
+using System.Data.Odbc;
+using System.Xml;
+
+namespace DB
+{
+    public partial class fun
+    {
+        public static string app_ver = "1.0";
+        public static string imei;
+        public static bool block_done = false;
+        public static bool update_done = false;
+
+        public string conn_string;
+
+        // first value of the first row; null when there is no row or the statement fails, "" for a NULL value
+        public string excute_query(string sql)
+        {
+            try
+            {
+                using (OdbcConnection conn = new OdbcConnection(conn_string))
+                {
+                    conn.Open();
+                    object o = new OdbcCommand(sql, conn).ExecuteScalar();
+                    return o == null ? null : Convert.ToString(o);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message + " : " + sql);
+                return null;
+            }
+        }
+
+        public int excute_query_update_del(string sql)
+        {
+            try
+            {
+                using (OdbcConnection conn = new OdbcConnection(conn_string))
+                {
+                    conn.Open();
+                    return excute_query_update_del_b(sql, conn);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message + " : " + sql);
+                return -1;
+            }
+        }
+
+        public int excute_query_update_del_b(string sql, OdbcConnection conn)
+        {
+            try
+            {
+                return new OdbcCommand(sql, conn).ExecuteNonQuery();
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message + " : " + sql);
+                return -1;
+            }
+        }
+
+        public DataTable Get_Data(string sql)
+        {
+            try
+            {
+                DataTable dt = new DataTable();
+                new OdbcDataAdapter(sql, conn_string).Fill(dt);
+                return dt;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message + " : " + sql);
+                return null;
+            }
+        }
+
+        public int ExecuteTransaction(string[] sqls)
+        {
+            try
+            {
+                using (OdbcConnection conn = new OdbcConnection(conn_string))
+                {
+                    conn.Open();
+                    return ExecuteTransaction(sqls, conn);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+                return -1;
+            }
+        }
+
+        // all statements or none; 1 when committed
+        public int ExecuteTransaction(string[] sqls, OdbcConnection conn)
+        {
+            OdbcTransaction tr = conn.BeginTransaction();
+            try
+            {
+                foreach (string sql in sqls)
+                    if (!string.IsNullOrEmpty(sql))
+                        new OdbcCommand(sql, conn, tr).ExecuteNonQuery();
+                tr.Commit();
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex.Message);
+                tr.Rollback();
+                return -1;
+            }
+        }
+
+        public string get_sys_conf(string id)
+        {
+            return excute_query("select value_ from sys_conf where id=" + id);
+        }
+
+        public void insert_log(string msg)
+        {
+            excute_query_update_del("insert into logs(name) values('" + (msg ?? "").Replace("'", "''") + "')");
+        }
+
+        // runs each <q> statement of a schema file in order
+        public void read_xml_file(string path)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            foreach (XmlNode q in doc.DocumentElement.ChildNodes)
+                if (q.NodeType == XmlNodeType.Element)
+                    excute_query_update_del(q.InnerText);
+        }
+    }
+}

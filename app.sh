@@ -1,0 +1,100 @@
+#!/bin/bash
+# The program's one script.
+#   ./app.sh test    installs what is missing, builds, runs the tests
+#   ./app.sh start   starts PostgreSQL, the ODBC DSN and the web server (http://127.0.0.1:$PORT/Default.aspx)
+#   ./app.sh stop    stops what start started
+#   ./app.sh install | build
+# Settings (environment): PORT (8080), PGPORT (55432), FCGI_PORT (9080), RUN_DIR (.run: database cluster, DSN, logs)
+set -e
+cd "$(dirname "$0")"
+ROOT=$PWD
+RUN=${RUN_DIR:-$ROOT/.run}
+PORT=${PORT:-8080}
+PGPORT=${PGPORT:-55432}
+FCGI_PORT=${FCGI_PORT:-9080}
+PG=/usr/lib/postgresql/15/bin
+
+install() {
+  local pkgs="mono-complete mono-fastcgi-server4 nginx-light postgresql unixodbc odbc-postgresql fonts-dejavu-core"
+  local missing=$(for p in $pkgs; do dpkg -s $p >/dev/null 2>&1 || echo $p; done)
+  if [ -n "$missing" ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
+  fi
+}
+
+build() {
+  dotnet build web.csproj -nologo -v q
+}
+
+as_pg() {
+  if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi
+}
+
+start() {
+  mkdir -p "$RUN/pg" "$RUN/nginx"
+  if [ ! -f "$RUN/pg/PG_VERSION" ]; then
+    [ "$(id -u)" = 0 ] && chown postgres "$RUN/pg"
+    as_pg $PG/initdb -D "$RUN/pg" -U postgres --auth=trust -E UTF8 >/dev/null
+  fi
+  as_pg $PG/pg_ctl -D "$RUN/pg" -l "$RUN/pg/log" -o "-p $PGPORT -h 127.0.0.1 -k /tmp" -w start >/dev/null
+  psql -h 127.0.0.1 -p $PGPORT -U postgres -Atc "select 1 from pg_database where datname='acc'" | grep -q 1 ||
+    psql -h 127.0.0.1 -p $PGPORT -U postgres -qc "create database acc"
+  # the DSN named in web.config's connection string
+  cat > "$RUN/odbc.ini" <<EOF
+[acc]
+Driver=PostgreSQL Unicode
+Servername=127.0.0.1
+Port=$PGPORT
+Database=acc
+Username=postgres
+EOF
+  cat > "$RUN/nginx/nginx.conf" <<EOF
+pid $RUN/nginx/pid;
+error_log $RUN/nginx/error.log;
+events {}
+http {
+  access_log off;
+  client_max_body_size 20m;
+  client_body_temp_path $RUN/nginx;
+  fastcgi_temp_path $RUN/nginx;
+  server {
+    listen 127.0.0.1:$PORT;
+    root $ROOT/002_Webroot;
+    location / {
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO "";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_pass 127.0.0.1:$FCGI_PORT;
+    }
+  }
+}
+EOF
+  # Debian's xsp4 does not run on its Mono 6.8, so the FastCGI server of the same package family serves the site behind nginx
+  ODBCINI="$RUN/odbc.ini" setsid fastcgi-mono-server4 /applications=/:"$ROOT/002_Webroot" /socket=tcp:127.0.0.1:$FCGI_PORT \
+    > "$RUN/web.log" 2>&1 < /dev/null &
+  echo $! > "$RUN/web.pid"
+  nginx -c "$RUN/nginx/nginx.conf"
+  echo "http://127.0.0.1:$PORT/Default.aspx"
+}
+
+stop() {
+  [ -f "$RUN/nginx/pid" ] && nginx -c "$RUN/nginx/nginx.conf" -s stop || true
+  [ -f "$RUN/web.pid" ] && kill $(cat "$RUN/web.pid") 2>/dev/null && rm -f "$RUN/web.pid" || true
+  [ -f "$RUN/pg/postmaster.pid" ] && as_pg $PG/pg_ctl -D "$RUN/pg" -m fast -w stop >/dev/null || true
+}
+
+run_tests() {
+  install
+  build
+  dotnet test tests/tests.csproj -nologo
+}
+
+case "$1" in
+  install) install ;;
+  build) build ;;
+  start) start ;;
+  stop) stop ;;
+  test) run_tests ;;
+  *) echo "usage: $0 test|start|stop|install|build"; exit 2 ;;
+esac

@@ -1,0 +1,127 @@
+using System.Diagnostics;
+using System.Net;
+using System.Text.RegularExpressions;
+using Npgsql;
+using Xunit;
+
+// The started program, shared by the tests: app.sh start on an empty database, then a first
+// visit of /Default.aspx, which applies the schema. TEST_PORT_BASE moves its ports.
+public sealed class App : IDisposable
+{
+    public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+    public readonly int Port, PgPort;
+    readonly Dictionary<string, string> env = new();
+
+    public App()
+    {
+        int b = int.Parse(Environment.GetEnvironmentVariable("TEST_PORT_BASE") ?? "18100");
+        Port = b; PgPort = b + 1;
+        string run = Path.Combine(Root, ".run", "test" + b);
+        env["RUN_DIR"] = run; env["PORT"] = "" + Port; env["PGPORT"] = "" + PgPort; env["FCGI_PORT"] = "" + (b + 2);
+        Sh("stop");
+        if (Directory.Exists(run)) Directory.Delete(run, true);
+        Sh("start");
+        new Web(this).Get("/Default.aspx");
+        WaitFor(() => Scalar("select count(*) from app_ver") is long n && n > 0);
+    }
+
+    public void Sh(string cmd)
+    {
+        var p = new ProcessStartInfo(Path.Combine(Root, "app.sh"), cmd) { RedirectStandardOutput = true };
+        foreach (var kv in env) p.Environment[kv.Key] = kv.Value;
+        using var pr = Process.Start(p);
+        pr.StandardOutput.ReadToEnd();
+        pr.WaitForExit();
+    }
+
+    public static void WaitFor(Func<bool> done, int seconds = 120)
+    {
+        var end = DateTime.Now.AddSeconds(seconds);
+        while (true)
+        {
+            try { if (done()) return; } catch (Exception) when (DateTime.Now < end) { }
+            if (DateTime.Now > end) throw new TimeoutException();
+            Thread.Sleep(500);
+        }
+    }
+
+    public object Scalar(string sql)
+    {
+        using var c = new NpgsqlConnection($"Host=127.0.0.1;Port={PgPort};Username=postgres;Database=acc");
+        c.Open();
+        return new NpgsqlCommand(sql, c).ExecuteScalar();
+    }
+
+    public void Dispose() => Sh("stop");
+}
+
+[CollectionDefinition("app")]
+public class AppCollection : ICollectionFixture<App> { }
+
+// a browser: cookies, the fields of the last page, postbacks and script callbacks
+public class Web
+{
+    readonly App app;
+    readonly HttpClient http;
+    public string Html, Url;
+    public HttpStatusCode Status;
+
+    public Web(App app)
+    {
+        this.app = app;
+        http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri($"http://127.0.0.1:{app.Port}") };
+    }
+
+    string Read(HttpResponseMessage r)
+    {
+        Status = r.StatusCode;
+        Url = r.RequestMessage.RequestUri.PathAndQuery;
+        return Html = r.Content.ReadAsStringAsync().Result;
+    }
+
+    public string Get(string path) => Read(http.GetAsync(path).Result);
+
+    // the form fields of the current page (inputs, selected options, text areas)
+    public Dictionary<string, string> Fields()
+    {
+        var f = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
+        {
+            string name = Attr(m.Value, "name"), type = Attr(m.Value, "type");
+            if (name == null || type is "submit" or "button" or "file" || (type is "checkbox" or "radio" && !m.Value.Contains("checked"))) continue;
+            f[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+        }
+        return f;
+    }
+
+    static string Attr(string tag, string name)
+    {
+        var m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
+        return m.Success ? m.Groups[1].Value : null;
+    }
+
+    // a postback of the current page with some fields changed
+    public string Post(params (string, string)[] changes)
+    {
+        var f = Fields();
+        foreach (var (k, v) in changes) f[k] = v;
+        return Read(http.PostAsync(Url, new FormUrlEncodedContent(f)).Result);
+    }
+
+    // a script callback of a control of the current page, as the browser sends it
+    public string Callback(string id, string param, params (string, string)[] changes)
+    {
+        var f = Fields();
+        foreach (var (k, v) in changes) f[k] = v;
+        f["__CALLBACKID"] = id; f["__CALLBACKPARAM"] = param;
+        var r = http.PostAsync(Url, new FormUrlEncodedContent(f)).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsStringAsync().Result;
+    }
+
+    public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")
+    {
+        Get("/Account/Login.aspx?url=" + Uri.EscapeDataString(url));
+        Post(("user_name", user), ("password", password), ("btn_login", "دخول"));
+    }
+}
