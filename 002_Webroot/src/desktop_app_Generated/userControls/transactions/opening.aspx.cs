@@ -115,7 +115,7 @@ public class userControls_transactions_opening : ControlBase
         tr_id.Text = values[0].ToString();
         curr.Text = values[7].ToString();
         fund_name.Text = values[8].ToString();
-        cc_cus_id.Text = values[9].ToString();
+        cc_cus_id.Text = values.Length > 9 ? values[9].ToString() : "";
 
         hf.Set("cbVal", values[8]);
 

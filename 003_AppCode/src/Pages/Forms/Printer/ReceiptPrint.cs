@@ -140,7 +140,7 @@ namespace Printer
 
                 curr_h += thr_empty_line;
                 Draw_line(g, curr_h);
-                curr_h += DrawTextColumns(g, curr_h, new TextColumn("المجموع", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("السعر", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("الكمية", 0.2f, StringAlignment.Near, fnt_h), new TextColumn("الصنف", 0.3f, StringAlignment.Far, fnt_h));
+                curr_h += DrawTextColumns(g, curr_h, new TextColumn("الكمية", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("السعر", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("المجموع", 0.2f, StringAlignment.Near, fnt_h), new TextColumn("الصنف", 0.3f, StringAlignment.Far, fnt_h));
                 for (int t = 0; t < dataTable.Rows.Count; t++)
                 {
                     string f12 = (dataTable.Rows[t]["f13"] == null || dataTable.Rows[t]["f13"].ToString() == "." ? "" : dataTable.Rows[t]["f13"].ToString() + " ") + dataTable.Rows[t]["f5"].ToString() + dataTable.Rows[t]["f15"].ToString();
@@ -165,7 +165,7 @@ namespace Printer
             curr_h += thr_empty_line;
 
 
-            string remarks = db.get_thermal_remarks();
+            string remarks = db.thermal_remarks;
 
             if (remarks != null || remarks.Length > 0)
                 curr_h += DrawTextColumns(g, curr_h, new TextColumn(remarks, 1, StringAlignment.Center, fnt_s2));
