@@ -15,7 +15,7 @@ FCGI_PORT=${FCGI_PORT:-9080}
 PG=/usr/lib/postgresql/15/bin
 
 install() {
-  local pkgs="mono-complete mono-fastcgi-server4 nginx-light postgresql unixodbc odbc-postgresql fonts-dejavu-core"
+  local pkgs="mono-complete mono-fastcgi-server4 nginx-light postgresql unixodbc odbc-postgresql fonts-dejavu-core cups cups-client printer-driver-cups-pdf"
   local missing=$(for p in $pkgs; do dpkg -s $p >/dev/null 2>&1 || echo $p; done)
   if [ -n "$missing" ]; then
     apt-get update -qq
@@ -70,8 +70,21 @@ http {
   }
 }
 EOF
+  # print_pdf opens %SystemRoot%\fonts\Arial.ttf and arialbd.ttf: DejaVu (Arabic glyphs) under those names
+  mkdir -p "$RUN/fonts"
+  ln -sf /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf "$RUN/fonts/\\fonts\\Arial.ttf"
+  ln -sf /usr/share/fonts/truetype/dejavu/DejaVuSans-Bold.ttf "$RUN/fonts/\\fonts\\arialbd.ttf"
+  # the receipt printer: CUPS queue "thermal" writing each job as a PDF file into $RUN/thermal
+  mkdir -p "$RUN/thermal"
+  if ! lpstat -r | grep -q "scheduler is running"; then
+    setsid /usr/sbin/cupsd -f > /dev/null 2>&1 < /dev/null &
+    echo $! > "$RUN/cupsd.pid"
+    for i in $(seq 50); do lpstat -r | grep -q "scheduler is running" && break; sleep 0.2; done
+  fi
+  echo "Out $RUN/thermal" > /etc/cups/cups-pdf-thermal.conf
+  lpadmin -p thermal -E -v cups-pdf:/thermal -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd
   # Debian's xsp4 does not run on its Mono 6.8, so the FastCGI server of the same package family serves the site behind nginx
-  ODBCINI="$RUN/odbc.ini" setsid fastcgi-mono-server4 /applications=/:"$ROOT/002_Webroot" /socket=tcp:127.0.0.1:$FCGI_PORT \
+  SystemRoot="$RUN/fonts/" ODBCINI="$RUN/odbc.ini" setsid fastcgi-mono-server4 /applications=/:"$ROOT/002_Webroot" /socket=tcp:127.0.0.1:$FCGI_PORT \
     > "$RUN/web.log" 2>&1 < /dev/null &
   echo $! > "$RUN/web.pid"
   nginx -c "$RUN/nginx/nginx.conf"
@@ -81,6 +94,7 @@ EOF
 stop() {
   [ -f "$RUN/nginx/pid" ] && nginx -c "$RUN/nginx/nginx.conf" -s stop || true
   [ -f "$RUN/web.pid" ] && kill $(cat "$RUN/web.pid") 2>/dev/null && rm -f "$RUN/web.pid" || true
+  [ -f "$RUN/cupsd.pid" ] && kill $(cat "$RUN/cupsd.pid") 2>/dev/null && rm -f "$RUN/cupsd.pid" || true
   [ -f "$RUN/pg/postmaster.pid" ] && as_pg $PG/pg_ctl -D "$RUN/pg" -m fast -w stop >/dev/null || true
 }
 
