@@ -121,7 +121,7 @@ where b.comp_id='{0}' and b.id='{1}' and b.tr_type='{2}' order by t.id", t(comp_
         const string u_val_sql = "(select a.u_val from unit_item a,units b where a.unit_id=b.id and a.item_id='{0}' and b.name='{1}')";
 
         // price of one unit_name of the item in currency curr: the original line for a return, else the last purchase
-        // cost (tr_type 2) or the sale price list
+        // cost (tr_type 2) or the sale price list (the price of that unit, else of another unit scaled by the factors)
         public double get_item_price(string item_id, string curr, int tr_type, bool is_back, string b_tr_id, int tr_type2, string unit_name)
         {
             string sql;
@@ -132,8 +132,8 @@ where b.comp_id='{0}' and b.id='{1}' and b.tr_type='{2}' order by t.id", t(comp_
 and a.item_id='{0}' and b.curr_id='{2}' order by b.date_ desc,b.id desc limit 1),
 (select o_cost from items where id='{0}')/nullif(curr_rate('{2}',current_date),0),0)*" + u_val_sql;
             else
-                sql = @"select COALESCE((select p.sls_u_price from item_price p,units u where p.unit_id=u.id and u.name='{1}' and p.item_id='{0}' and p.curr_id='{2}'),
-(select p.sls_u_price*" + u_val_sql + " from item_price p,items i where p.item_id=i.id and p.unit_id=i.unit_id and i.id='{0}' and p.curr_id='{2}'),0)";
+                sql = @"select round(COALESCE((select p.sls_u_price/a.u_val from item_price p,unit_item a where a.item_id=p.item_id and a.unit_id=p.unit_id
+and p.item_id='{0}' and p.curr_id='{2}' order by a.unit_id=(select id from units where name='{1}') desc,p.date_ desc limit 1),0)*" + u_val_sql + ",4)";
             return num(string.Format(sql, t(item_id), t(unit_name), t(curr), t(b_tr_id)));
         }
 
