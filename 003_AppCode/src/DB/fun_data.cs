@@ -240,13 +240,16 @@ and b.name='{0}' and b.comp_id='{1}' and a.curr_id='{2}'", t(account_name), t(co
 and a.bill_id='{0}' and a.user_id='{1}' and a.session_id='{2}'", t(bill_id), t(user_id), t(session_id)));
         }
 
-        // an opening balance row as the opening page reads it: id, account id, account, date, cr, db, remarks, currency, fund, cost centre
+        // an opening balance row as the opening page reads it: id, account id, account, date, cr, db (as the account sees them), remarks,
+        // currency, fund, cost centre
         public DataTable get_cc_open_tr(string p_id, string comp_id)
         {
-            return Get_Data(string.Format(@"select a.id,a.cus_id,b.name,a.date_,case when a.""in""=1 then a.out else 0 end cr,case when a.""in""=-1 then a.out else 0 end db,
+            return Get_Data(string.Format(@"select a.id,b.id,b.name,a.date_,case when s=1 then a.out else 0 end cr,case when s=-1 then a.out else 0 end db,
 a.remarks,c.name curr_name,f.name fund_name,a.cc_cus_id
-from transactions a join customers b on b.id=a.cus_id and b.comp_id=a.comp_id join currency c on c.id=a.curr_id
-left join customers f on f.id=a.fund_id and f.comp_id=a.comp_id where a.bill_id=-1 and a.id::text='{0}' and a.comp_id='{1}'", t(p_id), t(comp_id)));
+from transactions a cross join lateral (select case when a.cus_id=a.fund_id then -a.""in"" else a.""in"" end s) x
+join customers b on b.id=case when a.cus_id=a.fund_id then a.t_cus_id else a.cus_id end and b.comp_id=a.comp_id
+join currency c on c.id=a.curr_id left join customers f on f.id=a.fund_id and f.comp_id=a.comp_id
+where a.bill_id=-1 and a.id::text='{0}' and a.comp_id='{1}'", t(p_id), t(comp_id)));
         }
     }
 }
