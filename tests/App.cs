@@ -20,8 +20,15 @@ public sealed class App : IDisposable
         env["RUN_DIR"] = run; env["PORT"] = "" + Port; env["PGPORT"] = "" + PgPort; env["FCGI_PORT"] = "" + (b + 2);
         Sh("stop");
         if (Directory.Exists(run)) Directory.Delete(run, true);
+        Start();
+    }
+
+    // starts the program and waits until a first visit of /Default.aspx has applied the schema
+    public void Start()
+    {
         Sh("start");
-        new Web(this).Get("/Default.aspx");
+        var web = new Web(this);
+        WaitFor(() => { web.Get("/Default.aspx"); return web.Status != HttpStatusCode.BadGateway; });
         WaitFor(() => Scalar("select count(*) from app_ver") is long n && n > 0);
     }
 

@@ -28,10 +28,7 @@ information_schema.views where table_name in ('transactions_v','cus_tr_curr_view
 
         Q("update sys_conf set value_='تجربة' where id=8; delete from app_ver");
         app.Sh("stop");
-        app.Sh("start");
-        var web = new Web(app);
-        App.WaitFor(() => { web.Get("/Default.aspx"); return web.Status != System.Net.HttpStatusCode.BadGateway; });
-        App.WaitFor(() => (long)Q("select count(*) from app_ver") == 1);
+        app.Start();
         Assert.Equal("تجربة", S("select value_ from sys_conf where id=8"));
         Assert.Equal("20,12,6,19,108,1,2", S(seeded));
     }
