@@ -1,0 +1,4 @@
+public partial class _Test
+{
+    protected global::DevExpress.Web.ASPxButton ASPxButton1;
+}
