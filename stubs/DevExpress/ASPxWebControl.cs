@@ -6,7 +6,7 @@
 //   <dx:ASPxXxx ID=".." runat="server" ClientInstanceName=".." ClientVisible="..">
 //     <ClientSideEvents EndCallback="function(s, e) {..}" ValueChanged=".." />   (any client event name)
 // Callbacks are ASP.NET script callbacks: a POST with __CALLBACKID = UniqueID and __CALLBACKPARAM runs
-// OnCallback(param); the answer is "0|" + JSON: {h: new HTML of the control} or {e: error text}.
+// OnCallback(param); the answer is "0|" + JSON: {h: new HTML of the control, p: JSProperties} or {e: error text}.
 // RedirectOnCallback answers {r: url} and ends the response.
 using System;
 using System.Collections;
@@ -99,6 +99,7 @@ namespace DevExpress.Web
             var result = new Dictionary<string, object>();
             if (callbackError != null) result["e"] = callbackError;
             else AddCallbackResult(result);
+            result["p"] = JSProperties;
             return Json(result);
         }
 

@@ -37,7 +37,7 @@ namespace DevExpress.Web
 
         public void Validate()
         {
-            var args = new ValidationEventArgs { Value = Value };
+            var args = new ValidationEventArgs();
             Validation?.Invoke(this, args);
             IsValid = args.IsValid;
             ErrorText = args.ErrorText;
@@ -230,7 +230,6 @@ namespace DevExpress.Web
     {
         public bool IsValid { get; set; } = true;
         public string ErrorText { get; set; }
-        public object Value { get; set; }
     }
 
     public class ButtonEditClickEventArgs : EventArgs

@@ -168,7 +168,7 @@ namespace DevExpress.Web
 
     public class ASPxSummaryItemCollection : Collection<ASPxSummaryItem> { }
 
-    public enum GridConditionHighlightFormat { Custom, BoldText, LightRedFill, LightGreenFill }
+    public enum GridConditionHighlightFormat { Custom }
     public enum GridConditionIconSetFormat { GYR3Arrows }
 
     public abstract class GridFormatConditionBase
@@ -178,29 +178,15 @@ namespace DevExpress.Web
 
     public class GridViewFormatConditionHighlight : GridFormatConditionBase
     {
-        readonly Style rowStyle = new Style(), cellStyle = new Style();
+        readonly Style rowStyle = new Style();
 
         public string Expression { get; set; }
         public bool ApplyToRow { get; set; }
         public GridConditionHighlightFormat Format { get; set; }
 
+        // The style of the row, or of the FieldName cell when ApplyToRow is false.
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public Style RowStyle { get { return rowStyle; } }
-
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        public Style CellStyle { get { return cellStyle; } }
-
-        internal Style Style
-        {
-            get
-            {
-                var style = ApplyToRow ? rowStyle : cellStyle;
-                if (Format == GridConditionHighlightFormat.BoldText) style.Font.Bold = true;
-                if (Format == GridConditionHighlightFormat.LightRedFill) style.BackColor = System.Drawing.Color.MistyRose;
-                if (Format == GridConditionHighlightFormat.LightGreenFill) style.BackColor = System.Drawing.Color.Honeydew;
-                return style;
-            }
-        }
     }
 
     public class GridViewFormatConditionIconSet : GridFormatConditionBase
@@ -275,11 +261,7 @@ namespace DevExpress.Web
 
     public class GridViewDetailSettings { public bool ShowDetailRow { get; set; } }
 
-    public class GridViewSettings
-    {
-        public bool ShowFooter { get; set; }
-        public bool ShowGroupPanel { get; set; }
-    }
+    public class GridViewSettings { public bool ShowFooter { get; set; } }
 
     public class GridViewDataSecuritySettings
     {

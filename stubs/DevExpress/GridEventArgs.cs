@@ -15,35 +15,28 @@ namespace DevExpress.Web
 
     public class ASPxGridViewEditorEventArgs : EventArgs
     {
-        public ASPxGridViewEditorEventArgs(GridViewDataColumn column, ASPxEditBase editor, int visibleIndex, object value)
-        {
-            Column = column; Editor = editor; VisibleIndex = visibleIndex; Value = value;
-        }
+        public ASPxGridViewEditorEventArgs(GridViewDataColumn column, ASPxEditBase editor) { Column = column; Editor = editor; }
         public GridViewDataColumn Column { get; private set; }
         public ASPxEditBase Editor { get; private set; }
-        public int VisibleIndex { get; private set; }
-        public object Value { get; private set; }
     }
 
     public class ASPxGridViewColumnDisplayTextEventArgs : EventArgs
     {
-        public ASPxGridViewColumnDisplayTextEventArgs(GridViewDataColumn column, int visibleIndex, object value, string displayText)
+        public ASPxGridViewColumnDisplayTextEventArgs(GridViewDataColumn column, object value, string displayText)
         {
-            Column = column; VisibleIndex = visibleIndex; Value = value; DisplayText = displayText;
+            Column = column; Value = value; DisplayText = displayText;
         }
         public GridViewDataColumn Column { get; private set; }
-        public int VisibleIndex { get; private set; }
         public object Value { get; private set; }
         public string DisplayText { get; set; }
     }
 
     public class ASPxGridViewSummaryDisplayTextEventArgs : EventArgs
     {
-        public ASPxGridViewSummaryDisplayTextEventArgs(ASPxSummaryItem item, object value, string text, bool isGroupSummary)
+        public ASPxGridViewSummaryDisplayTextEventArgs(object value, string text, bool isGroupSummary)
         {
-            Item = item; Value = value; Text = text; IsGroupSummary = isGroupSummary;
+            Value = value; Text = text; IsGroupSummary = isGroupSummary;
         }
-        public ASPxSummaryItem Item { get; private set; }
         public object Value { get; private set; }
         public string Text { get; set; }
         public bool IsGroupSummary { get; private set; }
@@ -52,31 +45,17 @@ namespace DevExpress.Web
 
     public class ASPxGridViewTableRowEventArgs : EventArgs
     {
-        public ASPxGridViewTableRowEventArgs(int visibleIndex, object keyValue) { VisibleIndex = visibleIndex; KeyValue = keyValue; }
-        public int VisibleIndex { get; private set; }
+        public ASPxGridViewTableRowEventArgs(object keyValue) { KeyValue = keyValue; }
         public object KeyValue { get; private set; }
     }
 
-    public class ASPxGridViewTableDataCellEventArgs : ASPxGridViewTableRowEventArgs
-    {
-        public ASPxGridViewTableDataCellEventArgs(int visibleIndex, object keyValue, GridViewDataColumn column, object cellValue) : base(visibleIndex, keyValue)
-        {
-            DataColumn = column; CellValue = cellValue;
-        }
-        public GridViewDataColumn DataColumn { get; private set; }
-        public object CellValue { get; private set; }
-    }
+    public class ASPxGridViewTableDataCellEventArgs : EventArgs { }
 
-    public class ASPxGridViewDetailRowEventArgs : EventArgs
-    {
-        public ASPxGridViewDetailRowEventArgs(int visibleIndex, bool expanded) { VisibleIndex = visibleIndex; Expanded = expanded; }
-        public int VisibleIndex { get; private set; }
-        public bool Expanded { get; private set; }
-    }
+    public class ASPxGridViewDetailRowEventArgs : EventArgs { }
 
     public class ASPxGridViewDetailRowButtonEventArgs : ASPxGridViewTableRowEventArgs
     {
-        public ASPxGridViewDetailRowButtonEventArgs(int visibleIndex, object keyValue) : base(visibleIndex, keyValue) { }
+        public ASPxGridViewDetailRowButtonEventArgs(object keyValue) : base(keyValue) { }
         public GridViewDetailRowButtonState ButtonState { get; set; }
     }
 
@@ -125,40 +104,22 @@ namespace DevExpress.Web.Data
         public OrderedDictionary Values { get; private set; }
     }
 
-    public class ASPxDataBaseUpdatedEventArgs : EventArgs
-    {
-        public ASPxDataBaseUpdatedEventArgs(int affectedRecords, Exception exception) { AffectedRecords = affectedRecords; Exception = exception; }
-        public int AffectedRecords { get; private set; }
-        public Exception Exception { get; private set; }
-    }
+    public class ASPxDataInsertedEventArgs : EventArgs { }
 
-    public class ASPxDataInsertedEventArgs : ASPxDataBaseUpdatedEventArgs
-    {
-        public ASPxDataInsertedEventArgs(int affectedRecords, Exception exception) : base(affectedRecords, exception) { }
-    }
+    public class ASPxDataUpdatedEventArgs : EventArgs { }
 
-    public class ASPxDataUpdatedEventArgs : ASPxDataBaseUpdatedEventArgs
-    {
-        public ASPxDataUpdatedEventArgs(int affectedRecords, Exception exception) : base(affectedRecords, exception) { }
-    }
-
-    public class ASPxDataDeletedEventArgs : ASPxDataBaseUpdatedEventArgs
-    {
-        public ASPxDataDeletedEventArgs(int affectedRecords, Exception exception) : base(affectedRecords, exception) { }
-    }
+    public class ASPxDataDeletedEventArgs : EventArgs { }
 
     public class ASPxDataValidationEventArgs : EventArgs
     {
-        public ASPxDataValidationEventArgs(bool isNewRow, OrderedDictionary newValues, OrderedDictionary oldValues, OrderedDictionary keys)
+        public ASPxDataValidationEventArgs(bool isNewRow, OrderedDictionary newValues, OrderedDictionary oldValues)
         {
-            IsNewRow = isNewRow; NewValues = newValues; OldValues = oldValues; Keys = keys;
+            IsNewRow = isNewRow; NewValues = newValues; OldValues = oldValues;
         }
         public bool IsNewRow { get; private set; }
         public OrderedDictionary NewValues { get; private set; }
         public OrderedDictionary OldValues { get; private set; }
-        public OrderedDictionary Keys { get; private set; }
         public Dictionary<GridViewColumn, string> Errors { get; } = new Dictionary<GridViewColumn, string>();
-        public string RowError { get; set; }
     }
 
     public class ASPxDataInsertValues
@@ -174,7 +135,7 @@ namespace DevExpress.Web.Data
             Keys = keys; OldValues = oldValues;
         }
         public OrderedDictionary Keys { get; private set; }
-        public OrderedDictionary OldValues { get; private set; }
+        internal OrderedDictionary OldValues { get; private set; }
     }
 
     public class ASPxDataDeleteValues
@@ -192,18 +153,9 @@ namespace DevExpress.Web.Data
         public bool Handled { get; set; }
     }
 
-    public class ASPxParseValueEventArgs : EventArgs
-    {
-        public ASPxParseValueEventArgs(string fieldName, object value) { FieldName = fieldName; Value = value; }
-        public string FieldName { get; private set; }
-        public object Value { get; set; }
-    }
+    public class ASPxParseValueEventArgs : EventArgs { }
 
-    public class ASPxStartRowEditingEventArgs : System.ComponentModel.CancelEventArgs
-    {
-        public ASPxStartRowEditingEventArgs(object editingKeyValue) { EditingKeyValue = editingKeyValue; }
-        public object EditingKeyValue { get; private set; }
-    }
+    public class ASPxStartRowEditingEventArgs : EventArgs { }
 }
 
 namespace DevExpress.Data
@@ -216,10 +168,8 @@ namespace DevExpress.Data
     {
         internal object Row;
 
-        internal CustomSummaryEventArgs(object item, bool isGroupSummary) { Item = item; IsGroupSummary = isGroupSummary; }
-        public object Item { get; private set; }
+        internal CustomSummaryEventArgs(bool isGroupSummary) { IsGroupSummary = isGroupSummary; }
         public bool IsGroupSummary { get; private set; }
-        public bool IsTotalSummary { get { return !IsGroupSummary; } }
         public CustomSummaryProcess SummaryProcess { get; internal set; }
         public object TotalValue { get; set; }
         public object GetValue(string fieldName) { return DevExpress.Web.ASPxWebControl.Field(Row, fieldName); }

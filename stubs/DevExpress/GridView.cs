@@ -141,6 +141,8 @@ namespace DevExpress.Web
                 OnDataBinding(EventArgs.Empty);
                 var data = SelectData(this, DataSource, DataSourceID);
                 table = (data as DataView)?.Table;
+                if (columns.Count == 0 && table != null)
+                    foreach (DataColumn c in table.Columns) columns.Add(new GridViewDataTextColumn { FieldName = c.ColumnName });
                 IEnumerable<object> sorted = data.Cast<object>().ToList();
                 var grouped = GroupColumns;
                 if (grouped.Count > 0)
@@ -307,19 +309,16 @@ namespace DevExpress.Web
                 try { value = Convert.ChangeType(value, type, CultureInfo.InvariantCulture); }
                 catch (Exception) { }
             }
-            var args = new ASPxParseValueEventArgs(column.FieldName, value);
-            ParseValue?.Invoke(this, args);
-            return args.Value;
+            ParseValue?.Invoke(this, new ASPxParseValueEventArgs());
+            return value;
         }
 
-        bool Validate(OrderedDictionary newValues, OrderedDictionary oldValues, OrderedDictionary keys, bool newRow)
+        bool Validate(OrderedDictionary newValues, OrderedDictionary oldValues, bool newRow)
         {
-            var args = new ASPxDataValidationEventArgs(newRow, newValues, oldValues, keys);
+            var args = new ASPxDataValidationEventArgs(newRow, newValues, oldValues);
             RowValidating?.Invoke(this, args);
-            if (args.Errors.Count == 0 && string.IsNullOrEmpty(args.RowError)) return true;
             errors = args.Errors;
-            if (!string.IsNullOrEmpty(args.RowError)) errors[new GridViewDataColumn()] = args.RowError;
-            return false;
+            return errors.Count == 0;
         }
 
         DataSourceView View()
@@ -336,7 +335,7 @@ namespace DevExpress.Web
             var args = new ASPxDataInsertingEventArgs(values);
             RowInserting?.Invoke(this, args);
             if (args.Cancel) return false;
-            View().Insert(args.NewValues, (n, ex) => { RowInserted?.Invoke(this, new ASPxDataInsertedEventArgs(n, ex)); return false; });
+            View().Insert(args.NewValues, (n, ex) => { RowInserted?.Invoke(this, new ASPxDataInsertedEventArgs()); return false; });
             return true;
         }
 
@@ -345,7 +344,7 @@ namespace DevExpress.Web
             var args = new ASPxDataUpdatingEventArgs(keys, values, oldValues);
             OnRowUpdating(args);
             if (args.Cancel) return false;
-            View().Update(keys, args.NewValues, oldValues, (n, ex) => { RowUpdated?.Invoke(this, new ASPxDataUpdatedEventArgs(n, ex)); return false; });
+            View().Update(keys, args.NewValues, oldValues, (n, ex) => { RowUpdated?.Invoke(this, new ASPxDataUpdatedEventArgs()); return false; });
             return true;
         }
 
@@ -355,7 +354,7 @@ namespace DevExpress.Web
         {
             var args = new ASPxDataDeletingEventArgs(keys, values);
             RowDeleting?.Invoke(this, args);
-            if (!args.Cancel) View().Delete(keys, values, (n, ex) => { RowDeleted?.Invoke(this, new ASPxDataDeletedEventArgs(n, ex)); return false; });
+            if (!args.Cancel) View().Delete(keys, values, (n, ex) => { RowDeleted?.Invoke(this, new ASPxDataDeletedEventArgs()); return false; });
         }
 
         void CommitEdit()
@@ -369,7 +368,7 @@ namespace DevExpress.Web
             foreach (DictionaryEntry e in editBase) values[e.Key] = e.Value;
             foreach (var p in editors) values[p.Key.FieldName] = Coerce(p.Key, p.Value.Value);
             errors = null;
-            if (!Validate(values, oldValues, keys, isNew)) return;
+            if (!Validate(values, oldValues, isNew)) return;
             if (isNew ? Insert(values) : Update(keys, values, oldValues)) CancelEdit();
         }
 
@@ -410,9 +409,9 @@ namespace DevExpress.Web
                 if (row != null) args.DeleteValues.Add(new ASPxDataDeleteValues(Keys(row), ColumnValues(row)));
             }
             foreach (var v in args.InsertValues)
-                if (!Validate(v.NewValues, new OrderedDictionary(), new OrderedDictionary(), true)) messages.AddRange(errors.Values);
+                if (!Validate(v.NewValues, new OrderedDictionary(), true)) messages.AddRange(errors.Values);
             foreach (var v in args.UpdateValues)
-                if (!Validate(v.NewValues, v.OldValues, v.Keys, false)) messages.AddRange(errors.Values);
+                if (!Validate(v.NewValues, v.OldValues, false)) messages.AddRange(errors.Values);
             errors = null;
             if (messages.Count > 0) { batchErrors = string.Join("\n", messages); return; }
             BatchUpdate?.Invoke(this, args);
@@ -439,7 +438,7 @@ namespace DevExpress.Web
                 case SummaryItemType.Min: return values.OrderBy(v => v).FirstOrDefault();
                 case SummaryItemType.Max: return values.OrderBy(v => v).LastOrDefault();
                 case SummaryItemType.Custom:
-                    var args = new CustomSummaryEventArgs(item, group);
+                    var args = new CustomSummaryEventArgs(group);
                     CustomSummaryCalculate?.Invoke(this, args);
                     args.SummaryProcess = CustomSummaryProcess.Calculate;
                     foreach (var r in list) { args.Row = r; CustomSummaryCalculate?.Invoke(this, args); }
@@ -455,7 +454,7 @@ namespace DevExpress.Web
         {
             var value = Summary(item, list, group);
             string format = item.DisplayFormat ?? (item.SummaryType == SummaryItemType.Custom ? "{0}" : item.SummaryType + "={0}");
-            var args = new ASPxGridViewSummaryDisplayTextEventArgs(item, value, string.Format(format, value), group);
+            var args = new ASPxGridViewSummaryDisplayTextEventArgs(value, string.Format(format, value), group);
             SummaryDisplayText?.Invoke(this, args);
             return args.Text;
         }
@@ -463,7 +462,7 @@ namespace DevExpress.Web
         internal string DisplayText(GridViewDataColumn column, object row, int visibleIndex)
         {
             var value = Field(row, column.FieldName);
-            var args = new ASPxGridViewColumnDisplayTextEventArgs(column, visibleIndex, value, column.Format(value, this));
+            var args = new ASPxGridViewColumnDisplayTextEventArgs(column, value, column.Format(value, this));
             CustomColumnDisplayText?.Invoke(this, args);
             return args.DisplayText;
         }
@@ -511,9 +510,9 @@ namespace DevExpress.Web
                 case "CUSTOMCALLBACK": CustomCallback?.Invoke(this, new ASPxGridViewCustomCallbackEventArgs(p)); break;
                 case "ADDNEWROW": CancelEdit(); isNew = true; break;
                 case "STARTEDIT":
-                    var start = new ASPxStartRowEditingEventArgs(p);
-                    StartRowEditing?.Invoke(this, start);
-                    if (!start.Cancel) { CancelEdit(); editKey = p; }
+                    StartRowEditing?.Invoke(this, new ASPxStartRowEditingEventArgs());
+                    CancelEdit();
+                    editKey = p;
                     break;
                 case "UPDATEEDIT": UpdateEdit(); break;
                 case "CANCELEDIT": CancelEdit(); break;
@@ -531,7 +530,7 @@ namespace DevExpress.Web
                 case "EXPAND":
                 case "COLLAPSE":
                     SetExpanded(p, command == "EXPAND");
-                    DetailRowExpandedChanged?.Invoke(this, new ASPxGridViewDetailRowEventArgs(FindVisibleIndexByKeyValue(p), command == "EXPAND"));
+                    DetailRowExpandedChanged?.Invoke(this, new ASPxGridViewDetailRowEventArgs());
                     break;
                 case "EXPANDALL": ExpandAll(); break;
                 case "COLLAPSEALL": CollapseAll(); break;
@@ -540,9 +539,8 @@ namespace DevExpress.Web
 
         protected override void AddCallbackResult(Dictionary<string, object> result)
         {
-            if (batchErrors == null) { base.AddCallbackResult(result); return; }
-            result["v"] = batchErrors;
-            result["p"] = JSProperties;
+            if (batchErrors == null) base.AddCallbackResult(result);
+            else result["v"] = batchErrors;
         }
 
         // ---- child controls: toolbar templates, data item templates and detail rows of the page, editors
@@ -569,7 +567,7 @@ namespace DevExpress.Web
             foreach (int vi in PageRows)
             {
                 var row = DataRows[vi];
-                HtmlRowCreated?.Invoke(this, new ASPxGridViewTableRowEventArgs(vi, KeyValue(row)));
+                HtmlRowCreated?.Invoke(this, new ASPxGridViewTableRowEventArgs(KeyValue(row)));
                 foreach (var c in dataColumns.Where(c => c.DataItemTemplate != null))
                     AddContainer("T" + vi + "_" + dataColumns.IndexOf(c), new GridViewDataItemTemplateContainer(this, vi, row), c.DataItemTemplate);
                 if (templates.DetailRow != null && expanded.Contains(KeyString(row)))
@@ -620,7 +618,7 @@ namespace DevExpress.Web
             foreach (var p in editors)
             {
                 if (postedSession == EditSession && form[p.Value.UniqueID] != null) p.Value.LoadPosted(form[p.Value.UniqueID], form);
-                CellEditorInitialize?.Invoke(this, new ASPxGridViewEditorEventArgs(p.Key, p.Value, isNew ? -1 : DataRows.IndexOf(row), p.Value.Value));
+                CellEditorInitialize?.Invoke(this, new ASPxGridViewEditorEventArgs(p.Key, p.Value));
             }
         }
 
@@ -796,17 +794,17 @@ namespace DevExpress.Web
         {
             string key = row == null ? null : KeyString(row);
             bool editing = vi == -1 || (!isNew && editKey != null && editKey == key);
-            if (row != null) HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(vi, KeyValue(row)));
+            if (row != null) HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(KeyValue(row)));
             w.AddAttribute("data-i", vi.ToString());
             if (key != null) w.AddAttribute("data-k", key);
             if (vi == -2) w.AddAttribute("hidden", "hidden");
             if (vi >= 0 && vi == FocusedRowIndex && SettingsBehavior.AllowFocusedRow) w.AddStyleAttribute("background", "#dde6f5");
             foreach (var f in formatConditions.OfType<GridViewFormatConditionHighlight>().Where(f => f.ApplyToRow && highlights != null && highlights[f].Contains(row)))
-                f.Style.AddAttributesToRender(w);
+                f.RowStyle.AddAttributesToRender(w);
             w.RenderBeginTag(HtmlTextWriterTag.Tr);
             if (detail)
             {
-                var args = new ASPxGridViewDetailRowButtonEventArgs(vi, row == null ? null : KeyValue(row));
+                var args = new ASPxGridViewDetailRowButtonEventArgs(row == null ? null : KeyValue(row));
                 if (row != null) DetailRowGetButtonVisibility?.Invoke(this, args);
                 w.Write("<td>" + (row == null || args.ButtonState == GridViewDetailRowButtonState.Hidden ? ""
                     : expanded.Contains(key) ? CommandLink("collapse", "−") : CommandLink("expand", "+")) + "</td>");
@@ -816,9 +814,9 @@ namespace DevExpress.Web
                 var data = c as GridViewDataColumn;
                 if (data == null) { w.Write("<td>" + CommandCell((GridViewCommandColumn)c, editing, vi == -2) + "</td>"); continue; }
                 object value = defaults != null ? defaults[data.FieldName] : Field(row, data.FieldName);
-                if (row != null) HtmlDataCellPrepared?.Invoke(this, new ASPxGridViewTableDataCellEventArgs(vi, KeyValue(row), data, value));
+                if (row != null) HtmlDataCellPrepared?.Invoke(this, new ASPxGridViewTableDataCellEventArgs());
                 foreach (var f in formatConditions.OfType<GridViewFormatConditionHighlight>().Where(f => !f.ApplyToRow && f.FieldName == data.FieldName && highlights != null && highlights[f].Contains(row)))
-                    f.Style.AddAttributesToRender(w);
+                    f.RowStyle.AddAttributesToRender(w);
                 w.RenderBeginTag(HtmlTextWriterTag.Td);
                 ASPxEditBase editor;
                 Control container;

@@ -206,7 +206,6 @@ namespace DevExpress.Web
         protected override void AddCallbackResult(Dictionary<string, object> result)
         {
             result["i"] = answer.Select(i => new[] { i.Text, Str(i.Value) }).ToArray();
-            result["p"] = JSProperties;
         }
     }
 

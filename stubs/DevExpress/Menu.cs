@@ -245,10 +245,7 @@ namespace DevExpress.Web
         public IList<TreeViewVirtualNode> Children { get; set; }
     }
 
-    public class TreeViewNodeCancelEventArgs : EventArgs
-    {
-        public bool Cancel { get; set; }
-    }
+    public class TreeViewNodeCancelEventArgs : EventArgs { }
 }
 
 namespace DevExpress.Web.Bootstrap

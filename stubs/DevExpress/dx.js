@@ -211,7 +211,7 @@ var dx = window.dx || (function () {
         if (fire(o, 'ItemClick', { item: { name: li.getAttribute('data-name') }, processOnServer: o.sc }).processOnServer) post(o, 'I|' + li.getAttribute('data-path'));
       });
     if (t == 'ASPxTreeView') bindTree(o);
-    if (t == 'ASPxHint') try { [].forEach.call(document.querySelectorAll(o.t), function (n) { n.title = o.c; }); } catch (x) { }
+    if (t == 'ASPxHint') window.addEventListener('load', function () { [].forEach.call(document.querySelectorAll(o.t), function (n) { n.title = o.c; }); });
     if (o.batch !== undefined) bindGrid(o);
   }
 
@@ -242,10 +242,10 @@ var dx = window.dx || (function () {
     });
     on(o, 'a[data-cmd]', 'click', function (n, ev) {
       ev.preventDefault();
-      var c = n.getAttribute('data-cmd'), r = n.closest('[data-i]'), i = r.getAttribute('data-i');
+      var c = n.getAttribute('data-cmd'), r = n.closest('[data-i]');
       if (cmd[c]) cmd[c]();
-      else if (c == 'edit') o.StartEditRow(i);
-      else if (c == 'delete') o.DeleteRow(i);
+      else if (c == 'edit') o.StartEditRow(r.getAttribute('data-i'));
+      else if (c == 'delete') o.DeleteRow(r.getAttribute('data-i'));
       else callback(o, c.toUpperCase() + '|' + r.getAttribute('data-k'));
     });
     on(o, 'a[data-page]', 'click', function (n, ev) { ev.preventDefault(); o.GotoPage(n.getAttribute('data-page')); });
