@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -162,6 +163,20 @@ namespace DevExpress.Web
                 return v is DBNull ? null : v;
             }
             catch (HttpException) { return null; }
+        }
+
+        // Properties that code sets on items (which are not controls) on the first request, kept in ViewState.
+        internal static object[] SaveItems<T>(IEnumerable<T> items, Func<T, object[]> get) { return items.SelectMany(get).ToArray(); }
+
+        internal static void LoadItems<T>(IEnumerable<T> items, object saved, int width, Action<T, object[]> set)
+        {
+            var values = saved as object[] ?? new object[0];
+            int i = 0;
+            foreach (var item in items.ToList())
+            {
+                if ((i + 1) * width > values.Length) return;
+                set(item, values.Skip(i++ * width).Take(width).ToArray());
+            }
         }
 
         internal static string Str(object v) { return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture) ?? ""; }

@@ -120,8 +120,8 @@ namespace DevExpress.Web
     public class ASPxButton : ASPxWebControl, IPostBackEventHandler
     {
         public string Text { get { return (string)ViewState["t"]; } set { ViewState["t"] = value; } }
-        public bool AutoPostBack { get; set; } = true;
-        public bool UseSubmitBehavior { get; set; } = true;
+        public bool AutoPostBack { get { return (bool?)ViewState["ap"] ?? true; } set { ViewState["ap"] = value; } }
+        public bool UseSubmitBehavior { get { return (bool?)ViewState["sb"] ?? true; } set { ViewState["sb"] = value; } }
         public bool CausesValidation { get; set; } = true;
         public string CommandName { get; set; }
         public string CommandArgument { get; set; }

@@ -64,6 +64,18 @@ namespace DevExpress.Web
             }
         }
 
+        protected override object SaveViewState()
+        {
+            ViewState["items"] = SaveItems(LayoutItemCollection.All(items), i => new object[] { i.Caption, i.Visible, i.ClientVisible });
+            return base.SaveViewState();
+        }
+
+        protected override void LoadViewState(object state)
+        {
+            base.LoadViewState(state);
+            LoadItems(LayoutItemCollection.All(items), ViewState["items"], 3, (i, v) => { i.Caption = (string)v[0]; i.Visible = (bool)v[1]; i.ClientVisible = (bool)v[2]; });
+        }
+
         protected override void RenderContents(HtmlTextWriter w)
         {
             RenderItems(w, items, SettingsAdaptivity.AdaptivityMode == FormLayoutAdaptivityMode.Off ? ColCount : 1);

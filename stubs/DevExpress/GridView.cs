@@ -625,27 +625,18 @@ namespace DevExpress.Web
         // ---- settings that code changes on the first request are kept in ViewState
         protected override object SaveViewState()
         {
-            ViewState["cols"] = GridViewColumnCollection.All(columns).SelectMany(c => new object[] { c.Visible, c.Caption }).ToArray();
-            ViewState["items"] = toolbars.SelectMany(t => AllItems(t.Items)).SelectMany(i => new object[] { i.Visible, i.ClientVisible, i.Text }).ToArray();
-            ViewState["sec"] = new[] { SettingsDataSecurity.AllowInsert, SettingsDataSecurity.AllowEdit, SettingsDataSecurity.AllowDelete };
+            ViewState["cols"] = SaveItems(GridViewColumnCollection.All(columns), c => new object[] { c.Visible, c.Caption });
+            ViewState["items"] = SaveItems(toolbars.SelectMany(t => AllItems(t.Items)), i => new object[] { i.Visible, i.ClientVisible, i.Text });
+            ViewState["sec"] = new object[] { SettingsDataSecurity.AllowInsert, SettingsDataSecurity.AllowEdit, SettingsDataSecurity.AllowDelete };
             return base.SaveViewState();
         }
 
         protected override void LoadViewState(object state)
         {
             base.LoadViewState(state);
-            var cols = (object[])ViewState["cols"] ?? new object[0];
-            int i = 0;
-            foreach (var c in GridViewColumnCollection.All(columns).TakeWhile(c => i < cols.Length)) { c.Visible = (bool)cols[i++]; c.Caption = (string)cols[i++]; }
-            var items = (object[])ViewState["items"] ?? new object[0];
-            i = 0;
-            foreach (var item in toolbars.SelectMany(t => AllItems(t.Items)).TakeWhile(x => i < items.Length))
-            {
-                item.Visible = (bool)items[i++]; item.ClientVisible = (bool)items[i++]; item.Text = (string)items[i++];
-            }
-            var sec = ViewState["sec"] as bool[];
-            if (sec == null) return;
-            SettingsDataSecurity.AllowInsert = sec[0]; SettingsDataSecurity.AllowEdit = sec[1]; SettingsDataSecurity.AllowDelete = sec[2];
+            LoadItems(GridViewColumnCollection.All(columns), ViewState["cols"], 2, (c, v) => { c.Visible = (bool)v[0]; c.Caption = (string)v[1]; });
+            LoadItems(toolbars.SelectMany(t => AllItems(t.Items)), ViewState["items"], 3, (i, v) => { i.Visible = (bool)v[0]; i.ClientVisible = (bool)v[1]; i.Text = (string)v[2]; });
+            LoadItems(new[] { SettingsDataSecurity }, ViewState["sec"], 3, (s, v) => { s.AllowInsert = (bool)v[0]; s.AllowEdit = (bool)v[1]; s.AllowDelete = (bool)v[2]; });
         }
 
         // ---- rendering
