@@ -36,7 +36,8 @@
 //   CUSTOMCALLBACK|<p>  CustomCallback with e.Parameters = p
 //   ADDNEWROW           InitNewRow, the new row's editors are shown
 //   STARTEDIT|<key>     StartRowEditing, editors for the row (key: the KeyFieldName values joined with "|")
-//   UPDATEEDIT          the editors' values (form fields <UniqueID>$E<n>, posted with the form) go through
+//   UPDATEEDIT          the editors' values (form fields <UniqueID>$E<n>, n = the column's position among the
+//                       grid's data columns, bands included depth-first; posted with the form) go through
 //                       RowValidating, then RowInserting/RowUpdating, the data source, RowInserted/RowUpdated
 //   CANCELEDIT          DELETEROW|<key>: RowDeleting, the data source, RowDeleted
 //   BATCH|<json>        {"insert": [{field: value}], "update": [{"key": key, "values": {field: value}}],
@@ -46,6 +47,7 @@
 //                        mode applies the "b" of the posted state.
 //   FOCUS|<index>       FocusedRowChanged    PAGE|<index>    TOOLBAR|<item name>: ToolbarItemClick
 //   EXPAND|<key>  COLLAPSE|<key>: detail row, DetailRowExpandedChanged    EXPANDALL  COLLAPSEALL: group rows
+//   anything else (the client's Refresh() sends REFRESH) only renders the grid anew
 // A callback answers {h: the grid's new HTML} (its script carries JSProperties, copied onto the client object
 // before EndCallback). Client: PerformCallback(p), AddNewRow(), StartEditRow(i), UpdateEdit(), CancelEdit(),
 // DeleteRow(i), GetFocusedRowIndex(), SetFocusedRowIndex(i), GetRowKey(i), GotoPage(i), Refresh(); a toolbar

@@ -59,7 +59,7 @@ var dx = window.dx || (function () {
       if (t == 'ASPxRadioButtonList') { i = q(this, ':checked'); return i ? i.value : null; }
       if (t == 'ASPxLabel' || t == 'ASPxHyperLink') return el(this).textContent;
       i = named(this);
-      return i && i.value !== '' ? i.value : null;
+      return !i || i.value === '' ? null : t == 'ASPxSpinEdit' ? +i.value : i.value;
     },
     SetValue: function (v) {
       var t = this.type, s = v == null ? '' : String(v);
