@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Net;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Npgsql;
 using Xunit;
@@ -72,6 +73,7 @@ public class Web
     readonly HttpClient http;
     public string Html, Url;
     public HttpStatusCode Status;
+    Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
     public Web(App app)
     {
@@ -83,20 +85,22 @@ public class Web
     {
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
+        renewed = new();
         return Html = r.Content.ReadAsStringAsync().Result;
     }
 
     public string Get(string path) => Read(http.GetAsync(path).Result);
 
     // the form fields of the current page (inputs, selected options, text areas)
-    public Dictionary<string, string> Fields()
+    public Dictionary<string, string> Fields() => Fields(Html, new Dictionary<string, string>(renewed));
+
+    static Dictionary<string, string> Fields(string html, Dictionary<string, string> f)
     {
-        var f = new Dictionary<string, string>();
-        foreach (Match m in Regex.Matches(Html, "<input[^>]*>"))
+        foreach (Match m in Regex.Matches(html, "<input[^>]*>"))
         {
             string name = Attr(m.Value, "name"), type = Attr(m.Value, "type");
             if (name == null || type is "submit" or "button" or "file" || (type is "checkbox" or "radio" && !m.Value.Contains("checked"))) continue;
-            f[name] = WebUtility.HtmlDecode(Attr(m.Value, "value") ?? "");
+            f.TryAdd(name, WebUtility.HtmlDecode(Attr(m.Value, "value") ?? ""));
         }
         return f;
     }
@@ -123,7 +127,10 @@ public class Web
         f["__CALLBACKID"] = id; f["__CALLBACKPARAM"] = param;
         var r = http.PostAsync(Url, new FormUrlEncodedContent(f)).Result;
         Status = r.StatusCode;
-        return r.Content.ReadAsStringAsync().Result;
+        string body = r.Content.ReadAsStringAsync().Result;
+        if (body.StartsWith("0|{") && JsonDocument.Parse(body[2..]).RootElement.TryGetProperty("h", out var h))
+            foreach (var kv in Fields(h.GetString(), new())) renewed[kv.Key] = kv.Value;
+        return body;
     }
 
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")

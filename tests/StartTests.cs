@@ -21,4 +21,36 @@ public class StartTests(App app)
         Assert.Contains("Ver 1.0", web.Html);
         Assert.Matches("color:Red;[^>]*>2020-01-02<", web.Html);
     }
+
+    [Fact]
+    public void A_role_keeps_its_user_out_of_a_page_until_the_right_is_ticked()
+    {
+        var admin = new Web(app);
+        admin.SignIn(url: "/pages/users.aspx");
+        const string roles = "ctl00$MainContent$roles2$", users = "ctl00$MainContent$grid_users";
+        admin.Callback(roles + "ASPxCallbackPanel1", "customsave", (roles + "tbLogin", "كاشير"));
+        string role = app.Scalar("select id from roles where name='كاشير'").ToString();
+
+        admin.Callback(users, "ADDNEWROW");
+        admin.Callback(users, "UPDATEEDIT", (users + "$E0", "سعيد"), (users + "$E1", "123"), (users + "$E2$V", role), (users + "$E3$V", "1"), (users + "$E4$V", "0"));
+        Assert.Equal(1L, app.Scalar($"select count(*) from users where name='سعيد' and role_id={role}"));
+
+        var user = new Web(app);
+        user.SignIn("سعيد", "123", "/pages/users.aspx");
+        Assert.StartsWith("/Account/Login.aspx", user.Url);
+
+        admin.Callback(roles + "ASPxGridView1", "BATCH|{\"update\":[{\"key\":\"22\",\"values\":{\"p1\":1,\"p2\":1,\"p3\":0,\"p4\":0}}]}", (roles + "ASPxComboBox1$V", role));
+        user.Get("/pages/users.aspx");
+        Assert.Equal("/pages/users.aspx", user.Url);
+    }
+
+    [Fact]
+    public void Choosing_a_theme_stores_it_and_applies_it()
+    {
+        var web = new Web(app);
+        web.SignIn();
+        web.Post(("ctl00$MainContent$ASPxRadioButtonList2", "Material"));
+        Assert.Equal("Material", app.Scalar("select value_ from sys_conf where id=23"));
+        Assert.Contains("data-theme=\"Material\"", web.Html);
+    }
 }
