@@ -1,0 +1,19 @@
+<%@ Control Language="C#" Inherits="userControls_add_item" %>
+<asp:SqlDataSource ID="SqlDataSource_types" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="System.Data.Odbc"
+    SelectCommand="select id,name from item_type order by id" />
+<dx:ASPxCallbackPanel ID="ASPxCallbackPanel2" runat="server" ClientInstanceName="cp_add_item" OnCallback="ASPxCallbackPanel2_Callback">
+    <PanelCollection><dx:PanelContent runat="server">
+        <dx:ASPxPopupControl ID="ASPxPopupControl2" runat="server" HeaderText="صنف جديد">
+            <ContentCollection><dx:PopupControlContentControl runat="server">
+                <dx:ASPxPanel ID="ASPxPanel1" runat="server"><PanelCollection><dx:PanelContent runat="server">
+                    اسم الصنف <dx:ASPxTextBox ID="acc_name_add" runat="server" />
+                    نوع الصنف <dx:ASPxComboBox ID="acc_parent_add" runat="server" DataSourceID="SqlDataSource_types" TextField="name" ValueField="id" />
+                    <dx:ASPxHiddenField ID="hf_comp_id" runat="server" />
+                    <dx:ASPxButton ID="btn_add" runat="server" Text="إضافة" AutoPostBack="false">
+                        <ClientSideEvents Click="function(s, e) { cp_add_item.PerformCallback('add'); }" />
+                    </dx:ASPxButton>
+                </dx:PanelContent></PanelCollection></dx:ASPxPanel>
+            </dx:PopupControlContentControl></ContentCollection>
+        </dx:ASPxPopupControl>
+    </dx:PanelContent></PanelCollection>
+</dx:ASPxCallbackPanel>
