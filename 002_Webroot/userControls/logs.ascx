@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="userControls_logs" %>
+<h3>السجل</h3>

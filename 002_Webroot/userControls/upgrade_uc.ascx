@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="userControls_upgrade_uc" %>
+<h3>تحديث البرنامج</h3>
