@@ -124,6 +124,7 @@ namespace DevExpress.Web
             }
             set
             {
+                EnsureItems();
                 var item = Items.FirstOrDefault(i => i.Text == value);
                 Value = item != null ? item.Value : string.IsNullOrEmpty(value) ? null : value;
                 ViewState["t"] = value;
