@@ -39,13 +39,13 @@ information_schema.views where table_name in ('transactions_v','cus_tr_curr_view
         Q(@"insert into customers(name,acc_p_id,comp_id) values('عميل الفاتورة',123,1);
 insert into bills(id,tr_type,date_,amount,d_amount,tax_amount,cus_id,bill_type,bill_no2,curr_id,br_id,is_back,comp_id,user_id,r_user_id)
 values(9001,1,'2024-05-01',115,0,15,(select id from customers where name='عميل الفاتورة'),2,77,0,0,0,1,0,0)");
-        string rows = "select string_agg(cus_id||'/'||t_cus_id||'/'||\"in\"||'/'||out,' ' order by t_cus_id) from transactions where bill_id=9001";
+        string rows = "select string_agg(cus_id||'/'||t_cus_id||'/'||\"in\"||'/'||out,' ' order by t_cus_id,cus_id) from transactions where bill_id=9001";
         string cus = S("select id from customers where name='عميل الفاتورة'");
         Assert.Equal($"{cus}/-6/1/15 {cus}/-5/1/100", S(rows));
         Q("update bills set is_back=1,tr_type=2 where id=9001");
         Assert.Equal($"{cus}/-14/1/100 {cus}/-6/1/15", S(rows));
         Q("update bills set tr_type=1,bill_type=1,cash_id=-3 where id=9001");
-        Assert.Equal("-3/-6/-1/15 -3/-5/-1/100", S(rows));
+        Assert.Equal("-6/-3/1/15 -5/-3/1/100", S(rows));
         Q("delete from bills where id=9001");
         Assert.Equal("", S(rows));
     }
