@@ -25,6 +25,7 @@ install() {
 
 build() {
   dotnet build web.csproj -nologo -v q
+  dotnet build stubs/fatoora/fatoora.csproj -nologo -v q
 }
 
 as_pg() {
@@ -32,7 +33,13 @@ as_pg() {
 }
 
 start() {
-  mkdir -p "$RUN/pg" "$RUN/nginx"
+  mkdir -p "$RUN/pg" "$RUN/nginx" 002_Webroot/UploadFiles
+  # a test certificate and secp256k1 key for signing e-invoices (conf/vat_config.txt), never a real one
+  if [ ! -f 002_Webroot/conf/key.pem ]; then
+    local key=$(openssl ecparam -name secp256k1 -genkey -noout)
+    openssl req -new -x509 -days 3650 -subj "/CN=test e-invoice/O=test/C=SA" -key <(echo "$key") -out 002_Webroot/conf/cert.pem
+    echo "$key" | grep -v -- ----- | tr -d '\n' > 002_Webroot/conf/key.pem
+  fi
   if [ ! -f "$RUN/pg/PG_VERSION" ]; then
     [ "$(id -u)" = 0 ] && chown postgres "$RUN/pg"
     as_pg $PG/initdb -D "$RUN/pg" -U postgres --auth=trust -E UTF8 >/dev/null
@@ -71,7 +78,8 @@ http {
 }
 EOF
   # Debian's xsp4 does not run on its Mono 6.8, so the FastCGI server of the same package family serves the site behind nginx
-  ODBCINI="$RUN/odbc.ini" setsid fastcgi-mono-server4 /applications=/:"$ROOT/002_Webroot" /socket=tcp:127.0.0.1:$FCGI_PORT \
+  # stubs/fatoora: the e-invoice SDK command that ubl_xml starts through cmd.exe
+  PATH="$ROOT/stubs/fatoora:$PATH" ODBCINI="$RUN/odbc.ini" setsid fastcgi-mono-server4 /applications=/:"$ROOT/002_Webroot" /socket=tcp:127.0.0.1:$FCGI_PORT \
     > "$RUN/web.log" 2>&1 < /dev/null &
   echo $! > "$RUN/web.pid"
   nginx -c "$RUN/nginx/nginx.conf"

@@ -769,8 +769,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             var hash_invoice2 = C14N_256Hash(cannonicalizedXMLContent, 1);
             var certificate = new X509Certificate2(X509Certificate.CreateFromCertFile(get_config(vat_conf, "cert")));
             var pem = Convert.FromBase64String(System.IO.File.ReadAllText(get_config(vat_conf, "pem")));
-            ECDsaCng ecdsa = new ECDsaCng { HashAlgorithm = System.Security.Cryptography.CngAlgorithm.Sha256, KeySize = 256 };
-            var pk = ecdsa.Key;
 
 
             var signatureObject = new SignatureType
