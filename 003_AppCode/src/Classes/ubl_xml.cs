@@ -679,7 +679,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
         TaxAmount=get_amount_tax2(tax_amount,curr_doc),
         TaxSubtotal=new TaxSubtotalType[]{new TaxSubtotalType{
          TaxAmount=get_amount_tax2(tax_amount,curr_doc),
-        TaxableAmount=new TaxableAmountType{Value=bill_amount,currencyID=curr_doc},
+        TaxableAmount=new TaxableAmountType{Value=bill_amount - disc_amount,currencyID=curr_doc},
 
             TaxCategory=TaxCategory[0]} },
         }, new TaxTotalType{
