@@ -84,5 +84,11 @@ update sys_conf set value_='1' where id=18");
         Assert.True(cert.GetECDsaPublicKey().VerifyData(hash, Convert.FromBase64String((string)sig.Element(ds + "SignatureValue")), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
         // the hash signed is the one the program took of the invoice (kept as the next invoice's previous hash)
         Assert.Equal(Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToHexString(hash).ToLower())), app.Scalar("select value_ from sys_conf where id=20"));
+
+        // the bills list's link gives the file, and nothing for another bill id or file name
+        var web = new Web(app);
+        web.SignIn();
+        Assert.Equal(File.ReadAllText(up + file), web.Get($"/pages/download_.aspx?id=9201&fid={file}&name=xml"));
+        Assert.Equal("", web.Get($"/pages/download_.aspx?id=9202&fid={file}&name=xml") + web.Get($"/pages/download_.aspx?id=9201&fid=x{file}&name=xml"));
     }
 }

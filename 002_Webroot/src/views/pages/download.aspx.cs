@@ -82,7 +82,7 @@ public class pages_download_ : PageBase
     }
     private void download_file(string r_filename, string doc_type, string d_filename)
     {
-        string path = Server.MapPath(@"~/UploadFiles\" + r_filename);
+        string path = Server.MapPath("~/UploadFiles/" + r_filename);
         if (!System.IO.File.Exists(path))
         {
             Response.SuppressContent = false;
