@@ -26,12 +26,12 @@ insert into users(id,name,password,comp_id,br_id,role_id) values(12,'محاسب'
 insert into customers(id,name,acc_p_id,comp_id) values(-3,'الصندوق الرئيسي',211,12),(-5,'المبيعات',41,12),(-6,'ضريبة القيمة المضافة',222,12),
 (-13,'رصيد أول المدة',23,12),(-14,'المخزون',13,12);
 insert into customers(name,acc_p_id,comp_id) values('عميل التقارير',123,12),('مورد التقارير',221,12);
-insert into cc_customers(name,acc_p_id,comp_id,acc_no) values('مركز التقارير',1,12,1201);
+insert into cc_customers(name,acc_p_id,comp_id,acc_no) values('مركز التقارير',1,12,1201),('مركز آخر',1,12,1202);
 insert into items(name,unit_id,comp_id,o_br_id) values('صنف التقارير',0,12,12);
 insert into currency(name,code_name) values('دولار التقارير','USR');
 insert into currency_price(curr_id,price,f_date) select id,p,d::date from currency,(values(3.75,'2024-01-01'),(4,'2024-06-01')) v(p,d) where code_name='USR';
 insert into bills(id,tr_type,date_,amount,tax_amount,cus_id,bill_type,bill_no2,curr_id,br_id,is_back,comp_id,user_id,r_user_id,cc_cus_id)
-select 12500+t,t,d::date,a,x,(select id from customers where name=c and comp_id=12),2,1,0,12,0,12,12,12,(select id from cc_customers where comp_id=12)
+select 12500+t,t,d::date,a,x,(select id from customers where name=c and comp_id=12),2,1,0,12,0,12,12,12,(select min(id) from cc_customers where comp_id=12)
 from (values(1,'2024-03-10',92,12,'عميل التقارير'),(2,'2024-03-01',115,15,'مورد التقارير')) v(t,d,a,x,c);
 insert into bill_transactions(bill_id,item_id,qty,cost_price,sls_u_price,unit_id,u_val,e_date)
 select 12500+t,(select id from items where comp_id=12),q,c,s,0,1,'2025-01-01' from (values(1,4,0,20),(2,10,10,0)) v(t,q,c,s);
@@ -123,7 +123,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
     [Fact]
     public void Cost_centre_statement_shows_its_lines_with_a_running_balance_and_prints()
     {
-        string cc = app.Scalar("select id from cc_customers where comp_id=12").ToString();
+        string cc = app.Scalar("select min(id) from cc_customers where comp_id=12").ToString();
         var web = SignIn("/pages/report_cost_details.aspx?id=" + cc + "&name=" + Uri.EscapeDataString("مركز التقارير"));
         Assert.Equal("ريال سعودي|01/03/2024|1|مشتريات آجل||100|0|100\nريال سعودي|01/03/2024|1|مشتريات آجل||15|0|115\n" +
             "ريال سعودي|10/03/2024|1|مبيعات آجل||0|80|35\nريال سعودي|10/03/2024|1|مبيعات آجل||0|12|23", Rows(web.Html));
@@ -135,6 +135,11 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         web.Get("/pages/print_cost.aspx");
         PdfHas(web.Bytes, "كشف مركز تكلفة", "مركز التقارير", "مبيعات آجل", "80", "12", "92", "دائن");
         Assert.DoesNotContain("100", PdfText(web.Bytes));   // the purchase falls before the dates
+
+        web.Get("/pages/report_cost_details.aspx");   // another centre chosen in the box shows its own lines
+        string other = web.Callback(p + "ASPxCallbackPanel1", "100", (p + "cus_name", "مركز آخر"), (p + "cus_name$V", (int.Parse(cc) + 1).ToString()));
+        Assert.Contains("مركز آخر :", Html(other));
+        Assert.Equal("", Rows(other));
     }
 
     // each report's rows against the data; a drill row opens the report from a double click on that row of the one before

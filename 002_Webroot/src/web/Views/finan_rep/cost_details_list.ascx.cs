@@ -114,7 +114,7 @@ public partial class userControls_cost_details_list : dortenor.ControlBase
 
     private void fetch_cus_name()
     {
-        if (Session["cost_details_name"] != null && inp_cus_name != null)
+        if (Session["cost_details_name"] != null && inp_cus_name != null && !IsPostBack)
             inp_cus_name.Text = Session["cost_details_name"].ToString();
     }
     private void get_user_info()
