@@ -118,7 +118,7 @@ select a.id::text,  a.id::text order_id
             DB.fun db = define_db();
             int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
             string str = "insert into cc_account_tree(id,name,parent_id,p,comp_id) values(('" +
-                parent_id + "'||(select count(*)+1 from cc_account_tree where comp_id=" + ASPxComboBox1.Value + " and parent_id=" +
+                parent_id + "'||(select count(*)+1 from (select comp_id,parent_id from cc_account_tree union all select comp_id,acc_p_id from cc_customers) a where comp_id=" + ASPxComboBox1.Value + " and parent_id=" +
                 parent_id + "))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1,'" + ASPxComboBox1.Value + "')";
             db.excute_query_update_del(str);
             Session["cc_parent_id"] = e.NewValues["parent_id"];
