@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="userControls_adj_edit" %>
+<h3>تسوية مخزنية</h3>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="userControls_inv_check_print" %>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="userControls_move_edit" %>
+<h3>تحويل مخزني</h3>
