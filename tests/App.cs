@@ -133,6 +133,17 @@ public class Web
         return body;
     }
 
+    // a page method called from script: the arguments as JSON, the answer as JSON
+    public string PostJson(string path, string json) => Read(http.PostAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result);
+
+    // a file a page streams (a PDF print)
+    public byte[] GetBytes(string path)
+    {
+        var r = http.GetAsync(path).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsByteArrayAsync().Result;
+    }
+
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")
     {
         Get("/Account/Login.aspx?url=" + Uri.EscapeDataString(url));
