@@ -134,5 +134,11 @@ namespace DB
                 if (q.NodeType == XmlNodeType.Element)
                     excute_query_update_del(q.InnerText);
         }
+
+        // the grid of the exporter as a PDF download
+        public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exporter, string title)
+        {
+            exporter.WritePdfToResponse(title);
+        }
     }
 }
