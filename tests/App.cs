@@ -72,6 +72,7 @@ public class Web
     readonly App app;
     readonly HttpClient http;
     public string Html, Url;
+    public byte[] Bytes;   // the body of the last page as sent (a PDF)
     public HttpStatusCode Status;
     Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
@@ -86,6 +87,7 @@ public class Web
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
         renewed = new();
+        Bytes = r.Content.ReadAsByteArrayAsync().Result;
         return Html = r.Content.ReadAsStringAsync().Result;
     }
 
