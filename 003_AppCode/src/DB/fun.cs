@@ -135,7 +135,7 @@ namespace DB
                     excute_query_update_del(q.InnerText);
         }
 
-        // the grid of an exporter as a PDF file in the response
+        // the grid of the exporter as a PDF download
         public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exporter, string title)
         {
             exporter.WritePdfToResponse(title);
