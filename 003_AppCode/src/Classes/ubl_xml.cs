@@ -1293,7 +1293,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             X9ECParameters curve = Org.BouncyCastle.Asn1.Sec.SecNamedCurves.GetByName("secp256k1");
             ECDomainParameters domain = new ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H);
-            var _private = new Org.BouncyCastle.Math.BigInteger(key.toString());
+            var _private = new Org.BouncyCastle.Math.BigInteger(1, key.toString());
             var keyParameters = new ECPrivateKeyParameters(_private, domain);
 
             ISigner signer = SignerUtilities.GetSigner("SHA-256withECDSA");
