@@ -357,6 +357,7 @@ namespace DevExpress.Web
             var args = new ASPxDataDeletingEventArgs(keys, values);
             RowDeleting?.Invoke(this, args);
             if (!args.Cancel) View().Delete(keys, values, (n, ex) => { RowDeleted?.Invoke(this, new ASPxDataDeletedEventArgs()); return false; });
+            else { rows = null; Reset(); }   // a handler that deleted the row itself: show the rows as they are now
         }
 
         void CommitEdit()

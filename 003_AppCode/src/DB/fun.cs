@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Odbc;
 using System.Xml;
+using DevExpress.Web;
 
 namespace DB
 {
@@ -123,6 +124,12 @@ namespace DB
         public void insert_log(string msg)
         {
             excute_query_update_del("insert into logs(name) values('" + (msg ?? "").Replace("'", "''") + "')");
+        }
+
+        // the grid of a list as a PDF file sent to the browser
+        public void export_pdf(System.Web.UI.Control owner, ASPxGridViewExporter exporter, string title)
+        {
+            exporter.WritePdfToResponse(title);
         }
 
         // runs each <q> statement of a schema file in order
