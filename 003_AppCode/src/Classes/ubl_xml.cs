@@ -679,7 +679,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
         TaxAmount=get_amount_tax2(tax_amount,curr_doc),
         TaxSubtotal=new TaxSubtotalType[]{new TaxSubtotalType{
          TaxAmount=get_amount_tax2(tax_amount,curr_doc),
-        TaxableAmount=new TaxableAmountType{Value=bill_amount,currencyID=curr_doc},
+        TaxableAmount=new TaxableAmountType{Value=bill_amount - disc_amount,currencyID=curr_doc},
 
             TaxCategory=TaxCategory[0]} },
         }, new TaxTotalType{
@@ -769,8 +769,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             var hash_invoice2 = C14N_256Hash(cannonicalizedXMLContent, 1);
             var certificate = new X509Certificate2(X509Certificate.CreateFromCertFile(get_config(vat_conf, "cert")));
             var pem = Convert.FromBase64String(System.IO.File.ReadAllText(get_config(vat_conf, "pem")));
-            ECDsaCng ecdsa = new ECDsaCng { HashAlgorithm = System.Security.Cryptography.CngAlgorithm.Sha256, KeySize = 256 };
-            var pk = ecdsa.Key;
 
 
             var signatureObject = new SignatureType
