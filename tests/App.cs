@@ -138,4 +138,11 @@ public class Web
         Get("/Account/Login.aspx?url=" + Uri.EscapeDataString(url));
         Post(("user_name", user), ("password", password), ("btn_login", "دخول"));
     }
+
+    // a page method of the current page, as the ScriptManager's PageMethods proxy calls it: the "d" of its JSON answer
+    public JsonElement PageMethod(string name, object args) =>
+        JsonDocument.Parse(http.PostAsync(Url.Split('?')[0] + "/" + name, System.Net.Http.Json.JsonContent.Create(args)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
+
+    // a file the program sends (a PDF)
+    public byte[] Bytes(string path) => http.GetByteArrayAsync(path).Result;
 }
