@@ -72,6 +72,7 @@ public class Web
     readonly App app;
     readonly HttpClient http;
     public string Html, Url;
+    public byte[] Bytes;   // the body of the last page as sent (a PDF)
     public HttpStatusCode Status;
     Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
@@ -86,6 +87,7 @@ public class Web
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
         renewed = new();
+        Bytes = r.Content.ReadAsByteArrayAsync().Result;
         return Html = r.Content.ReadAsStringAsync().Result;
     }
 
@@ -133,16 +135,20 @@ public class Web
         return body;
     }
 
+    // a page method called from script: the arguments as JSON, the answer as JSON
+    public string PostJson(string path, string json) => Read(http.PostAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result);
+
+    // a file a page streams (a PDF print)
+    public byte[] GetBytes(string path)
+    {
+        var r = http.GetAsync(path).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsByteArrayAsync().Result;
+    }
+
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")
     {
         Get("/Account/Login.aspx?url=" + Uri.EscapeDataString(url));
         Post(("user_name", user), ("password", password), ("btn_login", "دخول"));
     }
-
-    // a page method of the current page, as the ScriptManager's PageMethods proxy calls it: the "d" of its JSON answer
-    public JsonElement PageMethod(string name, object args) =>
-        JsonDocument.Parse(http.PostAsync(Url.Split('?')[0] + "/" + name, System.Net.Http.Json.JsonContent.Create(args)).Result.Content.ReadAsStringAsync().Result).RootElement.GetProperty("d");
-
-    // a file the program sends (a PDF)
-    public byte[] Bytes(string path) => http.GetByteArrayAsync(path).Result;
 }

@@ -46,17 +46,20 @@ update sys_conf set value_='0' where id=18");
     {
         var web = Editor();
         Assert.Contains("PageMethods.get_path(), 'ProcessRequest_qty'", web.Html);
+        string page = web.Url;
+        JsonElement Call(string name, object args) => JsonDocument.Parse(web.PostJson(page.Split('?')[0] + "/" + name, JsonSerializer.Serialize(args))).RootElement.GetProperty("d");
         // the carton's barcode finds the notebook and its unit; the item's units; the carton's price; the pen's expiry date in stock
-        var found = web.PageMethod("ProcessRequest_item_id", new { item_name_ = "6281234" });
+        var found = Call("ProcessRequest_item_id", new { item_name_ = "6281234" });
         Assert.Equal(Id("دفتر مدرسي") + " دفتر مدرسي كرتون", string.Join(" ", found.EnumerateArray()));
-        Assert.Equal("حبة كرتون", string.Join(" ", web.PageMethod("ProcessRequest_units", new { item_id_ = int.Parse(Id("دفتر مدرسي")) }).EnumerateArray()));
-        var price = web.PageMethod("ProcessRequest_qty", new { item_id_ = Id("دفتر مدرسي"), unit_name_ = "كرتون", curr_name_ = "0", tr_type_ = "1",
+        Assert.Equal("حبة كرتون", string.Join(" ", Call("ProcessRequest_units", new { item_id_ = int.Parse(Id("دفتر مدرسي")) }).EnumerateArray()));
+        var price = Call("ProcessRequest_qty", new { item_id_ = Id("دفتر مدرسي"), unit_name_ = "كرتون", curr_name_ = "0", tr_type_ = "1",
             is_back_ = false, branch_id_ = "0", b_tr_id = "0", item_date_ = "", end_date_flag = false });
         Assert.Equal("96", price[0].GetString());
         app.Scalar("select recreate_items_calc()");
-        Assert.Equal("2027-06-30", web.PageMethod("ProcessRequest_end_date", new { br_id_ = 0, item_id_ = int.Parse(Id("قلم رصاص")) })[0].GetString());
+        Assert.Equal("2027-06-30", Call("ProcessRequest_end_date", new { br_id_ = 0, item_id_ = int.Parse(Id("قلم رصاص")) })[0].GetString());
 
         // 10 pens at 3 and 2 cartons at 96, both with 15% tax, then 10 off
+        web.Get(page);
         Line(web, Id("قلم رصاص"), "حبة", 10, 3);
         Line(web, Id("دفتر مدرسي"), "كرتون", 2, 96);
         string h = Html(web.Callback(Panel, "2", (U + "discount", "10")));
@@ -140,7 +143,7 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
         try
         {
             Assert.Contains("\"cp_redirect_url\":\"print_bill.aspx\"", web.Callback(List, "TOOLBAR|Print"));
-            using (var pdf = PdfDocument.Open(web.Bytes("/pages/print_bill.aspx")))
+            using (var pdf = PdfDocument.Open(web.GetBytes("/pages/print_bill.aspx")))
             {
                 string text = pdf.GetPage(1).Text.Normalize(NormalizationForm.FormKC);
                 foreach (string s in new[] { "ملق", "رتفد", "34.50", "220.80", "222", "33.30", "245.30" }) Assert.Contains(s, text);
