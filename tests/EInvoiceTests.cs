@@ -85,9 +85,10 @@ update sys_conf set value_='1' where id=18");
         // the hash signed is the one the program took of the invoice (kept as the next invoice's previous hash)
         Assert.Equal(Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToHexString(hash).ToLower())), app.Scalar("select value_ from sys_conf where id=20"));
 
-        // the bills list's link gives the file, and nothing for another bill id or file name
+        // the bills list links the file, the link gives it, and nothing comes for another bill id or file name
         var web = new Web(app);
         web.SignIn();
+        Assert.Contains($"download_.aspx?name=xml&amp;fid={file}&amp;&amp;id=9201", web.Get("/pages/report_bills.aspx?t=1"));
         Assert.Equal(File.ReadAllText(up + file), web.Get($"/pages/download_.aspx?id=9201&fid={file}&name=xml"));
         Assert.Equal("", web.Get($"/pages/download_.aspx?id=9202&fid={file}&name=xml") + web.Get($"/pages/download_.aspx?id=9201&fid=x{file}&name=xml"));
     }
