@@ -4,12 +4,13 @@ using iTextSharp.text;
 using iTextSharp.text.html;
 using iTextSharp.text.pdf;
 
-// The iTextSharp 5 members print_pdf names, over the served port iTextSharp.LGPLv2.Core, which names them differently or lacks them
+// The iTextSharp 5 members print_pdf and items name, over the served port iTextSharp.LGPLv2.Core, which names them differently or lacks them
 public static class iTextSharp5Compat
 {
     extension(BaseColor)
     {
         public static BaseColor BLUE => BaseColor.Blue;
+        public static BaseColor BLACK => BaseColor.Black;
     }
 
     extension(WebColors)
@@ -36,5 +37,14 @@ public static class iTextSharp5Compat
                 return Image.GetInstance(ms.ToArray());
             }
         }
+
+        public static Image GetInstance(System.Drawing.Image image, ImageFormat format) => GetInstance(image, (BaseColor)null);
+    }
+
+    // the port draws barcodes into a SkiaSharp bitmap: the same picture as a System.Drawing one
+    public static System.Drawing.Bitmap ToDrawingBitmap(SkiaSharp.SKBitmap bitmap)
+    {
+        using (var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+            return new System.Drawing.Bitmap(new MemoryStream(data.ToArray()));
     }
 }

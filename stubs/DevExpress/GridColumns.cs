@@ -66,7 +66,31 @@ namespace DevExpress.Web
         internal virtual string Format(object value, ASPxGridView grid) { return ASPxWebControl.Str(value); }
     }
 
-    public class GridViewDataTextColumn : GridViewDataColumn { }
+    public class GridViewDataTextColumn : GridViewDataColumn
+    {
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public TextEditProperties PropertiesTextEdit { get; } = new TextEditProperties();
+    }
+
+    // <PropertiesTextEdit><ValidationSettings><RequiredField IsRequired="true" ErrorText=".." /></ValidationSettings></PropertiesTextEdit>:
+    // an empty value comes to RowValidating already in e.Errors
+    public class TextEditProperties
+    {
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ValidationSettings ValidationSettings { get; } = new ValidationSettings();
+    }
+
+    public class ValidationSettings
+    {
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public RequiredFieldValidationPattern RequiredField { get; } = new RequiredFieldValidationPattern();
+    }
+
+    public class RequiredFieldValidationPattern
+    {
+        public bool IsRequired { get; set; }
+        public string ErrorText { get; set; }
+    }
 
     public class DateEditProperties
     {

@@ -318,6 +318,9 @@ namespace DevExpress.Web
         bool Validate(OrderedDictionary newValues, OrderedDictionary oldValues, bool newRow)
         {
             var args = new ASPxDataValidationEventArgs(newRow, newValues, oldValues);
+            foreach (var c in DataColumns.OfType<GridViewDataTextColumn>())
+                if (c.PropertiesTextEdit.ValidationSettings.RequiredField.IsRequired && Str(newValues[c.FieldName]) == "")
+                    args.Errors[c] = c.PropertiesTextEdit.ValidationSettings.RequiredField.ErrorText;
             RowValidating?.Invoke(this, args);
             errors = args.Errors;
             return errors.Count == 0;

@@ -125,6 +125,12 @@ namespace DB
             excute_query_update_del("insert into logs(name) values('" + (msg ?? "").Replace("'", "''") + "')");
         }
 
+        // the grid's rows as a PDF in the response
+        public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exporter, string title)
+        {
+            exporter.WritePdfToResponse(title);
+        }
+
         // runs each <q> statement of a schema file in order
         public void read_xml_file(string path)
         {

@@ -301,7 +301,7 @@ public partial class userControls_items : dortenor.ControlBase
             graph.Clear(System.Drawing.Color.White);
 
 
-            Bitmap bitmap2 = new Bitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White));
+            Bitmap bitmap2 = new Bitmap(iTextSharp5Compat.ToDrawingBitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White)));
             iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
             graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
             System.Drawing.Rectangle rectf2
@@ -515,9 +515,9 @@ public partial class userControls_items : dortenor.ControlBase
         ia[1] =ASPxComboBox1.Value;
         DB.fun dbs = define_db();
         //عدم الحذف للصنف المستخدم سابقاً للتاكد من سلامة قيم المخزون والتكلفة
-        string st = string.Format("delete from item_price where item_id={0}  ", ia);
+        string st = string.Format("delete from item_price where item_id={0}  and not exists(select * from bill_transactions where bill_transactions.item_id=item_price.item_id) ", ia);
         string st1 = string.Format("update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
-        string st2=string.Format("delete from unit_item  where item_id={0} ", ia);
+        string st2=string.Format("delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=unit_item.item_id) ", ia);
         string st22= string.Format("delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
         dbs.ExecuteTransaction(new string[] { st, st1, st2, st22});
         int r_ce_db= int.Parse(dbs.excute_query(string.Format("select count(*) from items where id={0} and comp_id={1}", ia)));
