@@ -37,6 +37,8 @@ namespace DevExpress.Web
             var page = ctx.Handler as Page;
             if (page == null || !page.IsCallback) { ctx.Response.Redirect(url); return; }
             ctx.Response.Write(Json(new Dictionary<string, object> { { "r", page.ResolveUrl(url) } }));
+            ctx.Response.Flush();
+            ctx.Response.SuppressContent = true;   // Mono's page may still write the ThreadAbortException of End() as a callback error
             ctx.Response.End();
         }
 
