@@ -72,6 +72,7 @@ public class Web
     readonly App app;
     readonly HttpClient http;
     public string Html, Url;
+    public byte[] Body;   // the last answer as sent (a PDF, a sheet)
     public HttpStatusCode Status;
     Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
@@ -86,6 +87,7 @@ public class Web
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
         renewed = new();
+        Body = r.Content.ReadAsByteArrayAsync().Result;
         return Html = r.Content.ReadAsStringAsync().Result;
     }
 
@@ -131,6 +133,19 @@ public class Web
         if (body.StartsWith("0|{") && JsonDocument.Parse(body[2..]).RootElement.TryGetProperty("h", out var h))
             foreach (var kv in Fields(h.GetString(), new())) renewed[kv.Key] = kv.Value;
         return body;
+    }
+
+    // a file sent by an upload control, as its client Upload() sends it with the form's fields
+    public string Upload(string id, string fileName, byte[] content)
+    {
+        var form = new MultipartFormDataContent();
+        foreach (var kv in Fields()) form.Add(new StringContent(kv.Value), kv.Key);
+        form.Add(new StringContent(id), "__CALLBACKID");
+        form.Add(new StringContent("U"), "__CALLBACKPARAM");
+        form.Add(new ByteArrayContent(content), id, fileName);
+        var r = http.PostAsync(Url, form).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsStringAsync().Result;
     }
 
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")

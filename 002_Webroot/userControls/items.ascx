@@ -51,6 +51,7 @@ left join lateral (select * from unit_item b where b.item_id=a.id and b.unit_id!
         <dx:GridViewDataSpinEditColumn FieldName="unit_item_val" Caption="معامل التحويل" />
     </Columns>
     <SettingsBehavior AllowFocusedRow="true" />
+    <SettingsPager PageSize="50" />
     <ClientSideEvents
         ToolbarItemClick="function(s, e) {
             var n = e.item.name, i = s.GetFocusedRowIndex();

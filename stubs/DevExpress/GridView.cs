@@ -281,6 +281,7 @@ namespace DevExpress.Web
         // ---- editing
         public void CancelEdit()
         {
+            rows = null;   // the rows are selected anew, with what the handler that ended the edit wrote
             isNew = false;
             editKey = null;
             editors = null;
