@@ -72,7 +72,7 @@ public class Web
     readonly App app;
     readonly HttpClient http;
     public string Html, Url;
-    public byte[] Body;   // the last answer as sent (a PDF, a sheet)
+    public byte[] Bytes;   // the body of the last page as sent (a PDF)
     public HttpStatusCode Status;
     Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
@@ -87,7 +87,7 @@ public class Web
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
         renewed = new();
-        Body = r.Content.ReadAsByteArrayAsync().Result;
+        Bytes = r.Content.ReadAsByteArrayAsync().Result;
         return Html = r.Content.ReadAsStringAsync().Result;
     }
 
@@ -146,6 +146,17 @@ public class Web
         var r = http.PostAsync(Url, form).Result;
         Status = r.StatusCode;
         return r.Content.ReadAsStringAsync().Result;
+    }
+
+    // a page method called from script: the arguments as JSON, the answer as JSON
+    public string PostJson(string path, string json) => Read(http.PostAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result);
+
+    // a file a page streams (a PDF print)
+    public byte[] GetBytes(string path)
+    {
+        var r = http.GetAsync(path).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsByteArrayAsync().Result;
     }
 
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")

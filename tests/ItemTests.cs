@@ -38,16 +38,18 @@ public class ItemTests(App app)
         string list = Add(web, "ورق", pack, "-500");
         Assert.Contains("مسمار", list);
         Assert.Contains("ورق", list);
-        // each has its base unit and its second unit, as the bill's item search and unit list read them
-        Assert.Equal(1m, app.Scalar("select u_val from unit_item a join items i on i.id=a.item_id and a.unit_id=i.unit_id where i.name='مسمار'"));
-        Assert.Equal(100m, app.Scalar($"select u_val from unit_item a join items i on i.id=a.item_id where i.name='مسمار' and a.unit_id={box}"));
-        Assert.Equal(500m, app.Scalar($"select u_val from unit_item a join items i on i.id=a.item_id where i.name='ورق' and a.unit_id={pack}"));
-
         long count = (long)app.Scalar("select count(*) from items");
         string answer = Add(web, "", box, "3");
         Assert.Contains("اسم الصنف مطلوب", answer);
         Assert.Contains("\"cpError\":\"1\"", answer);
         Assert.Equal(count, app.Scalar("select count(*) from items"));
+
+        // the item search and the unit list of the document editors (add_move's page methods are the bill's own code)
+        string found = web.PostJson("/pages/add_move.aspx/ProcessRequest_item_id", "{\"item_name_\":\"مسمار\"}");
+        Assert.Matches("\\[\"\\d+\",\"مسمار\",\"حبة\"\\]", found);
+        string id = System.Text.RegularExpressions.Regex.Match(found, "\\d+").Value;
+        Assert.Equal("{\"d\":[\"حبة\",\"صندوق\"]}", web.PostJson("/pages/add_move.aspx/ProcessRequest_units", "{\"item_id_\":" + id + "}"));
+        Assert.Equal(500m, app.Scalar($"select u_val from unit_item a join items i on i.id=a.item_id where i.name='ورق' and a.unit_id={pack}"));
     }
 
     [Fact]
@@ -74,23 +76,28 @@ public class ItemTests(App app)
         string row = app.Scalar("select count(*) from items where comp_id=1 and id<(select id from items where name='مفك')").ToString();
         string state = "{\"f\":" + row + ",\"p\":0}";
         web.Post((grid, state), ("__EVENTTARGET", grid), ("__EVENTARGUMENT", "TOOLBAR|barcode_a4"));
-        var page = PdfDocument.Open(web.Body).GetPage(1);
+        var page = PdfDocument.Open(web.Bytes).GetPage(1);
         string text = page.Text.Normalize(NormalizationForm.FormKC);
         Assert.Equal(24, CountOf(text, "6281234500017"));   // a4_cells_cnt labels
-        Assert.Contains("/Subtype/Form", Encoding.Latin1.GetString(web.Body));   // the bars, drawn once and placed in each cell
+        Assert.Contains("/Subtype/Form", Encoding.Latin1.GetString(web.Bytes));   // the bars, drawn once and placed in each cell
         Assert.Contains("كفمSAR 12.5", text);   // right-to-left cells come out in visual order
 
         string folder = Path.Combine(App.Root, ".run", "test" + app.Port, "thermal");
-        File.WriteAllText("/etc/cups/cups-pdf-thermal.conf", "Out " + folder + "\n");   // the queue is machine-wide
         foreach (var f in Directory.GetFiles(folder)) File.Delete(f);
         app.Scalar("update sys_conf set value_='thermal' where id=9; update sys_conf set value_='1' where id=18");
         try
         {
-            web = Items();
-            web.Post((grid, state), ("__EVENTTARGET", grid), ("__EVENTARGUMENT", "TOOLBAR|barcode_thr"));
+            // the queue is machine-wide: another program's start may send its files elsewhere, then print again
+            App.WaitFor(() =>
+            {
+                File.WriteAllText("/etc/cups/cups-pdf-thermal.conf", "Out " + folder + "\n");
+                web = Items();
+                web.Post((grid, state), ("__EVENTTARGET", grid), ("__EVENTARGUMENT", "TOOLBAR|barcode_thr"));
+                Thread.Sleep(5000);
+                return Directory.GetFiles(folder, "*.pdf").Length > 0;
+            }, 60);
         }
         finally { app.Scalar("update sys_conf set value_='' where id=9; update sys_conf set value_='0' where id=18"); }
-        App.WaitFor(() => Directory.GetFiles(folder, "*.pdf").Length > 0, 30);
         string file = Directory.GetFiles(folder, "*.pdf")[0];
         App.WaitFor(() => PdfDocument.Open(file).GetPage(1).GetImages().Count() == 2, 10);   // thr_cells_cnt labels
     }

@@ -679,7 +679,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
         TaxAmount=get_amount_tax2(tax_amount,curr_doc),
         TaxSubtotal=new TaxSubtotalType[]{new TaxSubtotalType{
          TaxAmount=get_amount_tax2(tax_amount,curr_doc),
-        TaxableAmount=new TaxableAmountType{Value=bill_amount,currencyID=curr_doc},
+        TaxableAmount=new TaxableAmountType{Value=bill_amount - disc_amount,currencyID=curr_doc},
 
             TaxCategory=TaxCategory[0]} },
         }, new TaxTotalType{
@@ -769,8 +769,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             var hash_invoice2 = C14N_256Hash(cannonicalizedXMLContent, 1);
             var certificate = new X509Certificate2(X509Certificate.CreateFromCertFile(get_config(vat_conf, "cert")));
             var pem = Convert.FromBase64String(System.IO.File.ReadAllText(get_config(vat_conf, "pem")));
-            ECDsaCng ecdsa = new ECDsaCng { HashAlgorithm = System.Security.Cryptography.CngAlgorithm.Sha256, KeySize = 256 };
-            var pk = ecdsa.Key;
 
 
             var signatureObject = new SignatureType
@@ -1295,7 +1293,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             X9ECParameters curve = Org.BouncyCastle.Asn1.Sec.SecNamedCurves.GetByName("secp256k1");
             ECDomainParameters domain = new ECDomainParameters(curve.Curve, curve.G, curve.N, curve.H);
-            var _private = new Org.BouncyCastle.Math.BigInteger(key.toString());
+            var _private = new Org.BouncyCastle.Math.BigInteger(1, key.toString());
             var keyParameters = new ECPrivateKeyParameters(_private, domain);
 
             ISigner signer = SignerUtilities.GetSigner("SHA-256withECDSA");

@@ -125,12 +125,6 @@ namespace DB
             excute_query_update_del("insert into logs(name) values('" + (msg ?? "").Replace("'", "''") + "')");
         }
 
-        // the grid's rows as a PDF in the response
-        public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exporter, string title)
-        {
-            exporter.WritePdfToResponse(title);
-        }
-
         // runs each <q> statement of a schema file in order
         public void read_xml_file(string path)
         {
@@ -139,6 +133,12 @@ namespace DB
             foreach (XmlNode q in doc.DocumentElement.ChildNodes)
                 if (q.NodeType == XmlNodeType.Element)
                     excute_query_update_del(q.InnerText);
+        }
+
+        // the grid of the exporter as a PDF download
+        public void export_pdf(System.Web.UI.Control owner, DevExpress.Web.ASPxGridViewExporter exporter, string title)
+        {
+            exporter.WritePdfToResponse(title);
         }
     }
 }
