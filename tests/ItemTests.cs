@@ -44,11 +44,11 @@ public class ItemTests(App app)
         Assert.Contains("\"cpError\":\"1\"", answer);
         Assert.Equal(count, app.Scalar("select count(*) from items"));
 
-        // the item search and the unit list of the document editors (add_move's page methods are the bill's own code)
-        string found = web.PostJson("/pages/add_move.aspx/ProcessRequest_item_id", "{\"item_name_\":\"مسمار\"}");
+        // the bill's item search and unit list
+        string found = web.PostJson("/pages/add_bill.aspx/ProcessRequest_item_id", "{\"item_name_\":\"مسمار\"}");
         Assert.Matches("\\[\"\\d+\",\"مسمار\",\"حبة\"\\]", found);
         string id = System.Text.RegularExpressions.Regex.Match(found, "\\d+").Value;
-        Assert.Equal("{\"d\":[\"حبة\",\"صندوق\"]}", web.PostJson("/pages/add_move.aspx/ProcessRequest_units", "{\"item_id_\":" + id + "}"));
+        Assert.Equal("{\"d\":[\"حبة\",\"صندوق\"]}", web.PostJson("/pages/add_bill.aspx/ProcessRequest_units", "{\"item_id_\":" + id + "}"));
         Assert.Equal(500m, app.Scalar($"select u_val from unit_item a join items i on i.id=a.item_id where i.name='ورق' and a.unit_id={pack}"));
     }
 
