@@ -135,6 +135,19 @@ public class Web
         return body;
     }
 
+    // a file sent by an upload control, as its client Upload() sends it with the form's fields
+    public string Upload(string id, string fileName, byte[] content)
+    {
+        var form = new MultipartFormDataContent();
+        foreach (var kv in Fields()) form.Add(new StringContent(kv.Value), kv.Key);
+        form.Add(new StringContent(id), "__CALLBACKID");
+        form.Add(new StringContent("U"), "__CALLBACKPARAM");
+        form.Add(new ByteArrayContent(content), id, fileName);
+        var r = http.PostAsync(Url, form).Result;
+        Status = r.StatusCode;
+        return r.Content.ReadAsStringAsync().Result;
+    }
+
     // a page method called from script: the arguments as JSON, the answer as JSON
     public string PostJson(string path, string json) => Read(http.PostAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json")).Result);
 

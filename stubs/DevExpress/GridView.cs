@@ -281,6 +281,7 @@ namespace DevExpress.Web
         // ---- editing
         public void CancelEdit()
         {
+            rows = null;   // the rows are selected anew, with what the handler that ended the edit wrote
             isNew = false;
             editKey = null;
             editors = null;
@@ -318,6 +319,9 @@ namespace DevExpress.Web
         bool Validate(OrderedDictionary newValues, OrderedDictionary oldValues, bool newRow)
         {
             var args = new ASPxDataValidationEventArgs(newRow, newValues, oldValues);
+            foreach (var c in DataColumns.OfType<GridViewDataTextColumn>())
+                if (c.PropertiesTextEdit.ValidationSettings.RequiredField.IsRequired && Str(newValues[c.FieldName]) == "")
+                    args.Errors[c] = c.PropertiesTextEdit.ValidationSettings.RequiredField.ErrorText;
             RowValidating?.Invoke(this, args);
             errors = args.Errors;
             return errors.Count == 0;
