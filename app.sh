@@ -81,6 +81,9 @@ EOF
   mkdir -p "$RUN/fonts"
   ln -sf /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf "$RUN/fonts/\\fonts\\Arial.ttf"
   ln -sf /usr/share/fonts/truetype/dejavu/DejaVuSans-Bold.ttf "$RUN/fonts/\\fonts\\arialbd.ttf"
+  # the barcode labels open ~/Content/times.ttf
+  mkdir -p 002_Webroot/Content
+  ln -sf /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf 002_Webroot/Content/times.ttf
   # the receipt printer: CUPS queue "thermal" writing each job as a PDF file into $RUN/thermal
   mkdir -p "$RUN/thermal"
   if ! lpstat -r | grep -q "scheduler is running"; then
@@ -101,7 +104,11 @@ EOF
 
 stop() {
   [ -f "$RUN/nginx/pid" ] && nginx -c "$RUN/nginx/nginx.conf" -s stop || true
-  [ -f "$RUN/web.pid" ] && kill $(cat "$RUN/web.pid") 2>/dev/null && rm -f "$RUN/web.pid" || true
+  if [ -f "$RUN/web.pid" ]; then
+    local pid=$(cat "$RUN/web.pid")
+    kill $pid 2>/dev/null && while kill -0 $pid 2>/dev/null; do sleep 0.2; done
+    rm -f "$RUN/web.pid"
+  fi
   [ -f "$RUN/cupsd.pid" ] && kill $(cat "$RUN/cupsd.pid") 2>/dev/null && rm -f "$RUN/cupsd.pid" || true
   [ -f "$RUN/pg/postmaster.pid" ] && as_pg $PG/pg_ctl -D "$RUN/pg" -m fast -w stop >/dev/null || true
 }
