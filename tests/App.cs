@@ -1,8 +1,10 @@
 using System.Diagnostics;
 using System.Net;
+using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Npgsql;
+using UglyToad.PdfPig;
 using Xunit;
 
 // The started program, shared by the tests: app.sh start on an empty database, then a first
@@ -11,13 +13,14 @@ public sealed class App : IDisposable
 {
     public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
     public readonly int Port, PgPort;
+    public readonly string Run;   // the run folder: cluster, DSN, receipt printer's PDFs
     readonly Dictionary<string, string> env = new();
 
     public App()
     {
         int b = int.Parse(Environment.GetEnvironmentVariable("TEST_PORT_BASE") ?? "18100");
         Port = b; PgPort = b + 1;
-        string run = Path.Combine(Root, ".run", "test" + b);
+        string run = Run = Path.Combine(Root, ".run", "test" + b);
         env["RUN_DIR"] = run; env["PORT"] = "" + Port; env["PGPORT"] = "" + PgPort; env["FCGI_PORT"] = "" + (b + 2);
         Sh("stop");
         if (Directory.Exists(run)) Directory.Delete(run, true);
@@ -58,6 +61,35 @@ public sealed class App : IDisposable
         using var c = new NpgsqlConnection($"Host=127.0.0.1;Port={PgPort};Username=postgres;Database=acc");
         c.Open();
         return new NpgsqlCommand(sql, c).ExecuteScalar();
+    }
+
+    // prints on the receipt printer until a new PDF lands in this run's folder, and gives that PDF; the CUPS
+    // queue is the machine's, so another program's start may have sent its files elsewhere: point it here each time
+    public string PrintThermal(Action print)
+    {
+        string dir = Path.Combine(Run, "thermal");
+        int before = Directory.GetFiles(dir, "*.pdf").Length;
+        WaitFor(() =>
+        {
+            File.WriteAllText("/etc/cups/cups-pdf-thermal.conf", "Out " + dir + "\n");
+            print();
+            return SpinWait.SpinUntil(() => Directory.GetFiles(dir, "*.pdf").Length > before, 20000);
+        }, 90);
+        return Directory.GetFiles(dir, "*.pdf").OrderBy(File.GetLastWriteTime).Last();
+    }
+
+    // the text of a PDF, Arabic presentation forms folded back to letters
+    public static string PdfText(byte[] pdf, string between = " ")
+    {
+        using var d = PdfDocument.Open(pdf);
+        return string.Join(between, d.GetPages().Select(p => p.Text)).Normalize(NormalizationForm.FormKC);
+    }
+
+    // the PDF's text holds each of the words; Arabic runs come in visual order, right to left
+    public static void PdfHas(byte[] pdf, params string[] words)
+    {
+        string text = PdfText(pdf);
+        Assert.True(words.All(w => text.Contains(w) || text.Contains(new string(w.Reverse().ToArray()))), text);
     }
 
     public void Dispose() => Sh("stop");

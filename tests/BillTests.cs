@@ -149,16 +149,8 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
                 foreach (string s in new[] { "ملق", "رتفد", "34.50", "220.80", "222", "33.30", "245.30" }) Assert.Contains(s, text);
             }
 
-            string dir = Path.Combine(App.Root, ".run", "test" + app.Port, "thermal");
             app.Scalar("update sys_conf set value_='1' where id=10; update sys_conf set value_='thermal' where id=9");
-            int before = Directory.GetFiles(dir).Length;
-            App.WaitFor(() =>
-            {
-                File.WriteAllText("/etc/cups/cups-pdf-thermal.conf", "Out " + dir);   // the queue is the machine's: its PDFs into this run's folder
-                web.Callback(List, "TOOLBAR|Print");
-                return SpinWait.SpinUntil(() => Directory.GetFiles(dir).Length > before, 20000);
-            }, 90);
-            string receipt = Directory.GetFiles(dir).OrderBy(File.GetLastWriteTime).Last();
+            string receipt = app.PrintThermal(() => web.Callback(List, "TOOLBAR|Print"));
             App.WaitFor(() => { using var r = PdfDocument.Open(receipt); return r.GetPage(1).Text.Contains("245.3"); }, 30);
 
             app.Scalar("update sys_conf set value_='2' where id=10");

@@ -53,7 +53,7 @@ update sys_conf set value_='1' where id=18");
         File.WriteAllText(script, after_save);
         var p = new ProcessStartInfo("csharp", $"-r:002_Webroot/bin/web.dll -r:002_Webroot/bin/Ubl.dll -r:002_Webroot/bin/QRCoder.dll -r:System.Data -r:System.Xml -r:System.Drawing {script}")
         { WorkingDirectory = App.Root, RedirectStandardOutput = true };
-        p.Environment["ODBCINI"] = Path.Combine(App.Root, ".run", "test" + app.Port, "odbc.ini");
+        p.Environment["ODBCINI"] = Path.Combine(app.Run, "odbc.ini");
         p.Environment["PATH"] = Path.Combine(App.Root, "stubs/fatoora") + ":" + p.Environment["PATH"];
         using (var pr = Process.Start(p)) { pr.StandardOutput.ReadToEnd(); pr.WaitForExit(); }
 

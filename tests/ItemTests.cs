@@ -82,23 +82,17 @@ public class ItemTests(App app)
         Assert.Contains("/Subtype/Form", Encoding.Latin1.GetString(web.Bytes));   // the bars, drawn once and placed in each cell
         Assert.Contains("كفمSAR 12.5", text);   // right-to-left cells come out in visual order
 
-        string folder = Path.Combine(App.Root, ".run", "test" + app.Port, "thermal");
-        foreach (var f in Directory.GetFiles(folder)) File.Delete(f);
         app.Scalar("update sys_conf set value_='thermal' where id=9; update sys_conf set value_='1' where id=18");
+        string file;
         try
         {
-            // the queue is machine-wide: another program's start may send its files elsewhere, then print again
-            App.WaitFor(() =>
+            file = app.PrintThermal(() =>
             {
-                File.WriteAllText("/etc/cups/cups-pdf-thermal.conf", "Out " + folder + "\n");
                 web = Items();
                 web.Post((grid, state), ("__EVENTTARGET", grid), ("__EVENTARGUMENT", "TOOLBAR|barcode_thr"));
-                Thread.Sleep(5000);
-                return Directory.GetFiles(folder, "*.pdf").Length > 0;
-            }, 60);
+            });
         }
         finally { app.Scalar("update sys_conf set value_='' where id=9; update sys_conf set value_='0' where id=18"); }
-        string file = Directory.GetFiles(folder, "*.pdf")[0];
         App.WaitFor(() => PdfDocument.Open(file).GetPage(1).GetImages().Count() == 2, 10);   // thr_cells_cnt labels
     }
 

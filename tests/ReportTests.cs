@@ -69,18 +69,6 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         return body.StartsWith("{\"r\"") ? JsonDocument.Parse(body).RootElement.GetProperty("r").GetString() : body;
     }
 
-    static string PdfText(byte[] pdf)
-    {
-        using var d = PdfDocument.Open(pdf);
-        return string.Join(" ", d.GetPages().Select(p => p.Text)).Normalize(NormalizationForm.FormKC);
-    }
-
-    static void PdfHas(byte[] pdf, params string[] words)
-    {
-        string text = PdfText(pdf);
-        Assert.True(words.All(w => text.Contains(w) || text.Contains(new string(w.Reverse().ToArray()))), text);
-    }
-
     [Fact]
     public void Trial_balance_between_two_dates_balances_and_an_empty_range_shows_nothing()
     {
@@ -112,7 +100,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         {
             web.Get("/pages/report_trail_balance.aspx");
             web.Post(("__EVENTTARGET", tb), ("__EVENTARGUMENT", "TOOLBAR|ExportTo" + kind));
-            if (kind == "PDF") { PdfHas(web.Bytes, "ميزان المراجعة", "عميل التقارير", "122", "87.50"); continue; }
+            if (kind == "PDF") { App.PdfHas(web.Bytes, "ميزان المراجعة", "عميل التقارير", "122", "87.50"); continue; }
             using var reader = ExcelReaderFactory.CreateReader(new MemoryStream(web.Bytes));
             var rows = new List<string>();
             while (reader.Read()) rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture))));
@@ -133,8 +121,8 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         string print = web.Callback(p + "ASPxCallbackPanel1", "200", (p + "f_date", "2024-03-05"), (p + "t_date", ""));
         Assert.Contains("\"cp_redirect_url\":\"print_cost.aspx\"", print);
         web.Get("/pages/print_cost.aspx");
-        PdfHas(web.Bytes, "كشف مركز تكلفة", "مركز التقارير", "مبيعات آجل", "80", "12", "92", "دائن");
-        Assert.DoesNotContain("100", PdfText(web.Bytes));   // the purchase falls before the dates
+        App.PdfHas(web.Bytes, "كشف مركز تكلفة", "مركز التقارير", "مبيعات آجل", "80", "12", "92", "دائن");
+        Assert.DoesNotContain("100", App.PdfText(web.Bytes));   // the purchase falls before the dates
 
         web.Get("/pages/report_cost_details.aspx");   // another centre chosen in the box shows its own lines
         string other = web.Callback(p + "ASPxCallbackPanel1", "100", (p + "cus_name", "مركز آخر"), (p + "cus_name$V", (int.Parse(cc) + 1).ToString()));

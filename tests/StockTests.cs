@@ -95,8 +95,7 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',
         var web = SignIn("stock13");
         web.Get("/pages/" + editor);
         byte[] pdf = web.GetBytes("/pages/" + print + ".aspx");
-        using var doc = PdfDocument.Open(pdf);
-        string text = string.Join("\n", doc.GetPages().Select(p => p.Text)).Normalize(NormalizationForm.FormKC);
+        string text = App.PdfText(pdf, "\n");
         foreach (string line in lines.Split('|'))   // Arabic comes out in visual order, right to left
             Assert.Contains(Regex.IsMatch(line, @"\p{IsArabic}") ? new string(line.Reverse().ToArray()) : line, text);
     }

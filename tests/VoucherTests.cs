@@ -16,15 +16,6 @@ public class VoucherTests(App app)
 
     static string Lines(params object[] rows) => "BATCH|" + JsonSerializer.Serialize(new { insert = rows });
 
-    // the text of a PDF (Arabic presentation forms folded back to letters) holds each of the words; Arabic runs
-    // come in visual order, right to left
-    static void PdfHas(byte[] pdf, params string[] words)
-    {
-        using var d = PdfDocument.Open(pdf);
-        string text = string.Join(" ", d.GetPages().Select(p => p.Text)).Normalize(NormalizationForm.FormKC);
-        Assert.True(words.All(w => text.Contains(w) || text.Contains(new string(w.Reverse().ToArray()))), text);
-    }
-
     [Fact]
     public void A_receipt_voucher_takes_lines_by_account_refuses_one_without_amount_and_is_not_saved_without_a_licence()
     {
@@ -85,13 +76,13 @@ public class VoucherTests(App app)
         web.Get("/pages/report_docs.aspx");
         Assert.Contains("print_doc.aspx", web.Callback(list, "TOOLBAR|Print", (list, row)));
         web.Get("/pages/print_doc.aspx");
-        PdfHas(web.Bytes, "سند قبض", "عميل القائمة", "مورد القائمة", "110", "50", "160");
+        App.PdfHas(web.Bytes, "سند قبض", "عميل القائمة", "مورد القائمة", "110", "50", "160");
 
         // the journal editor (add_daily) is not rebuilt: this page does its one part, the session key, then print_daily
         string page = Path.Combine(App.Root, "002_Webroot/pages/test_daily_print.aspx");
         File.WriteAllText(page, "<%@ Page Language=\"C#\" %><script runat=\"server\">void Page_Load(object s, EventArgs e) { Session[\"daily_p_tr_id\"] = \"9002\"; Response.Redirect(\"print_daily.aspx\"); }</script>");
         try { web.Get("/pages/test_daily_print.aspx"); }
         finally { File.Delete(page); }
-        PdfHas(web.Bytes, "قيد يومي", "عميل القائمة", "مورد القائمة", "70", "تسوية");
+        App.PdfHas(web.Bytes, "قيد يومي", "عميل القائمة", "مورد القائمة", "70", "تسوية");
     }
 }
