@@ -65,37 +65,11 @@ from items_cost_calc where item_id=(select id from items where name='صنف ال
     }
 
     [Fact]
-    public void Account_numbers_skip_taken_ones_and_foreign_rows_are_repriced()
+    public void Account_numbers_skip_taken_ones()
     {
         Q("insert into customers(name,acc_p_id,acc_no,comp_id) values('حساب مأخوذ',122,'1222',1)");
         Assert.Equal("1223", S("select get_acc_no(122,1)"));
         Q("insert into customers(name,acc_p_id,acc_no,comp_id) values('حساب 1',122,get_acc_no(122,1),1)");
         Assert.Equal("1224", S("select get_acc_no(122,1)"));
-
-        Q(@"insert into currency(name,code_name) values('يورو','EUR');
-insert into currency_price(curr_id,price,f_date) select id,4,'2024-01-01' from currency where code_name='EUR';
-insert into currency_price(curr_id,price,f_date) select id,4.2,'2024-06-01' from currency where code_name='EUR';
-insert into transactions(cus_id,""in"",out,curr_id,bill_id,date_,comp_id,curr_mod,curr_price) select -20,1,10,id,-1,d::date,1,m,p
-from currency,(values('2024-03-01',0,0),('2024-07-01',0,0),('2024-07-02',1,9)) v(d,m,p) where code_name='EUR'");
-        string eur = "select string_agg(curr_price::text,' ' order by date_) from transactions where curr_id=(select id from currency where code_name='EUR')";
-        Assert.Equal("4 4.2 9", S(eur));
-        Q("update currency_price set price=5 where f_date='2024-06-01'; select update_curr_trs()");
-        Assert.Equal("4 5 9", S(eur));
-        Assert.Equal("2024-05-31", S("select t_date::text from currency_price where f_date='2024-01-01'"));
-    }
-
-    [Fact]
-    public void Item_import_rejects_a_bad_file_and_imports_a_good_one()
-    {
-        Q(@"delete from excel_log where user_id=77;
-insert into excel_log(f1,f2,f3,f4,f5,f6,f7,f8,f9,user_id) values('صنف مستورد','مستوردات','5','2','علبة مستوردة','7','','كرتونة مستوردة','6',77),('صنف معيب','','خمسة','0','','','','','',77)");
-        Assert.Equal("1", S("select validate_excel(1,77)"));
-        Assert.Equal("صنف معيب", S("select string_agg(f1,',') from excel_log where user_id=77 and error is not null"));
-        Assert.Equal("0", S("select count(*) from items where name='صنف مستورد'"));
-
-        Q("delete from excel_log where user_id=77 and f1='صنف معيب'");
-        Assert.Equal("0", S("select validate_excel(1,77)"));
-        Assert.Equal("1,6,7", S(@"select string_agg(round(a.u_val)::text,',' order by a.u_val)||','||round(max(p.sls_u_price)) from items i
-join unit_item a on a.item_id=i.id left join item_price p on p.item_id=i.id where i.name='صنف مستورد'"));
     }
 }

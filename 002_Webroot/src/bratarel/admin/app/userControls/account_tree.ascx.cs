@@ -120,7 +120,7 @@ id as acc_id, name as acc_name, parent_id::text,
                 string str = string.Format
            (@"update customers set name='{0}',gsm='{1}',address='{2}',email='{3}'
 
-            ,acc_p_id='{4}',acc_no='{6}',vat_no='{7}' where id={5}-1000000 and id>0",
+            ,acc_p_id='{4}',acc_no='{6}',vat_no='{7}' where id_no={5} and id>0",
           sql_text(e.NewValues["acc_name"])
          , sql_text(e.NewValues["phone"])
          , sql_text(e.NewValues["address"])
