@@ -1,7 +1,7 @@
 using System.Net;
 using Xunit;
 
-// the pages whose content the first commit does not hold: each checks its right (logs, upgrade and contact_us check none)
+// the pages whose content the first commit does not hold, and the stock pages: each checks its right (logs, upgrade and contact_us check none)
 [Collection("app")]
 public class PageTests(App app)
 {
@@ -16,7 +16,8 @@ public class PageTests(App app)
         nobody.SignIn("nobody", "1");
         foreach (string page in ("units unit_item item_price report_move report_adj report_inv report_offer report_daily add_daily report_customer_details " +
             "report_customer_details2 report_costs report_total_accounts report_balance_sheet report_accounts report_items_balance report_items_details " +
-            "report_opening reports_others account_tree2 backup_db logs upgrade contact_us under").Split(' '))
+            "report_opening reports_others account_tree2 backup_db logs upgrade contact_us under " +
+            "add_move add_adj add_inv add_offer add_inv_check print_move print_adj print_inv print_offer print_inv_check").Split(' '))
         {
             string url = "/pages/" + page + ".aspx";
             admin.Get(url);
