@@ -191,6 +191,10 @@ public class Web
         return r.Content.ReadAsByteArrayAsync().Result;
     }
 
+    // follows the link of the current page that shows this text
+    public string Follow(string text) =>
+        Get(new Uri(new Uri(http.BaseAddress, Url), WebUtility.HtmlDecode(Regex.Match(Html, "<a [^>]*href=\"([^\"]*)\"[^>]*>" + text + "</a>").Groups[1].Value)).PathAndQuery);
+
     public void SignIn(string user = "admin", string password = "admin", string url = "/Default.aspx")
     {
         Get("/Account/Login.aspx?url=" + Uri.EscapeDataString(url));

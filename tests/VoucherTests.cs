@@ -78,11 +78,13 @@ public class VoucherTests(App app)
         web.Get("/pages/print_doc.aspx");
         App.PdfHas(web.Bytes, "سند قبض", "عميل القائمة", "مورد القائمة", "110", "50", "160");
 
-        // the journal editor (add_daily) is not rebuilt: this page does its one part, the session key, then print_daily
-        string page = Path.Combine(App.Root, "002_Webroot/pages/test_daily_print.aspx");
-        File.WriteAllText(page, "<%@ Page Language=\"C#\" %><script runat=\"server\">void Page_Load(object s, EventArgs e) { Session[\"daily_p_tr_id\"] = \"9002\"; Response.Redirect(\"print_daily.aspx\"); }</script>");
-        try { web.Get("/pages/test_daily_print.aspx"); }
-        finally { File.Delete(page); }
+        // report 11's double click on the entry opens add_daily, whose link prints it
+        const string r11 = "ctl00$MainContent$report_other_template$ASPxGridView1";
+        web.Get("/pages/report_other_template.aspx?id=11&name=ق");
+        string entry = "{\"f\":" + Regex.Match(web.Html, "data-i=\"(\\d+)\" data-k=\"9002\"").Groups[1].Value + "}";
+        Assert.Contains("\"cp_redirect_url\":\"add_daily.aspx\"", web.Callback(r11, "CUSTOMCALLBACK|1", (r11, entry)));
+        web.Get("/pages/add_daily.aspx");
+        web.Follow("طباعة");
         App.PdfHas(web.Bytes, "قيد يومي", "عميل القائمة", "مورد القائمة", "70", "تسوية");
     }
 }

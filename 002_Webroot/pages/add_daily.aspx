@@ -1,4 +1,5 @@
 <%@ Page Language="C#" MasterPageFile="~/MainMaster2.master" Inherits="pages_add_daily" Title="قيد يومي" %>
+<%@ Register Src="~/userControls/daily_edit.ascx" TagPrefix="uc" TagName="daily_edit" %>
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
-    <h3>قيد يومي</h3>
+    <uc:daily_edit ID="daily_edit" runat="server" />
 </asp:Content>
