@@ -70,7 +70,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
     }
 
     [Fact]
-    public void Trial_balance_between_two_dates_balances_and_an_empty_range_shows_nothing()
+    public void Trial_balance_between_two_dates_balances_an_empty_range_shows_nothing_and_an_account_s_statement_prints()
     {
         var web = SignIn("/pages/report_trail_balance.aspx");
         string all = Rows(web.Html);
@@ -89,6 +89,9 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         web.Get("/pages/report_trail_balance.aspx");
         Assert.StartsWith("0|{", DoubleClick(web, tb, 0));   // a parent node has no statement
         Assert.Equal("/pages/report_customer_details.aspx", DoubleClick(web, tb, 1));
+        web.Get("/pages/report_customer_details.aspx");   // the account's statement over all dates, from its print link
+        web.Follow("طباعة");
+        App.PdfHas(web.Bytes, "كشف حساب", "عميل التقارير", "2024-01-01", "رصيد افتتاحي", "2024-03-15", "دفعة");
     }
 
     [Fact]
