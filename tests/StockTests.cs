@@ -83,7 +83,7 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',
         Assert.Contains("System.ArgumentNullException", web.Html);
     }
 
-    // the editor names the document in the session; the print streams its PDF
+    // the editor names the document in the session and links its print, which streams its PDF
     [Theory]
     [InlineData("add_move.aspx?id=1303", "print_move", "تحويل مخزني|فرع جدة|سكر ناعم|5")]
     [InlineData("add_adj.aspx?id=1304", "print_adj", "تسوية مخزنية|عجز|أرز بسمتي|3|2|6")]
@@ -94,7 +94,9 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',
     {
         var web = SignIn("stock13");
         web.Get("/pages/" + editor);
-        byte[] pdf = web.GetBytes("/pages/" + print + ".aspx");
+        web.Follow("طباعة");
+        Assert.Equal("/pages/" + print + ".aspx", web.Url);
+        byte[] pdf = web.Bytes;
         string text = App.PdfText(pdf, "\n");
         foreach (string line in lines.Split('|'))   // Arabic comes out in visual order, right to left
             Assert.Contains(Regex.IsMatch(line, @"\p{IsArabic}") ? new string(line.Reverse().ToArray()) : line, text);
