@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 // the start of the program: dashboard, sign-in, role rights, theme
@@ -40,6 +41,11 @@ public class StartTests(App app)
         Assert.StartsWith("/Account/Login.aspx", user.Url);
 
         admin.Callback(roles + "ASPxGridView1", "BATCH|{\"update\":[{\"key\":\"22\",\"values\":{\"p1\":1,\"p2\":1,\"p3\":0,\"p4\":0}}]}", (roles + "ASPxComboBox1$V", role));
+        // the grid's own callback and its detail rows show the chosen role's rights, not the admin's
+        string body = admin.Callback(roles + "ASPxGridView1", "REFRESH", (roles + "ASPxComboBox1$V", role));
+        string h = System.Text.Json.JsonDocument.Parse(body[2..]).RootElement.GetProperty("h").GetString();
+        Assert.Equal(2, Regex.Matches(h, "checked=").Count);
+        Assert.Equal("1100", string.Concat(Regex.Matches(Regex.Match(h, "<tr data-i=\"21\" data-k=\"22\">.*?</table>", RegexOptions.Singleline).Value, ">(\\d)</td>").Skip(4).Select(m => m.Groups[1].Value)));
         user.Get("/pages/users.aspx");
         Assert.Equal("/pages/users.aspx", user.Url);
     }

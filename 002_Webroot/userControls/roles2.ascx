@@ -4,14 +4,14 @@
     SelectCommand="select p.page_id id,max(case when p.priv_id=1 and r.role_id is not null then 1 else 0 end) p1,max(case when p.priv_id=2 and r.role_id is not null then 1 else 0 end) p2,
 max(case when p.priv_id=3 and r.role_id is not null then 1 else 0 end) p3,max(case when p.priv_id=4 and r.role_id is not null then 1 else 0 end) p4
 from page_privilege p left join role_privilege r on r.page_priv_id=p.id and r.role_id=? group by p.page_id order by 1">
-    <SelectParameters><asp:Parameter Name="role_id" DefaultValue="0" /></SelectParameters>
+    <SelectParameters><asp:ControlParameter Name="role_id" ControlID="ASPxComboBox1" PropertyName="Value" DefaultValue="0" /></SelectParameters>
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_page_priv" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="System.Data.Odbc"
     SelectCommand="select p.id,p.priv_id,case when r.role_id is null then 0 else 1 end enable_ from page_privilege p left join role_privilege r on r.page_priv_id=p.id and r.role_id=? where p.page_id=? order by p.priv_id">
-    <SelectParameters><asp:Parameter Name="role_id" DefaultValue="0" /><asp:SessionParameter Name="page_id" SessionField="page_id" DefaultValue="0" /></SelectParameters>
+    <SelectParameters><asp:ControlParameter Name="role_id" ControlID="ASPxComboBox1" PropertyName="Value" DefaultValue="0" /><asp:SessionParameter Name="page_id" SessionField="page_id" DefaultValue="0" /></SelectParameters>
 </asp:SqlDataSource>
 <dx:ASPxCallbackPanel ID="ASPxCallbackPanel1" runat="server" ClientInstanceName="cp_roles" OnCallback="ASPxCallbackPanel1_Callback">
-    <ClientSideEvents EndCallback="function(s, e) { if (s.cpRefresh) grid_priv.Refresh(); }" />
+    <ClientSideEvents EndCallback="function(s, e) { if (s.cpRefresh) { s.cpRefresh = false; grid_priv.Refresh(); } }" />
     <PanelCollection><dx:PanelContent runat="server">
         <dx:ASPxComboBox ID="ASPxComboBox1" runat="server" ClientInstanceName="cb_role" DataSourceID="SqlDataSource_roles" TextField="name" ValueField="id" ValueType="System.Int32">
             <ClientSideEvents SelectedIndexChanged="function(s, e) { cp_roles.PerformCallback('0'); }" />
