@@ -112,12 +112,18 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
     public void Cost_centre_statement_shows_its_lines_with_a_running_balance_and_prints()
     {
         string cc = app.Scalar("select min(id) from cc_customers where comp_id=12").ToString();
-        var web = SignIn("/pages/report_cost_details.aspx?id=" + cc + "&name=" + Uri.EscapeDataString("مركز التقارير"));
+        string url = "/pages/report_cost_details.aspx?id=" + cc + "&name=" + Uri.EscapeDataString("مركز التقارير");
+        var web = SignIn(url);
         Assert.Equal("ريال سعودي|01/03/2024|1|مشتريات آجل||100|0|100\nريال سعودي|01/03/2024|1|مشتريات آجل||15|0|115\n" +
             "ريال سعودي|10/03/2024|1|مبيعات آجل||0|80|35\nريال سعودي|10/03/2024|1|مبيعات آجل||0|12|23", Rows(web.Html));
         Assert.Contains("( مدين 23  )", web.Html);
 
         const string p = "ctl00$MainContent$cost_details_list$";
+        web.Get(DoubleClick(web, p + "ASPxGridView1", 0));   // a bill row opens that bill with its lines
+        Assert.Equal("/pages/add_bill.aspx?t=2", web.Url);
+        Assert.Contains("value=\"12502\"", web.Html);
+        Assert.Contains("value=\"10.0000\"", web.Html);
+        web.Get(url);
         string print = web.Callback(p + "ASPxCallbackPanel1", "200", (p + "f_date", "2024-03-05"), (p + "t_date", ""));
         Assert.Contains("\"cp_redirect_url\":\"print_cost.aspx\"", print);
         web.Get("/pages/print_cost.aspx");

@@ -6,7 +6,7 @@
     SelectCommand="select b.id tr_id,b.bill_no2 doc_ref_no,b.date_,b.due_date,b.curr_id curr,b.br_id br_name,b.cus_id cus_name,b.cc_cus_id,b.bill_type,b.is_back,
 b.remarks,b.d_amount discount,'1' discount_type,COALESCE(f.name,'') fund_name
 from bills b left join customers f on f.id=b.cash_id and f.comp_id=b.comp_id where b.id::text=? and b.tr_type::text=?">
-    <SelectParameters><asp:SessionParameter Name="bill_tr_id" SessionField="bill_tr_id" /><asp:Parameter Name="tr_type" /></SelectParameters>
+    <SelectParameters><asp:SessionParameter Name="bill_tr_id" SessionField="bill_tr_id" Type="String" /><asp:Parameter Name="tr_type" /></SelectParameters>
 </asp:SqlDataSource>
 <asp:SqlDataSource ID="SqlDataSource_grid" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="System.Data.Odbc"
     SelectCommand="select a.no_ id,a.item_id,u.name unit_id,a.qty,round(a.price*a.u_val,4) item_price,round(a.qty*a.price*a.u_val,2) item_total,a.tax_id,
