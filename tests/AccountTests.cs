@@ -97,7 +97,10 @@ values({cus},1,250,'رصيد سابق',-1,-13,0,'2024-01-01',0,0,1) returning id
         var web = Open("/pages/add_open_tr.aspx");
         const string uc = "ctl00$MainContent$uc_test$", g = uc + "ASPxGridView1";
         var acc = new[] { (uc + "acc_name", "عميل افتتاحي"), (uc + "acc_name$V", cus) };
-        Assert.Contains("250\\u003c/td\\u003e\\u003ctd\\u003e0\\u003c/td\\u003e\\u003ctd\\u003eريال سعودي\\u003c/td\\u003e\\u003ctd\\u003eرصيد سابق", web.Callback(g, "CUSTOMCALLBACK|" + cus, acc));
+        string grid = web.Callback(g, "CUSTOMCALLBACK|" + cus, acc);
+        Assert.Contains("250\\u003c/td\\u003e\\u003ctd\\u003e0\\u003c/td\\u003e\\u003ctd\\u003eريال سعودي\\u003c/td\\u003e\\u003ctd\\u003eرصيد سابق", grid);
+        Assert.Matches("مدين[^\u0600-\u06FF]*دائن[^\u0600-\u06FF]*العملة", grid);   // "in" 1 is the debit, as the trial balance reads it
+        Assert.Matches("value=\"1\"[^>]*>مدين", web.Html);
 
         var add = acc.Append((uc + "amount", "100")).Append((uc + "date_", "2024-01-05")).ToArray();
         Assert.Equal("{\"r\":\"/pages/contact_us.aspx\"}", web.Callback(uc + "ASPxCallbackPanel1", "1", add));

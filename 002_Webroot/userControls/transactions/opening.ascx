@@ -34,7 +34,7 @@ where a.bill_id=-1 and a.comp_id=? and case when a.cus_id=a.fund_id then a.t_cus
                     <dx:ASPxComboBox ID="curr" runat="server" DataSourceID="SqlDataSource_curr" TextField="name" ValueField="id" />
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
                 <dx:LayoutItem Caption="الرصيد"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
-                    <dx:ASPxRadioButtonList ID="l_cr_db" runat="server"><Items><dx:ListEditItem Text="دائن" Value="1" /><dx:ListEditItem Text="مدين" Value="-1" /></Items></dx:ASPxRadioButtonList>
+                    <dx:ASPxRadioButtonList ID="l_cr_db" runat="server"><Items><dx:ListEditItem Text="مدين" Value="1" /><dx:ListEditItem Text="دائن" Value="-1" /></Items></dx:ASPxRadioButtonList>
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
                 <dx:LayoutItem Caption="مركز التكلفة"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
                     <dx:ASPxComboBox ID="cc_cus_id" runat="server" DataSourceID="SqlDataSource_cc_customers" TextField="name" ValueField="id" />
@@ -49,8 +49,8 @@ where a.bill_id=-1 and a.comp_id=? and case when a.cus_id=a.fund_id then a.t_cus
                     <dx:ASPxTextBox ID="tr_id" runat="server" />
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
                 <dx:LayoutItem Name="l_add"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
-                    <dx:ASPxButton ID="btn_credit" runat="server" Text="دائن" AutoPostBack="false"><ClientSideEvents Click="function(s, e) { cp_open.PerformCallback('1'); }" /></dx:ASPxButton>
-                    <dx:ASPxButton ID="btn_debit" runat="server" Text="مدين" AutoPostBack="false"><ClientSideEvents Click="function(s, e) { cp_open.PerformCallback('-1'); }" /></dx:ASPxButton>
+                    <dx:ASPxButton ID="btn_credit" runat="server" Text="مدين" AutoPostBack="false"><ClientSideEvents Click="function(s, e) { cp_open.PerformCallback('1'); }" /></dx:ASPxButton>
+                    <dx:ASPxButton ID="btn_debit" runat="server" Text="دائن" AutoPostBack="false"><ClientSideEvents Click="function(s, e) { cp_open.PerformCallback('-1'); }" /></dx:ASPxButton>
                 </dx:LayoutItemNestedControlContainer></LayoutItemNestedControlCollection></dx:LayoutItem>
                 <dx:LayoutItem Name="l_save"><LayoutItemNestedControlCollection><dx:LayoutItemNestedControlContainer runat="server">
                     <dx:ASPxButton ID="btn_save" runat="server" Text="حفظ" AutoPostBack="false"><ClientSideEvents Click="function(s, e) { cp_open.PerformCallback('-100'); }" /></dx:ASPxButton>
@@ -66,8 +66,8 @@ where a.bill_id=-1 and a.comp_id=? and case when a.cus_id=a.fund_id then a.t_cus
                 <dx:GridViewCommandColumn ShowDeleteButton="true" />
                 <dx:GridViewDataTextColumn FieldName="id" Caption="رقم القيد" />
                 <dx:GridViewDataDateColumn FieldName="date_" Caption="التاريخ" />
-                <dx:GridViewDataTextColumn FieldName="cr_amount" Caption="دائن" />
-                <dx:GridViewDataTextColumn FieldName="db_amount" Caption="مدين" />
+                <dx:GridViewDataTextColumn FieldName="cr_amount" Caption="مدين" />
+                <dx:GridViewDataTextColumn FieldName="db_amount" Caption="دائن" />
                 <dx:GridViewDataTextColumn FieldName="curr_name" Caption="العملة" />
                 <dx:GridViewDataTextColumn FieldName="remarks" Caption="البيان" />
                 <dx:GridViewDataComboBoxColumn FieldName="cc_cus_id" Caption="مركز التكلفة" Visible="false"><PropertiesComboBox DataSourceID="SqlDataSource_cc_customers" TextField="name" ValueField="id" /></dx:GridViewDataComboBoxColumn>
