@@ -86,6 +86,10 @@ public class AccountTests(App app)
         string html = web.Callback(g2, "UPDATEEDIT", (g2 + "$E0", "3.8"), (g2 + "$E1", "2024-02-15"));
         Assert.Contains("2024-01-01\\u003c/td\\u003e\\u003ctd\\u003e2024-02-14", html);   // the first range ends where the second starts
         App.WaitFor(() => S(price) == "3.8", 20);
+
+        web.Callback(g2, "DELETEROW|" + S($"select id from currency_price where curr_id={curr} and f_date='2024-02-15'"));
+        Assert.Equal("", S($"select t_date from currency_price where curr_id={curr}"));   // the earlier range has no end again
+        App.WaitFor(() => S(price) == "3.75", 20);
     }
 
     [Fact]
