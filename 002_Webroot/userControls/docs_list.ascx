@@ -14,7 +14,7 @@ where a.bill_id=-3 and a.comp_id=? and check_user(a.r_user_id,?) order by a.p_id
     <Toolbars><dx:GridViewToolbar Name="toolbar"><Items>
         <dx:GridViewToolbarItem Name="New" Text="جديد" />
         <dx:GridViewToolbarItem Name="Edit" Text="تعديل" />
-        <dx:GridViewToolbarItem Name="Delete" Text="حذف" />
+        <dx:GridViewToolbarItem Name="Delete" Text="حذف" Visible="false" />
         <dx:GridViewToolbarItem Name="Print" Text="طباعة" />
         <dx:GridViewToolbarItem Name="ExportToPDF" Text="PDF" />
         <dx:GridViewToolbarItem Name="ExportToXLS" Text="XLS" />
