@@ -67,6 +67,7 @@ http {
   fastcgi_temp_path $RUN/nginx;
   server {
     listen 127.0.0.1:$PORT;
+    charset utf-8;
     root $ROOT/002_Webroot;
     location / {
       include /etc/nginx/fastcgi_params;
