@@ -86,6 +86,10 @@ public class AccountTests(App app)
         string html = web.Callback(g2, "UPDATEEDIT", (g2 + "$E0", "3.8"), (g2 + "$E1", "2024-02-15"));
         Assert.Contains("2024-01-01\\u003c/td\\u003e\\u003ctd\\u003e2024-02-14", html);   // the first range ends where the second starts
         App.WaitFor(() => S(price) == "3.8", 20);
+
+        web.Callback(g2, "DELETEROW|" + S($"select id from currency_price where curr_id={curr} and f_date='2024-02-15'"));
+        Assert.Equal("", S($"select t_date from currency_price where curr_id={curr}"));   // the earlier range has no end again
+        App.WaitFor(() => S(price) == "3.75", 20);
     }
 
     [Fact]
@@ -97,7 +101,10 @@ values({cus},1,250,'رصيد سابق',-1,-13,0,'2024-01-01',0,0,1) returning id
         var web = Open("/pages/add_open_tr.aspx");
         const string uc = "ctl00$MainContent$uc_test$", g = uc + "ASPxGridView1";
         var acc = new[] { (uc + "acc_name", "عميل افتتاحي"), (uc + "acc_name$V", cus) };
-        Assert.Contains("250\\u003c/td\\u003e\\u003ctd\\u003e0\\u003c/td\\u003e\\u003ctd\\u003eريال سعودي\\u003c/td\\u003e\\u003ctd\\u003eرصيد سابق", web.Callback(g, "CUSTOMCALLBACK|" + cus, acc));
+        string grid = web.Callback(g, "CUSTOMCALLBACK|" + cus, acc);
+        Assert.Contains("250\\u003c/td\\u003e\\u003ctd\\u003e0\\u003c/td\\u003e\\u003ctd\\u003eريال سعودي\\u003c/td\\u003e\\u003ctd\\u003eرصيد سابق", grid);
+        Assert.Matches("مدين[^\u0600-\u06FF]*دائن[^\u0600-\u06FF]*العملة", grid);   // "in" 1 is the debit, as the trial balance reads it
+        Assert.Matches("value=\"1\"[^>]*>مدين", web.Html);
 
         var add = acc.Append((uc + "amount", "100")).Append((uc + "date_", "2024-01-05")).ToArray();
         Assert.Equal("{\"r\":\"/pages/contact_us.aspx\"}", web.Callback(uc + "ASPxCallbackPanel1", "1", add));
