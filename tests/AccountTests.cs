@@ -21,7 +21,7 @@ public class AccountTests(App app)
         var web = Open("/pages/add_account_tree.aspx");
         const string g = "ctl00$MainContent$uc_test$ASPxGridView1";
         string main = S("select '12'||count(*)+1 from account_tree where parent_id=12");
-        web.Callback(g, "ADDNEWROW");
+        Assert.Contains("data-cmd=\\\"update\\\"", web.Callback(g, "ADDNEWROW"));   // the edit row's own save
         web.Callback(g, "UPDATEEDIT", (g + "$E0", "عملاء الجملة"), (g + "$E1$V", "12"), (g + "$E2$V", "0"));
         Assert.Equal("عملاء الجملة", S($"select name from account_tree where id={main} and parent_id=12"));
 

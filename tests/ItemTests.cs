@@ -18,7 +18,7 @@ public class ItemTests(App app)
     // an item made on the page with a second unit (the base unit is حبة, id 0)
     static string Add(Web web, string name, string unit2, string factor)
     {
-        web.Callback(grid, "ADDNEWROW");
+        Assert.Contains("data-cmd=\\\"update\\\"", web.Callback(grid, "ADDNEWROW"));   // the edit row's own save
         return web.Callback(grid, "UPDATEEDIT", (grid + "$E0", name), (grid + "$E1$V", "1"), (grid + "$E2", "1"), (grid + "$E5", "2024-01-01"),
             (grid + "$E8$V", "0"), (grid + "$E10$V", unit2), (grid + "$E11", factor));
     }

@@ -829,6 +829,8 @@ namespace DevExpress.Web
                 w.RenderEndTag();
             }
             w.RenderEndTag();
+            if (editing && !leaves.Any(c => c is GridViewCommandColumn))   // the edit form's own Update / Cancel
+                w.Write("<tr><td colspan=\"" + (leaves.Count + (detail ? 1 : 0)) + "\">" + CommandCell(null, true, false) + "</td></tr>");
         }
 
         string CommandCell(GridViewCommandColumn c, bool editing, bool template)
