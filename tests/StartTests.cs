@@ -28,7 +28,7 @@ public class StartTests(App app)
         var admin = new Web(app);
         admin.SignIn(url: "/pages/users.aspx");
         const string roles = "ctl00$MainContent$roles2$", users = "ctl00$MainContent$grid_users";
-        admin.Callback(roles + "ASPxCallbackPanel1", "customsave", (roles + "tbLogin", "كاشير"));
+        Assert.Contains("حفظ التغييرات", admin.Callback(roles + "ASPxCallbackPanel1", "customsave", (roles + "tbLogin", "كاشير")));   // the rights grid's save
         string role = app.Scalar("select id from roles where name='كاشير'").ToString();
 
         admin.Callback(users, "ADDNEWROW");

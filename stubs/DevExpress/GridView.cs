@@ -710,6 +710,7 @@ namespace DevExpress.Web
                 w.Write("</tr>");
             }
             w.RenderEndTag();
+            if (Batch) w.Write("<div>" + CommandLink("update", "حفظ التغييرات") + CommandLink("cancel", "إلغاء التغييرات") + "</div>");   // the status bar
             if (PageCount > 1)
             {
                 w.Write("<div>");

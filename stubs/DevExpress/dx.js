@@ -153,7 +153,8 @@ var dx = window.dx || (function () {
     });
   }
 
-  // Batch editing: each input keeps its first value (data-o); changed ones make the batch of the grid state.
+  // Batch editing: each input keeps its first value (data-o); the batch of the grid state holds the changed values of new rows
+  // and every value of a row with a changed one.
   function bindBatch(o, root) {
     [].forEach.call(root.querySelectorAll('[data-f]'), function (i) {
       i.setAttribute('data-o', value(i));
@@ -164,15 +165,16 @@ var dx = window.dx || (function () {
   function value(i) { return i.type == 'checkbox' ? (i.checked ? '1' : '0') : i.value; }
 
   function batch(o) {
-    var b = { insert: [], update: [], delete: o.deleted || [] }, updates = {};
-    [].forEach.call(el(o).querySelectorAll('[data-new]'), function (r) { r.values = {}; b.insert.push(r.values); });
-    [].forEach.call(el(o).querySelectorAll('[data-f]'), function (i) {
-      var r = i.closest('[data-new],[data-k]');
-      if (!r || value(i) == i.getAttribute('data-o')) return;
-      if (r.values) { r.values[i.getAttribute('data-f')] = value(i); return; }
-      var k = r.getAttribute('data-k');
-      if (!updates[k]) b.update.push(updates[k] = { key: k, values: {} });
-      updates[k].values[i.getAttribute('data-f')] = value(i);
+    var b = { insert: [], update: [], delete: o.deleted || [] };
+    [].forEach.call(el(o).querySelectorAll('[data-new],[data-k]'), function (r) {
+      var values = {}, isNew = r.hasAttribute('data-new'), changed = false;
+      if (r.closest('[data-dx]') !== el(o)) return;
+      [].forEach.call(r.querySelectorAll('[data-f]'), function (i) {
+        var same = value(i) == i.getAttribute('data-o');
+        changed = changed || !same;
+        if (!isNew || !same) values[i.getAttribute('data-f')] = value(i);
+      });
+      if (isNew) b.insert.push(values); else if (changed) b.update.push({ key: r.getAttribute('data-k'), values: values });
     });
     return b;
   }
@@ -228,6 +230,7 @@ var dx = window.dx || (function () {
 
   function bindGrid(o) {
     var cmd = { 'new': function () { o.AddNewRow(); }, update: function () { o.UpdateEdit(); }, cancel: function () { o.CancelEdit(); } };
+    o.deleted = [];
     on(o, 'tr[data-k],td[data-k]', 'click', function (n) {
       var i = +n.getAttribute('data-i');
       if (i == o.GetFocusedRowIndex()) return;
