@@ -66,6 +66,23 @@ public class ItemTests(App app)
         Assert.Equal(0L, app.Scalar("select count(*) from items where name='منشار'"));
     }
 
+    // the conversions grid of the item clicked in the list (its rows are selected in the panel's callback)
+    [Fact]
+    public void A_conversion_of_the_chosen_item_is_edited_and_deleted()
+    {
+        string item = app.Scalar("insert into items(name,item_type_id,unit_id,comp_id) values('قلم حبر',1,0,1) returning id").ToString();
+        string key = app.Scalar($@"with u as (insert into units(name,code) values('دزينة','دزينة') returning id)
+            insert into unit_item(item_id,unit_id,u_val) select {item},id,12 from u returning id") + "|" + item;
+        var web = Items();
+        const string units = uc + "ASPxGridView4";
+        web.Callback(uc + "callbackPanel", item);
+        web.Callback(units, "STARTEDIT|" + key);
+        web.Callback(units, "UPDATEEDIT", (units + "$E1", "24"));
+        Assert.Equal(24m, app.Scalar($"select u_val from unit_item where id={key.Split('|')[0]}"));
+        web.Callback(units, "DELETEROW|" + key);
+        Assert.Equal(1L, app.Scalar($"select count(*) from unit_item where item_id={item}"));   // its base unit stays
+    }
+
     [Fact]
     public void Barcode_labels_come_out_as_an_A4_PDF_and_on_the_thermal_printer()
     {

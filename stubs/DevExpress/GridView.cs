@@ -31,7 +31,10 @@
 //
 // State: the grid posts a hidden field named UniqueID holding JSON
 //   {"f": focused visible index, "p": page index, "e": key of the row being edited, "n": true while adding a row,
-//    "x": [keys of expanded detail rows], "g": true when groups are collapsed, "b": pending batch (see BATCH)}
+//    "x": [keys of expanded detail rows], "g": true when groups are collapsed, "b": pending batch (see BATCH),
+//    "q": [the values of the data source's plain parameters the rows were selected with]}
+// The grid's own callbacks and postbacks select with the "q" values, so they find the rows the user saw (DevExpress keeps them in
+// its callback state) when code set those parameters in another control's callback.
 // Commands, as __CALLBACKPARAM of a callback to UniqueID or as __EVENTARGUMENT of a postback to it:
 //   CUSTOMCALLBACK|<p>  CustomCallback with e.Parameters = p
 //   ADDNEWROW           InitNewRow, the new row's editors are shown
@@ -61,6 +64,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using DevExpress.Data;
 using DevExpress.Web.Data;
 
@@ -78,6 +82,7 @@ namespace DevExpress.Web
         int? focused;
         int pageIndex;
         string editKey, postedSession, batch, batchErrors;
+        string[] selectedWith;
         bool isNew, groupsCollapsed, loaded, creating;
         List<string> expanded = new List<string>();
         List<object> rows;
@@ -142,6 +147,7 @@ namespace DevExpress.Web
                 BeforePerformDataSelect?.Invoke(this, EventArgs.Empty);
                 OnDataBinding(EventArgs.Empty);
                 var data = SelectData(this, DataSource, DataSourceID);
+                selectedWith = SelectParameters?.Cast<Parameter>().Select(p => p.GetType() == typeof(Parameter) ? p.DefaultValue : null).ToArray();
                 table = (data as DataView)?.Table;
                 if (columns.Count == 0 && table != null)
                     foreach (DataColumn c in table.Columns) columns.Add(new GridViewDataTextColumn { FieldName = c.ColumnName });
@@ -167,6 +173,11 @@ namespace DevExpress.Web
         void Reset()
         {
             if (!creating) ChildControlsCreated = false;
+        }
+
+        ParameterCollection SelectParameters
+        {
+            get { return DataSource == null && !string.IsNullOrEmpty(DataSourceID) ? (FindNear(this, DataSourceID) as SqlDataSource)?.SelectParameters : null; }
         }
 
         string[] KeyFields { get { return (KeyFieldName ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries); } }
@@ -496,6 +507,10 @@ namespace DevExpress.Web
             var b = get("b");
             batch = b == null ? null : Json(b);
             postedSession = EditSession;
+            var q = get("q") as object[];
+            var parameters = SelectParameters;
+            if (q != null && parameters != null && (IsCallback || form["__EVENTTARGET"] == UniqueID))
+                for (int i = 0; i < q.Length && i < parameters.Count; i++) if (q[i] != null) parameters[i].DefaultValue = (string)q[i];
             return false;
         }
 
@@ -657,7 +672,8 @@ namespace DevExpress.Web
         internal string StateJson()
         {
             return Json(new Dictionary<string, object> {
-                { "f", FocusedRowIndex }, { "p", PageIndex }, { "e", editKey }, { "n", isNew }, { "x", expanded }, { "g", groupsCollapsed }, { "b", null } });
+                { "f", FocusedRowIndex }, { "p", PageIndex }, { "e", editKey }, { "n", isNew }, { "x", expanded }, { "g", groupsCollapsed }, { "b", null },
+                { "q", selectedWith } });
         }
 
         protected override void RenderContents(HtmlTextWriter w)
