@@ -45,9 +45,10 @@ public class VoucherTests(App app)
         {
             var web = new Web(app);
             web.SignIn(url: "/pages/add_doc.aspx?t=6");
+            web.Callback(doc + "ASPxCallbackPanel1", "14", (doc + "ASPxRadioButtonList3", "1"));   // by cheque
             var chosen = new[] { (doc + "fund_name", "صندوق الصرف"), (doc + "fund_name$V", "صندوق الصرف") };
             Assert.Contains("المتبقي: 75", web.Callback(grid, Lines(new { cus_name = c, curr_name = "0", amount = "100" }), chosen));
-            web.Callback(grid, Lines(new { cus_name = c, curr_name = "0", amount = "50" }), chosen);
+            Assert.Contains("رقم الشيك", web.Callback(grid, Lines(new { cus_name = c, curr_name = "0", amount = "50" }), chosen));   // the cheque columns stay
             Assert.Contains("المتبقي: 25", web.Callback(grid, Lines(new { cus_name = c, curr_name = "0", amount = "30" }), chosen));
             Assert.Equal("50", app.Scalar($"select sum(out)::text from tr_p_temps where cus_id={c}"));
         }

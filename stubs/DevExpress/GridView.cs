@@ -32,7 +32,7 @@
 // State: the grid posts a hidden field named UniqueID holding JSON
 //   {"f": focused visible index, "p": page index, "e": key of the row being edited, "n": true while adding a row,
 //    "x": [keys of expanded detail rows], "g": true when groups are collapsed, "b": pending batch (see BATCH),
-//    "q": [the values of the data source's plain parameters the rows were selected with]}
+//    "c": [Visible, Caption of each column], "q": [the values of the data source's plain parameters the rows were selected with]}
 // The grid's own callbacks and postbacks select with the "q" values, so they find the rows the user saw (DevExpress keeps them in
 // its callback state) when code set those parameters in another control's callback.
 // Commands, as __CALLBACKPARAM of a callback to UniqueID or as __EVENTARGUMENT of a postback to it:
@@ -507,6 +507,7 @@ namespace DevExpress.Web
             var b = get("b");
             batch = b == null ? null : Json(b);
             postedSession = EditSession;
+            LoadItems(GridViewColumnCollection.All(columns), get("c"), 2, (c, v) => { c.Visible = (bool)v[0]; c.Caption = (string)v[1]; });
             var q = get("q") as object[];
             var parameters = SelectParameters;
             if (q != null && parameters != null && (IsCallback || form["__EVENTTARGET"] == UniqueID))
@@ -644,10 +645,9 @@ namespace DevExpress.Web
             }
         }
 
-        // ---- settings that code changes on the first request are kept in ViewState
+        // ---- settings that code changes on the first request are kept in ViewState (the columns in the grid state)
         protected override object SaveViewState()
         {
-            ViewState["cols"] = SaveItems(GridViewColumnCollection.All(columns), c => new object[] { c.Visible, c.Caption });
             ViewState["items"] = SaveItems(toolbars.SelectMany(t => AllItems(t.Items)), i => new object[] { i.Visible, i.ClientVisible, i.Text });
             ViewState["sec"] = new object[] { SettingsDataSecurity.AllowInsert, SettingsDataSecurity.AllowEdit, SettingsDataSecurity.AllowDelete };
             return base.SaveViewState();
@@ -656,7 +656,6 @@ namespace DevExpress.Web
         protected override void LoadViewState(object state)
         {
             base.LoadViewState(state);
-            LoadItems(GridViewColumnCollection.All(columns), ViewState["cols"], 2, (c, v) => { c.Visible = (bool)v[0]; c.Caption = (string)v[1]; });
             LoadItems(toolbars.SelectMany(t => AllItems(t.Items)), ViewState["items"], 3, (i, v) => { i.Visible = (bool)v[0]; i.ClientVisible = (bool)v[1]; i.Text = (string)v[2]; });
             LoadItems(new[] { SettingsDataSecurity }, ViewState["sec"], 3, (s, v) => { s.AllowInsert = (bool)v[0]; s.AllowEdit = (bool)v[1]; s.AllowDelete = (bool)v[2]; });
         }
@@ -673,7 +672,7 @@ namespace DevExpress.Web
         {
             return Json(new Dictionary<string, object> {
                 { "f", FocusedRowIndex }, { "p", PageIndex }, { "e", editKey }, { "n", isNew }, { "x", expanded }, { "g", groupsCollapsed }, { "b", null },
-                { "q", selectedWith } });
+                { "c", SaveItems(GridViewColumnCollection.All(columns), c => new object[] { c.Visible, c.Caption }) }, { "q", selectedWith } });
         }
 
         protected override void RenderContents(HtmlTextWriter w)
