@@ -82,6 +82,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         Assert.Equal("العملاء|92|0|92|0\nعميل التقارير|92|0|92|0\nالمخزون|100|0|100|0\nالمخزون|100|0|100|0\nالموردون|0|115|0|115\nمورد التقارير|0|115|0|115\n" +
             "الضرائب|15|12|3|0\nضريبة القيمة المضافة|15|12|3|0\nالمبيعات|0|80|0|80\nالمبيعات|0|80|0|80", Rows(range));
         Assert.Contains("الفارق 0<", Html(range));
+        Assert.Equal(Rows(range), Rows(web.Callback(tb, "TOOLBAR|Refresh")));   // the dates typed stay
 
         string empty = web.Callback(tb, "TOOLBAR|Refresh", (tb + "$f_date", "2024-05-01"), (tb + "$t_date", "2024-05-31"));
         Assert.Equal("", Rows(empty));

@@ -581,10 +581,11 @@ namespace DevExpress.Web
         protected override void CreateChildControls()
         {
             creating = true;
-            Controls.Clear();
-            containers.Clear();
+            // the toolbar templates are made once, so their editors keep what was posted when the grid binds again
+            foreach (var k in containers.Keys.Where(k => !k.StartsWith("TB")).ToList()) containers.Remove(k);
+            foreach (var c in Controls.Cast<Control>().Except(containers.Values).ToList()) Controls.Remove(c);
             int n = 0;
-            foreach (var item in toolbars.SelectMany(t => AllItems(t.Items)).OfType<GridViewToolbarItem>().Where(i => i.Template != null))
+            if (containers.Count == 0) foreach (var item in toolbars.SelectMany(t => AllItems(t.Items)).OfType<GridViewToolbarItem>().Where(i => i.Template != null))
                 AddContainer("TB" + n++, new Control(), item.Template);
             var dataColumns = DataColumns.ToList();
             foreach (int vi in PageRows)
