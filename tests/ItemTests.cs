@@ -120,7 +120,7 @@ public class ItemTests(App app)
     {
         string id = "ctl00$MainContent$" + page + "$";
         web.Get("/pages/" + page + ".aspx");
-        Assert.Contains("\"v\":true", web.Upload(id + "ASPxUploadControl2", "sheet.csv", Encoding.UTF8.GetBytes(csv)));
+        Assert.Contains("\"ok\":true", web.Upload(id + "ASPxUploadControl2", "sheet.csv", Encoding.UTF8.GetBytes(csv)));
         return web.Callback(id + "ASPxGridView1", "CUSTOMCALLBACK|1");
     }
 

@@ -14,7 +14,7 @@
 //   <dx:ASPxUploadControl ID="up" runat="server" ClientInstanceName="up" ShowUploadButton="true" OnFileUploadComplete=".."
 //       ><ClientSideEvents FileUploadComplete="function(s, e) { e.callbackData ... }" /></dx:ASPxUploadControl>
 //     (up.Upload() posts the form as multipart with the file under UniqueID, __CALLBACKID = UniqueID and
-//      __CALLBACKPARAM = "U"; the answer is {d: CallbackData, v: IsValid, t: ErrorText})
+//      __CALLBACKPARAM = "U"; the answer is {d: CallbackData, ok: IsValid, t: ErrorText})
 //   <dx:ASPxPager ID="pg" runat="server" ItemCount="100" ItemsPerPage="10" OnPageIndexChanged=".." />  (posts back "P|index")
 //   <dx:ASPxHint ID="h" runat="server" TargetSelector=".qty" Content=".." />   (the content is the title of the targets)
 using System;
@@ -175,7 +175,7 @@ namespace DevExpress.Web
         protected override void AddCallbackResult(Dictionary<string, object> r)
         {
             r["d"] = result.CallbackData;
-            r["v"] = result.IsValid;
+            r["ok"] = result.IsValid;
             r["t"] = result.ErrorText;
         }
     }

@@ -99,7 +99,7 @@ var dx = window.dx || (function () {
     // upload control
     Upload: function () {
       var o = this;
-      callback(o, 'U', function (r) { fire(o, 'FileUploadComplete', { callbackData: r.d, isValid: r.v, errorText: r.t }); });
+      callback(o, 'U', function (r) { fire(o, 'FileUploadComplete', { callbackData: r.d, isValid: r.ok, errorText: r.t }); });
     },
     // grid
     AddNewRow: function () {
