@@ -41,11 +41,12 @@ var dx = window.dx || (function () {
     scripts.forEach(function (s) { (0, eval)(s.text); });
   }
 
-  // Binds the nodes of this control, not those of the controls inside it.
+  // Handles the event on the nodes of this control (also those added later, e.g. new batch rows), not those of the controls inside it.
   function on(o, sel, type, f) {
     var root = el(o);
-    [].forEach.call(root.querySelectorAll(sel), function (n) {
-      if (n.closest('[data-dx]') === root) n.addEventListener(type, function (ev) { f(n, ev); });
+    root.addEventListener(type, function (ev) {
+      var n = ev.target.closest && ev.target.closest(sel);
+      if (n && n.closest('[data-dx]') === root) f(n, ev);
     });
   }
 
@@ -106,7 +107,7 @@ var dx = window.dx || (function () {
       if (!this.batch) { callback(this, 'ADDNEWROW'); return; }
       var tpl = q(this, '[data-i="-2"]'), row = tpl.cloneNode(true);
       row.hidden = false;
-      row.setAttribute('data-i', 'n');
+      row.setAttribute('data-i', 'n' + (this.added = (this.added || 0) + 1));
       row.setAttribute('data-new', '1');
       tpl.parentNode.insertBefore(row, tpl.nextSibling);
       bindBatch(this, row);
