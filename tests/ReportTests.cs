@@ -95,17 +95,22 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
     [Fact]
     public void A_list_exports_to_pdf_xls_and_xlsx_files_that_open()
     {
-        var web = SignIn("/pages/report_trail_balance.aspx");
+        // a company whose sum keeps a decimal place (50.0, shown as 50)
+        app.Scalar(@"insert into companies(id,name) values(13,'شركة التصدير'); insert into users(id,name,password,comp_id,br_id,role_id) values(13,'مصدر','1',13,12,0);
+insert into customers(id,name,acc_p_id,comp_id) values(-3,'صندوق التصدير',211,13);
+insert into transactions(cus_id,""in"",out,date_,comp_id) values(-3,1,12.5,'2024-01-01',13),(-3,1,37.5,'2024-01-01',13)");
+        var web = new Web(app);
+        web.SignIn("مصدر", "1");
         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         foreach (string kind in new[] { "PDF", "XLS", "XLSX" })
         {
             web.Get("/pages/report_trail_balance.aspx");
             web.Post(("__EVENTTARGET", tb), ("__EVENTARGUMENT", "TOOLBAR|ExportTo" + kind));
-            if (kind == "PDF") { App.PdfHas(web.Bytes, "ميزان المراجعة", "عميل التقارير", "122", "87.50"); continue; }
+            if (kind == "PDF") { App.PdfHas(web.Bytes, "ميزان المراجعة", "صندوق التصدير", "50"); continue; }
             using var reader = ExcelReaderFactory.CreateReader(new MemoryStream(web.Bytes));
             var rows = new List<string>();
-            while (reader.Read()) rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture))));
-            Assert.Contains(rows, r => r.StartsWith("عميل التقارير|122|87.5"));
+            while (reader.Read()) rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i) is double d ? d.ToString(CultureInfo.InvariantCulture) : "'" + reader.GetValue(i))));
+            Assert.Contains("'صندوق التصدير|50|0|50|0", rows);   // numbers written as numbers (texts are marked ')
         }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for DevExpress ASP.NET controls: own code written from the project's callers, not the vendor's.
-// ASPxGridViewExporter writes the grid's rows (all pages, visible data columns, their display texts and the
-// totals) to the response as an attachment: PDF (iTextSharp.LGPLv2.Core; right-to-left, DejaVu Sans for the
-// Arabic glyphs), XLS and XLSX (NPOI). The title is the file name followed by the captions of the grid's bands.
+// ASPxGridViewExporter writes the grid's rows (all pages, visible data columns, their display texts, in XLS and XLSX
+// numeric values as numbers, and the totals) to the response as an attachment: PDF (iTextSharp.LGPLv2.Core;
+// right-to-left, DejaVu Sans for the Arabic glyphs), XLS and XLSX (NPOI). The title is the file name followed by the captions of the grid's bands.
 // Markup: <dx:ASPxGridViewExporter ID="Exporter" runat="server" GridViewID="ASPxGridView1" />
 using System;
 using System.Collections.Generic;
@@ -24,8 +24,8 @@ namespace DevExpress.Web
 
         public string GridViewID { get; set; }
 
-        // Title lines, then the header row, the data rows (cells are text or numbers) and the totals row.
-        List<object[]> Table(string title, out int titleLines)
+        // Title lines, then the header row, the data rows (display texts, or numeric values as numbers) and the totals row.
+        List<object[]> Table(string title, bool numbers, out int titleLines)
         {
             var grid = (ASPxGridView)ASPxWebControl.FindNear(this, GridViewID);
             var columns = ASPxGridView.Leaves(grid.Columns).OfType<GridViewDataColumn>().ToList();
@@ -39,9 +39,8 @@ namespace DevExpress.Web
                 lines.Add(columns.Select(c =>
                 {
                     var value = ASPxWebControl.Field(row, c.FieldName);
-                    string text = grid.DisplayText(c, row, i);
                     bool number = value is decimal || value is double || value is float || value is int || value is long || value is short;
-                    return number && text == ASPxWebControl.Str(value) ? value : (object)text;
+                    return number && numbers ? value : grid.DisplayText(c, row, i);
                 }).ToArray());
             }
             if (grid.TotalSummary.Count > 0) lines.Add(columns.Select(c => (object)string.Join(" ", grid.TotalTexts(c))).ToArray());
@@ -51,7 +50,7 @@ namespace DevExpress.Web
         public void WritePdfToResponse(string fileName)
         {
             int titleLines;
-            var lines = Table(fileName, out titleLines);
+            var lines = Table(fileName, false, out titleLines);
             int count = Math.Max(1, lines[titleLines].Length);
             var stream = new MemoryStream();
             var document = new Document(count > 6 ? PageSize.A4.Rotate() : PageSize.A4, 20, 20, 20, 20);
@@ -82,7 +81,7 @@ namespace DevExpress.Web
         void WriteSheet(IWorkbook book, string fileName, string contentType)
         {
             int titleLines;
-            var lines = Table(Path.GetFileNameWithoutExtension(fileName), out titleLines);
+            var lines = Table(Path.GetFileNameWithoutExtension(fileName), true, out titleLines);
             var sheet = book.CreateSheet("Sheet1");
             sheet.IsRightToLeft = true;
             for (int i = 0; i < lines.Count; i++)
