@@ -115,7 +115,7 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
         var web = new Web(app);
         web.SignIn(url: "/pages/report_bills.aspx?t=1");
         string row = Regex.Match(web.Html, $"data-i=\"(\\d+)\" data-k=\"{id}\"").Groups[1].Value;
-        web.Callback(List, "FOCUS|" + row);   // the row clicked: the grid's state holds it
+        web.Callback(List, "REFRESH", (List, "{\"f\":" + row + "}"));   // the row clicked: the grid's state holds it
         return web;
     }
 

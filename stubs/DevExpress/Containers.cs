@@ -1,5 +1,5 @@
 // Stand-in for DevExpress ASP.NET controls: own code written from the project's callers, not the vendor's.
-// Containers, button, hidden field, upload, pager and hint. Markup:
+// Containers, button, hidden field, upload and hint. Markup:
 //   <dx:ASPxPanel ID="p" runat="server"><PanelCollection><dx:PanelContent runat="server"> controls </dx:PanelContent></PanelCollection></dx:ASPxPanel>
 //   <dx:ASPxCallbackPanel ID="cp" runat="server" ClientInstanceName="cp" OnCallback="..">
 //     <ClientSideEvents EndCallback="function(s, e) { if (s.cp_redirect) location = s.cp_redirect_url; }" />
@@ -9,13 +9,12 @@
 //     <ContentCollection><dx:PopupControlContentControl runat="server"> controls </dx:PopupControlContentControl></ContentCollection>
 //   </dx:ASPxPopupControl>        (client pc.Show() / pc.Hide())
 //   <dx:ASPxButton ID="b" runat="server" Text=".." AutoPostBack="true" UseSubmitBehavior="true" CausesValidation="false"
-//       CommandName=".." CommandArgument=".." OnClick=".." OnCommand=".." />   (AutoPostBack="false": client Click only)
+//       OnClick=".." OnCommand=".." />   (AutoPostBack="false": client Click only)
 //   <dx:ASPxHiddenField ID="hf" runat="server" ClientInstanceName="hf" />   (posts its pairs as JSON under UniqueID)
 //   <dx:ASPxUploadControl ID="up" runat="server" ClientInstanceName="up" ShowUploadButton="true" OnFileUploadComplete=".."
 //       ><ClientSideEvents FileUploadComplete="function(s, e) { e.callbackData ... }" /></dx:ASPxUploadControl>
 //     (up.Upload() posts the form as multipart with the file under UniqueID, __CALLBACKID = UniqueID and
 //      __CALLBACKPARAM = "U"; the answer is {d: CallbackData, ok: IsValid, t: ErrorText})
-//   <dx:ASPxPager ID="pg" runat="server" ItemCount="100" ItemsPerPage="10" OnPageIndexChanged=".." />  (posts back "P|index")
 //   <dx:ASPxHint ID="h" runat="server" TargetSelector=".qty" Content=".." />   (the content is the title of the targets)
 using System;
 using System.Collections.Generic;
@@ -123,8 +122,6 @@ namespace DevExpress.Web
         public bool AutoPostBack { get { return (bool?)ViewState["ap"] ?? true; } set { ViewState["ap"] = value; } }
         public bool UseSubmitBehavior { get { return (bool?)ViewState["sb"] ?? true; } set { ViewState["sb"] = value; } }
         public bool CausesValidation { get; set; } = true;
-        public string CommandName { get; set; }
-        public string CommandArgument { get; set; }
 
         public event EventHandler Click;
         public event CommandEventHandler Command;
@@ -145,7 +142,7 @@ namespace DevExpress.Web
         {
             if (CausesValidation) Page.Validate();
             Click?.Invoke(this, EventArgs.Empty);
-            Command?.Invoke(this, new CommandEventArgs(CommandName, CommandArgument));
+            Command?.Invoke(this, new CommandEventArgs("", null));
         }
     }
 
@@ -187,16 +184,6 @@ namespace DevExpress.Web
 
         public string FileName { get { return file == null ? "" : Path.GetFileName(file.FileName); } }
         public long ContentLength { get { return file == null ? 0 : file.ContentLength; } }
-        public byte[] FileBytes
-        {
-            get
-            {
-                var bytes = new byte[ContentLength];
-                file.InputStream.Position = 0;
-                file.InputStream.Read(bytes, 0, bytes.Length);
-                return bytes;
-            }
-        }
         public void SaveAs(string fileName) { file.SaveAs(fileName); }
     }
 
@@ -207,28 +194,6 @@ namespace DevExpress.Web
         public string CallbackData { get; set; }
         public bool IsValid { get; set; } = true;
         public string ErrorText { get; set; }
-    }
-
-    public class ASPxPager : ASPxWebControl, IPostBackEventHandler
-    {
-        public int ItemCount { get; set; }
-        public int ItemsPerPage { get; set; } = 10;
-        public int PageIndex { get { return (int?)ViewState["p"] ?? 0; } set { ViewState["p"] = value; } }
-        public event EventHandler PageIndexChanged;
-
-        protected override void RenderContents(HtmlTextWriter w)
-        {
-            int pages = Math.Max(1, (ItemCount + ItemsPerPage - 1) / Math.Max(1, ItemsPerPage));
-            for (int i = 0; i < pages; i++)
-                w.Write(i == PageIndex ? "<b>" + (i + 1) + "</b> "
-                    : "<a href=\"javascript:" + HttpUtility.HtmlAttributeEncode(Page.ClientScript.GetPostBackEventReference(this, "P|" + i)) + "\">" + (i + 1) + "</a> ");
-        }
-
-        void IPostBackEventHandler.RaisePostBackEvent(string argument)
-        {
-            PageIndex = int.Parse(argument.Substring(2));
-            PageIndexChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     public class ASPxHint : ASPxWebControl

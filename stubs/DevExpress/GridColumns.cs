@@ -265,9 +265,9 @@ namespace DevExpress.Web
         internal GridViewDetailRowTemplateContainer(ASPxGridView grid, int visibleIndex, object dataItem) : base(grid, visibleIndex, dataItem) { }
     }
 
-    public enum GridViewEditingMode { Inline, EditForm, PopupEditForm, EditFormAndDisplayRow, Batch }
+    public enum GridViewEditingMode { EditForm, Batch }
     public enum GridViewPagerMode { ShowPager, ShowAllRecords }
-    public enum GridViewDetailRowButtonState { Default, Visible, Hidden }
+    public enum GridViewDetailRowButtonState { Default, Hidden }
 
     public class GridViewEditingSettings { public GridViewEditingMode Mode { get; set; } }
 
@@ -280,7 +280,6 @@ namespace DevExpress.Web
     public class GridViewBehaviorSettings
     {
         public bool AllowFocusedRow { get; set; }
-        public bool ProcessFocusedRowChangedOnServer { get; set; }
     }
 
     public class GridViewDetailSettings { public bool ShowDetailRow { get; set; } }

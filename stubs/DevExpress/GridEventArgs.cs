@@ -160,7 +160,7 @@ namespace DevExpress.Web.Data
 
 namespace DevExpress.Data
 {
-    public enum SummaryItemType { Sum, Min, Max, Count, Custom, Average, None }
+    public enum SummaryItemType { Sum, Custom }
 
     public enum CustomSummaryProcess { Start, Calculate, Finalize }
 
@@ -176,8 +176,8 @@ namespace DevExpress.Data
     }
 }
 
-namespace DevExpress.Export { public enum ExportType { DataAware, WYSIWYG } }
-namespace DevExpress.Export.Xl { public enum XlCellFormatting { Default } }
-namespace DevExpress.XtraPrinting { public enum TextExportMode { Value, Text } }
-namespace DevExpress.XtraGrid.Export { public enum ExportFormat { Pdf, Xls, Xlsx } }
-namespace DevExpress.Web.Internal { public enum RenderMode { Default } }
+namespace DevExpress.Export { public enum ExportType { } }
+namespace DevExpress.Export.Xl { public enum XlCellFormatting { } }
+namespace DevExpress.XtraPrinting { public enum TextExportMode { } }
+namespace DevExpress.XtraGrid.Export { public enum ExportFormat { } }
+namespace DevExpress.Web.Internal { public enum RenderMode { } }

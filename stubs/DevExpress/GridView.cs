@@ -22,7 +22,7 @@
 //     <FormatConditions><dx:GridViewFormatConditionHighlight FieldName="f5" Expression="[f5] = 1" ApplyToRow="true" /></FormatConditions>
 //     <Templates><DetailRow> controls (e.g. a detail grid) </DetailRow></Templates>
 //     <SettingsDetail ShowDetailRow="true" />  <SettingsEditing Mode="Batch" />  <SettingsPager PageSize="10" Mode="ShowPager" />
-//     <SettingsBehavior AllowFocusedRow="true" ProcessFocusedRowChangedOnServer="false" />  <Settings ShowFooter="true" />
+//     <SettingsBehavior AllowFocusedRow="true" />  <Settings ShowFooter="true" />
 //     <SettingsDataSecurity AllowInsert="true" AllowEdit="true" AllowDelete="true" />
 //     <ClientSideEvents EndCallback=".." RowDblClick=".." FocusedRowChanged=".." ToolbarItemClick=".." />
 //   </dx:ASPxGridView>
@@ -48,7 +48,7 @@
 //                        it sets Handled, each row goes through the single-row path. Validation errors answer
 //                        {v: messages, p: JSProperties} and keep the client's edits. Server UpdateEdit() in batch
 //                        mode applies the "b" of the posted state.
-//   FOCUS|<index>       FocusedRowChanged    PAGE|<index>    TOOLBAR|<item name>: ToolbarItemClick
+//   PAGE|<index>    TOOLBAR|<item name>: ToolbarItemClick
 //   EXPAND|<key>  COLLAPSE|<key>: detail row, DetailRowExpandedChanged    EXPANDALL  COLLAPSEALL: group rows
 //   anything else (the client's Refresh() sends REFRESH) only renders the grid anew
 // A callback answers {h: the grid's new HTML} (its script carries JSProperties, copied onto the client object
@@ -128,8 +128,6 @@ namespace DevExpress.Web
         public event EventHandler<CustomSummaryEventArgs> CustomSummaryCalculate;
         public event EventHandler<ASPxGridViewToolbarItemClickEventArgs> ToolbarItemClick;
         public event EventHandler<ASPxGridViewTableRowEventArgs> HtmlRowCreated;
-        public event EventHandler<ASPxGridViewTableRowEventArgs> HtmlRowPrepared;
-        public event EventHandler<ASPxGridViewTableDataCellEventArgs> HtmlDataCellPrepared;
         public event EventHandler<ASPxGridViewDetailRowButtonEventArgs> DetailRowGetButtonVisibility;
         public event EventHandler<ASPxGridViewDetailRowEventArgs> DetailRowExpandedChanged;
         public event EventHandler<ASPxParseValueEventArgs> ParseValue;
@@ -450,11 +448,7 @@ namespace DevExpress.Web
             var values = list.Select(r => Field(r, item.FieldName)).Where(v => v != null).ToList();
             switch (item.SummaryType)
             {
-                case SummaryItemType.Count: return list.Count;
                 case SummaryItemType.Sum: return values.Sum(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture));
-                case SummaryItemType.Average: return values.Count == 0 ? (object)null : values.Average(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture));
-                case SummaryItemType.Min: return values.OrderBy(v => v).FirstOrDefault();
-                case SummaryItemType.Max: return values.OrderBy(v => v).LastOrDefault();
                 case SummaryItemType.Custom:
                     var args = new CustomSummaryEventArgs(group);
                     CustomSummaryCalculate?.Invoke(this, args);
@@ -544,7 +538,6 @@ namespace DevExpress.Web
                     if (row != null) Delete(Keys(row), ColumnValues(row));
                     break;
                 case "BATCH": ApplyBatch(p); break;
-                case "FOCUS": focused = int.Parse(p); FocusedRowChanged?.Invoke(this, EventArgs.Empty); break;
                 case "PAGE": PageIndex = int.Parse(p); break;
                 case "TOOLBAR":
                     var item = toolbars.Select(t => t.Items.FindByName(p)).FirstOrDefault(i => i != null);
@@ -665,8 +658,6 @@ namespace DevExpress.Web
         protected override void AddClientProperties(Dictionary<string, object> props)
         {
             props["batch"] = Batch;
-            props["afr"] = SettingsBehavior.AllowFocusedRow;
-            props["pfs"] = SettingsBehavior.ProcessFocusedRowChangedOnServer;
         }
 
         internal string StateJson()
@@ -809,7 +800,6 @@ namespace DevExpress.Web
         {
             string key = row == null ? null : KeyString(row);
             bool editing = vi == -1 || (!isNew && editKey != null && editKey == key);
-            if (row != null) HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(KeyValue(row)));
             w.AddAttribute("data-i", vi.ToString());
             if (key != null) w.AddAttribute("data-k", key);
             if (vi == -2) w.AddAttribute("hidden", "hidden");
@@ -829,7 +819,6 @@ namespace DevExpress.Web
                 var data = c as GridViewDataColumn;
                 if (data == null) { w.Write("<td>" + CommandCell((GridViewCommandColumn)c, editing, vi == -2) + "</td>"); continue; }
                 object value = defaults != null ? defaults[data.FieldName] : Field(row, data.FieldName);
-                if (row != null) HtmlDataCellPrepared?.Invoke(this, new ASPxGridViewTableDataCellEventArgs());
                 foreach (var f in formatConditions.OfType<GridViewFormatConditionHighlight>().Where(f => !f.ApplyToRow && f.FieldName == data.FieldName && highlights != null && highlights[f].Contains(row)))
                     f.RowStyle.AddAttributesToRender(w);
                 w.RenderBeginTag(HtmlTextWriterTag.Td);
@@ -903,8 +892,8 @@ namespace DevExpress.Web
 
     // The same data, state and commands as ASPxGridView, each record shown as a column. Markup:
     //   <dx:ASPxVerticalGrid ID="vg" runat="server" DataSourceID="ds" KeyFieldName="id" OnRecordUpdating=".."
-    //       OnBeforePerformDataSelect=".."><Rows><dx:VerticalGridDataRow FieldName=".." Caption=".." />
-    //       <dx:VerticalGridCheckRow FieldName=".." /></Rows><SettingsEditing Mode="Batch" /></dx:ASPxVerticalGrid>
+    //       OnBeforePerformDataSelect=".."><Rows><dx:VerticalGridDataRow FieldName=".." Caption=".." /></Rows>
+    //       <SettingsEditing Mode="Batch" /></dx:ASPxVerticalGrid>
     public class ASPxVerticalGrid : ASPxGridView
     {
         [PersistenceMode(PersistenceMode.InnerProperty)] public GridViewColumnCollection Rows { get { return Columns; } }
@@ -936,8 +925,6 @@ namespace DevExpress.Web
     }
 
     public class VerticalGridDataRow : GridViewDataColumn { }
-
-    public class VerticalGridCheckRow : GridViewDataCheckColumn { }
 
     public class GridViewDetailRows
     {

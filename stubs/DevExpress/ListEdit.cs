@@ -195,7 +195,7 @@ namespace DevExpress.Web
             if (!int.TryParse(parts.Length > 3 ? parts[3] : "", out end)) end = int.MaxValue;
             if (ItemsRequestedByFilterCondition != null)
             {
-                ItemsRequestedByFilterCondition(this, new ListEditItemsRequestedByFilterConditionEventArgs(filter, begin, end));
+                ItemsRequestedByFilterCondition(this, new ListEditItemsRequestedByFilterConditionEventArgs(filter));
                 answer = Items.ToList();
                 return;
             }
@@ -260,13 +260,8 @@ namespace DevExpress.Web
 
     public class ListEditItemsRequestedByFilterConditionEventArgs : EventArgs
     {
-        public ListEditItemsRequestedByFilterConditionEventArgs(string filter, int beginIndex, int endIndex)
-        {
-            Filter = filter; BeginIndex = beginIndex; EndIndex = endIndex;
-        }
+        public ListEditItemsRequestedByFilterConditionEventArgs(string filter) { Filter = filter; }
         public string Filter { get; private set; }
-        public int BeginIndex { get; private set; }
-        public int EndIndex { get; private set; }
     }
 
     public class ListEditItemRequestedByValueEventArgs : EventArgs

@@ -4,7 +4,7 @@
 //       OnItemDataBound=".." OnItemClick="..">
 //     <Items><dx:MenuItem Name=".." Text=".." NavigateUrl=".."><Items>..sub items..</Items></dx:MenuItem></Items>
 //   </dx:ASPxMenu>
-//   <dx:BootstrapMenu ...> the same with <dx:BootstrapMenuItem .../> (tag prefix registered for DevExpress.Web.Bootstrap)
+//   <dx:BootstrapMenu ...> the same (tag prefix registered for DevExpress.Web.Bootstrap)
 // A hierarchical data source (XmlDataSource, SiteMapDataSource) gives nested items, any other data source flat
 // ones; a DataSourceID menu binds once a request, raising ItemDataBound for each item. An item without
 // NavigateUrl posts back "I|<index path, e.g. 0.2>" and raises ItemClick (client ItemClick may set
@@ -100,7 +100,6 @@ namespace DevExpress.Web
         public string NavigateUrlField { get; set; } = "NavigateUrl";
         public string NameField { get; set; } = "Name";
 
-        protected abstract MenuItem CreateItem();
         protected abstract void RaiseItemDataBound(MenuItem item);
         protected abstract void RaiseItemClick(MenuItem item);
         protected abstract bool HasItemClick { get; }
@@ -129,7 +128,7 @@ namespace DevExpress.Web
 
         MenuItem BindItem(object row)
         {
-            var item = CreateItem();
+            var item = new MenuItem();
             item.Text = Str(Value(row, TextField));
             item.NavigateUrl = Str(Value(row, NavigateUrlField));
             item.Name = Str(Value(row, NameField));
@@ -170,7 +169,6 @@ namespace DevExpress.Web
         public event EventHandler<MenuItemEventArgs> ItemDataBound;
         public event EventHandler<MenuItemEventArgs> ItemClick;
 
-        protected override MenuItem CreateItem() { return new MenuItem(); }
         protected override void RaiseItemDataBound(MenuItem item) { ItemDataBound?.Invoke(this, new MenuItemEventArgs(item)); }
         protected override void RaiseItemClick(MenuItem item) { ItemClick?.Invoke(this, new MenuItemEventArgs(item)); }
         protected override bool HasItemClick { get { return ItemClick != null; } }
@@ -250,14 +248,11 @@ namespace DevExpress.Web
 
 namespace DevExpress.Web.Bootstrap
 {
-    public class BootstrapMenuItem : DevExpress.Web.MenuItem { }
-
     public class BootstrapMenu : DevExpress.Web.ASPxMenuBase
     {
         public event EventHandler<BootstrapMenuItemEventArgs> ItemDataBound;
         public event EventHandler<BootstrapMenuItemEventArgs> ItemClick;
 
-        protected override DevExpress.Web.MenuItem CreateItem() { return new BootstrapMenuItem(); }
         protected override void RaiseItemDataBound(DevExpress.Web.MenuItem item) { ItemDataBound?.Invoke(this, new BootstrapMenuItemEventArgs(item)); }
         protected override void RaiseItemClick(DevExpress.Web.MenuItem item) { ItemClick?.Invoke(this, new BootstrapMenuItemEventArgs(item)); }
         protected override bool HasItemClick { get { return ItemClick != null; } }

@@ -237,7 +237,6 @@ var dx = window.dx || (function () {
       if (i == o.GetFocusedRowIndex()) return;
       o.SetFocusedRowIndex(i);
       fire(o, 'FocusedRowChanged');
-      if (o.pfs) callback(o, 'FOCUS|' + i);
     });
     on(o, 'tr[data-k],td[data-k]', 'dblclick', function (n) { fire(o, 'RowDblClick', { visibleIndex: +n.getAttribute('data-i') }); });
     on(o, 'button[data-item]', 'click', function (n) {
