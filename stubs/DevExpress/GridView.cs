@@ -22,7 +22,7 @@
 //     <FormatConditions><dx:GridViewFormatConditionHighlight FieldName="f5" Expression="[f5] = 1" ApplyToRow="true" /></FormatConditions>
 //     <Templates><DetailRow> controls (e.g. a detail grid) </DetailRow></Templates>
 //     <SettingsDetail ShowDetailRow="true" />  <SettingsEditing Mode="Batch" />  <SettingsPager PageSize="10" Mode="ShowPager" />
-//     <SettingsBehavior AllowFocusedRow="true" ProcessFocusedRowChangedOnServer="false" />  <Settings ShowFooter="true" />
+//     <SettingsBehavior AllowFocusedRow="true" />  <Settings ShowFooter="true" />
 //     <SettingsDataSecurity AllowInsert="true" AllowEdit="true" AllowDelete="true" />
 //     <ClientSideEvents EndCallback=".." RowDblClick=".." FocusedRowChanged=".." ToolbarItemClick=".." />
 //   </dx:ASPxGridView>
@@ -31,7 +31,10 @@
 //
 // State: the grid posts a hidden field named UniqueID holding JSON
 //   {"f": focused visible index, "p": page index, "e": key of the row being edited, "n": true while adding a row,
-//    "x": [keys of expanded detail rows], "g": true when groups are collapsed, "b": pending batch (see BATCH)}
+//    "x": [keys of expanded detail rows], "g": true when groups are collapsed, "b": pending batch (see BATCH),
+//    "c": [Visible, Caption of each column], "q": [the values of the data source's plain parameters the rows were selected with]}
+// The grid's own callbacks and postbacks select with the "q" values, so they find the rows the user saw (DevExpress keeps them in
+// its callback state) when code set those parameters in another control's callback.
 // Commands, as __CALLBACKPARAM of a callback to UniqueID or as __EVENTARGUMENT of a postback to it:
 //   CUSTOMCALLBACK|<p>  CustomCallback with e.Parameters = p
 //   ADDNEWROW           InitNewRow, the new row's editors are shown
@@ -45,7 +48,7 @@
 //                        it sets Handled, each row goes through the single-row path. Validation errors answer
 //                        {v: messages, p: JSProperties} and keep the client's edits. Server UpdateEdit() in batch
 //                        mode applies the "b" of the posted state.
-//   FOCUS|<index>       FocusedRowChanged    PAGE|<index>    TOOLBAR|<item name>: ToolbarItemClick
+//   PAGE|<index>    TOOLBAR|<item name>: ToolbarItemClick
 //   EXPAND|<key>  COLLAPSE|<key>: detail row, DetailRowExpandedChanged    EXPANDALL  COLLAPSEALL: group rows
 //   anything else (the client's Refresh() sends REFRESH) only renders the grid anew
 // A callback answers {h: the grid's new HTML} (its script carries JSProperties, copied onto the client object
@@ -61,6 +64,7 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using DevExpress.Data;
 using DevExpress.Web.Data;
 
@@ -78,6 +82,7 @@ namespace DevExpress.Web
         int? focused;
         int pageIndex;
         string editKey, postedSession, batch, batchErrors;
+        string[] selectedWith;
         bool isNew, groupsCollapsed, loaded, creating;
         List<string> expanded = new List<string>();
         List<object> rows;
@@ -123,8 +128,6 @@ namespace DevExpress.Web
         public event EventHandler<CustomSummaryEventArgs> CustomSummaryCalculate;
         public event EventHandler<ASPxGridViewToolbarItemClickEventArgs> ToolbarItemClick;
         public event EventHandler<ASPxGridViewTableRowEventArgs> HtmlRowCreated;
-        public event EventHandler<ASPxGridViewTableRowEventArgs> HtmlRowPrepared;
-        public event EventHandler<ASPxGridViewTableDataCellEventArgs> HtmlDataCellPrepared;
         public event EventHandler<ASPxGridViewDetailRowButtonEventArgs> DetailRowGetButtonVisibility;
         public event EventHandler<ASPxGridViewDetailRowEventArgs> DetailRowExpandedChanged;
         public event EventHandler<ASPxParseValueEventArgs> ParseValue;
@@ -142,6 +145,7 @@ namespace DevExpress.Web
                 BeforePerformDataSelect?.Invoke(this, EventArgs.Empty);
                 OnDataBinding(EventArgs.Empty);
                 var data = SelectData(this, DataSource, DataSourceID);
+                selectedWith = SelectParameters?.Cast<Parameter>().Select(p => p.GetType() == typeof(Parameter) ? p.DefaultValue : null).ToArray();
                 table = (data as DataView)?.Table;
                 if (columns.Count == 0 && table != null)
                     foreach (DataColumn c in table.Columns) columns.Add(new GridViewDataTextColumn { FieldName = c.ColumnName });
@@ -167,6 +171,11 @@ namespace DevExpress.Web
         void Reset()
         {
             if (!creating) ChildControlsCreated = false;
+        }
+
+        ParameterCollection SelectParameters
+        {
+            get { return DataSource == null && !string.IsNullOrEmpty(DataSourceID) ? (FindNear(this, DataSourceID) as SqlDataSource)?.SelectParameters : null; }
         }
 
         string[] KeyFields { get { return (KeyFieldName ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries); } }
@@ -439,11 +448,7 @@ namespace DevExpress.Web
             var values = list.Select(r => Field(r, item.FieldName)).Where(v => v != null).ToList();
             switch (item.SummaryType)
             {
-                case SummaryItemType.Count: return list.Count;
                 case SummaryItemType.Sum: return values.Sum(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture));
-                case SummaryItemType.Average: return values.Count == 0 ? (object)null : values.Average(v => Convert.ToDecimal(v, CultureInfo.InvariantCulture));
-                case SummaryItemType.Min: return values.OrderBy(v => v).FirstOrDefault();
-                case SummaryItemType.Max: return values.OrderBy(v => v).LastOrDefault();
                 case SummaryItemType.Custom:
                     var args = new CustomSummaryEventArgs(group);
                     CustomSummaryCalculate?.Invoke(this, args);
@@ -496,6 +501,11 @@ namespace DevExpress.Web
             var b = get("b");
             batch = b == null ? null : Json(b);
             postedSession = EditSession;
+            LoadItems(GridViewColumnCollection.All(columns), get("c"), 2, (c, v) => { c.Visible = (bool)v[0]; c.Caption = (string)v[1]; });
+            var q = get("q") as object[];
+            var parameters = SelectParameters;
+            if (q != null && parameters != null && (IsCallback || form["__EVENTTARGET"] == UniqueID))
+                for (int i = 0; i < q.Length && i < parameters.Count; i++) if (q[i] != null) parameters[i].DefaultValue = (string)q[i];
             return false;
         }
 
@@ -528,7 +538,6 @@ namespace DevExpress.Web
                     if (row != null) Delete(Keys(row), ColumnValues(row));
                     break;
                 case "BATCH": ApplyBatch(p); break;
-                case "FOCUS": focused = int.Parse(p); FocusedRowChanged?.Invoke(this, EventArgs.Empty); break;
                 case "PAGE": PageIndex = int.Parse(p); break;
                 case "TOOLBAR":
                     var item = toolbars.Select(t => t.Items.FindByName(p)).FirstOrDefault(i => i != null);
@@ -565,10 +574,11 @@ namespace DevExpress.Web
         protected override void CreateChildControls()
         {
             creating = true;
-            Controls.Clear();
-            containers.Clear();
+            // the toolbar templates are made once, so their editors keep what was posted when the grid binds again
+            foreach (var k in containers.Keys.Where(k => !k.StartsWith("TB")).ToList()) containers.Remove(k);
+            foreach (var c in Controls.Cast<Control>().Except(containers.Values).ToList()) Controls.Remove(c);
             int n = 0;
-            foreach (var item in toolbars.SelectMany(t => AllItems(t.Items)).OfType<GridViewToolbarItem>().Where(i => i.Template != null))
+            if (containers.Count == 0) foreach (var item in toolbars.SelectMany(t => AllItems(t.Items)).OfType<GridViewToolbarItem>().Where(i => i.Template != null))
                 AddContainer("TB" + n++, new Control(), item.Template);
             var dataColumns = DataColumns.ToList();
             foreach (int vi in PageRows)
@@ -629,10 +639,9 @@ namespace DevExpress.Web
             }
         }
 
-        // ---- settings that code changes on the first request are kept in ViewState
+        // ---- settings that code changes on the first request are kept in ViewState (the columns in the grid state)
         protected override object SaveViewState()
         {
-            ViewState["cols"] = SaveItems(GridViewColumnCollection.All(columns), c => new object[] { c.Visible, c.Caption });
             ViewState["items"] = SaveItems(toolbars.SelectMany(t => AllItems(t.Items)), i => new object[] { i.Visible, i.ClientVisible, i.Text });
             ViewState["sec"] = new object[] { SettingsDataSecurity.AllowInsert, SettingsDataSecurity.AllowEdit, SettingsDataSecurity.AllowDelete };
             return base.SaveViewState();
@@ -641,7 +650,6 @@ namespace DevExpress.Web
         protected override void LoadViewState(object state)
         {
             base.LoadViewState(state);
-            LoadItems(GridViewColumnCollection.All(columns), ViewState["cols"], 2, (c, v) => { c.Visible = (bool)v[0]; c.Caption = (string)v[1]; });
             LoadItems(toolbars.SelectMany(t => AllItems(t.Items)), ViewState["items"], 3, (i, v) => { i.Visible = (bool)v[0]; i.ClientVisible = (bool)v[1]; i.Text = (string)v[2]; });
             LoadItems(new[] { SettingsDataSecurity }, ViewState["sec"], 3, (s, v) => { s.AllowInsert = (bool)v[0]; s.AllowEdit = (bool)v[1]; s.AllowDelete = (bool)v[2]; });
         }
@@ -650,14 +658,13 @@ namespace DevExpress.Web
         protected override void AddClientProperties(Dictionary<string, object> props)
         {
             props["batch"] = Batch;
-            props["afr"] = SettingsBehavior.AllowFocusedRow;
-            props["pfs"] = SettingsBehavior.ProcessFocusedRowChangedOnServer;
         }
 
         internal string StateJson()
         {
             return Json(new Dictionary<string, object> {
-                { "f", FocusedRowIndex }, { "p", PageIndex }, { "e", editKey }, { "n", isNew }, { "x", expanded }, { "g", groupsCollapsed }, { "b", null } });
+                { "f", FocusedRowIndex }, { "p", PageIndex }, { "e", editKey }, { "n", isNew }, { "x", expanded }, { "g", groupsCollapsed }, { "b", null },
+                { "c", SaveItems(GridViewColumnCollection.All(columns), c => new object[] { c.Visible, c.Caption }) }, { "q", selectedWith } });
         }
 
         protected override void RenderContents(HtmlTextWriter w)
@@ -710,6 +717,7 @@ namespace DevExpress.Web
                 w.Write("</tr>");
             }
             w.RenderEndTag();
+            if (Batch) w.Write("<div>" + CommandLink("update", "حفظ التغييرات") + CommandLink("cancel", "إلغاء التغييرات") + "</div>");   // the status bar
             if (PageCount > 1)
             {
                 w.Write("<div>");
@@ -792,7 +800,6 @@ namespace DevExpress.Web
         {
             string key = row == null ? null : KeyString(row);
             bool editing = vi == -1 || (!isNew && editKey != null && editKey == key);
-            if (row != null) HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(KeyValue(row)));
             w.AddAttribute("data-i", vi.ToString());
             if (key != null) w.AddAttribute("data-k", key);
             if (vi == -2) w.AddAttribute("hidden", "hidden");
@@ -812,7 +819,6 @@ namespace DevExpress.Web
                 var data = c as GridViewDataColumn;
                 if (data == null) { w.Write("<td>" + CommandCell((GridViewCommandColumn)c, editing, vi == -2) + "</td>"); continue; }
                 object value = defaults != null ? defaults[data.FieldName] : Field(row, data.FieldName);
-                if (row != null) HtmlDataCellPrepared?.Invoke(this, new ASPxGridViewTableDataCellEventArgs());
                 foreach (var f in formatConditions.OfType<GridViewFormatConditionHighlight>().Where(f => !f.ApplyToRow && f.FieldName == data.FieldName && highlights != null && highlights[f].Contains(row)))
                     f.RowStyle.AddAttributesToRender(w);
                 w.RenderBeginTag(HtmlTextWriterTag.Td);
@@ -829,6 +835,8 @@ namespace DevExpress.Web
                 w.RenderEndTag();
             }
             w.RenderEndTag();
+            if (editing && !leaves.Any(c => c is GridViewCommandColumn))   // the edit form's own Update / Cancel
+                w.Write("<tr><td colspan=\"" + (leaves.Count + (detail ? 1 : 0)) + "\">" + CommandCell(null, true, false) + "</td></tr>");
         }
 
         string CommandCell(GridViewCommandColumn c, bool editing, bool template)
@@ -884,8 +892,8 @@ namespace DevExpress.Web
 
     // The same data, state and commands as ASPxGridView, each record shown as a column. Markup:
     //   <dx:ASPxVerticalGrid ID="vg" runat="server" DataSourceID="ds" KeyFieldName="id" OnRecordUpdating=".."
-    //       OnBeforePerformDataSelect=".."><Rows><dx:VerticalGridDataRow FieldName=".." Caption=".." />
-    //       <dx:VerticalGridCheckRow FieldName=".." /></Rows><SettingsEditing Mode="Batch" /></dx:ASPxVerticalGrid>
+    //       OnBeforePerformDataSelect=".."><Rows><dx:VerticalGridDataRow FieldName=".." Caption=".." /></Rows>
+    //       <SettingsEditing Mode="Batch" /></dx:ASPxVerticalGrid>
     public class ASPxVerticalGrid : ASPxGridView
     {
         [PersistenceMode(PersistenceMode.InnerProperty)] public GridViewColumnCollection Rows { get { return Columns; } }
@@ -917,8 +925,6 @@ namespace DevExpress.Web
     }
 
     public class VerticalGridDataRow : GridViewDataColumn { }
-
-    public class VerticalGridCheckRow : GridViewDataCheckColumn { }
 
     public class GridViewDetailRows
     {

@@ -41,11 +41,12 @@ var dx = window.dx || (function () {
     scripts.forEach(function (s) { (0, eval)(s.text); });
   }
 
-  // Binds the nodes of this control, not those of the controls inside it.
+  // Handles the event on the nodes of this control (also those added later, e.g. new batch rows), not those of the controls inside it.
   function on(o, sel, type, f) {
     var root = el(o);
-    [].forEach.call(root.querySelectorAll(sel), function (n) {
-      if (n.closest('[data-dx]') === root) n.addEventListener(type, function (ev) { f(n, ev); });
+    root.addEventListener(type, function (ev) {
+      var n = ev.target.closest && ev.target.closest(sel);
+      if (n && n.closest('[data-dx]') === root) f(n, ev);
     });
   }
 
@@ -99,14 +100,14 @@ var dx = window.dx || (function () {
     // upload control
     Upload: function () {
       var o = this;
-      callback(o, 'U', function (r) { fire(o, 'FileUploadComplete', { callbackData: r.d, isValid: r.v, errorText: r.t }); });
+      callback(o, 'U', function (r) { fire(o, 'FileUploadComplete', { callbackData: r.d, isValid: r.ok, errorText: r.t }); });
     },
     // grid
     AddNewRow: function () {
       if (!this.batch) { callback(this, 'ADDNEWROW'); return; }
       var tpl = q(this, '[data-i="-2"]'), row = tpl.cloneNode(true);
       row.hidden = false;
-      row.setAttribute('data-i', 'n');
+      row.setAttribute('data-i', 'n' + (this.added = (this.added || 0) + 1));
       row.setAttribute('data-new', '1');
       tpl.parentNode.insertBefore(row, tpl.nextSibling);
       bindBatch(this, row);
@@ -153,7 +154,8 @@ var dx = window.dx || (function () {
     });
   }
 
-  // Batch editing: each input keeps its first value (data-o); changed ones make the batch of the grid state.
+  // Batch editing: each input keeps its first value (data-o); the batch of the grid state holds the changed values of new rows
+  // and every value of a row with a changed one.
   function bindBatch(o, root) {
     [].forEach.call(root.querySelectorAll('[data-f]'), function (i) {
       i.setAttribute('data-o', value(i));
@@ -164,15 +166,16 @@ var dx = window.dx || (function () {
   function value(i) { return i.type == 'checkbox' ? (i.checked ? '1' : '0') : i.value; }
 
   function batch(o) {
-    var b = { insert: [], update: [], delete: o.deleted || [] }, updates = {};
-    [].forEach.call(el(o).querySelectorAll('[data-new]'), function (r) { r.values = {}; b.insert.push(r.values); });
-    [].forEach.call(el(o).querySelectorAll('[data-f]'), function (i) {
-      var r = i.closest('[data-new],[data-k]');
-      if (!r || value(i) == i.getAttribute('data-o')) return;
-      if (r.values) { r.values[i.getAttribute('data-f')] = value(i); return; }
-      var k = r.getAttribute('data-k');
-      if (!updates[k]) b.update.push(updates[k] = { key: k, values: {} });
-      updates[k].values[i.getAttribute('data-f')] = value(i);
+    var b = { insert: [], update: [], delete: o.deleted || [] };
+    [].forEach.call(el(o).querySelectorAll('[data-new],[data-k]'), function (r) {
+      var values = {}, isNew = r.hasAttribute('data-new'), changed = false;
+      if (r.closest('[data-dx]') !== el(o)) return;
+      [].forEach.call(r.querySelectorAll('[data-f]'), function (i) {
+        var same = value(i) == i.getAttribute('data-o');
+        changed = changed || !same;
+        if (!isNew || !same) values[i.getAttribute('data-f')] = value(i);
+      });
+      if (isNew) b.insert.push(values); else if (changed) b.update.push({ key: r.getAttribute('data-k'), values: values });
     });
     return b;
   }
@@ -228,12 +231,12 @@ var dx = window.dx || (function () {
 
   function bindGrid(o) {
     var cmd = { 'new': function () { o.AddNewRow(); }, update: function () { o.UpdateEdit(); }, cancel: function () { o.CancelEdit(); } };
+    o.deleted = [];
     on(o, 'tr[data-k],td[data-k]', 'click', function (n) {
       var i = +n.getAttribute('data-i');
       if (i == o.GetFocusedRowIndex()) return;
       o.SetFocusedRowIndex(i);
       fire(o, 'FocusedRowChanged');
-      if (o.pfs) callback(o, 'FOCUS|' + i);
     });
     on(o, 'tr[data-k],td[data-k]', 'dblclick', function (n) { fire(o, 'RowDblClick', { visibleIndex: +n.getAttribute('data-i') }); });
     on(o, 'button[data-item]', 'click', function (n) {
