@@ -1,6 +1,9 @@
 using System;
 using System.Data;
 using System.Data.Odbc;
+using System.Data.SqlTypes;
+using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 namespace DB
@@ -14,15 +17,30 @@ namespace DB
 
         public string conn_string;
 
+        // the statement with each {n} of sql, quoted or not, sent as a parameter holding args[n]; numbers are written in as they are
+        static OdbcCommand command(string sql, object[] args, OdbcConnection conn, OdbcTransaction tr = null)
+        {
+            OdbcCommand cmd = new OdbcCommand(null, conn, tr);
+            cmd.CommandText = args.Length == 0 ? sql : Regex.Replace(sql, @"'?\{(\d+)\}'?", m =>
+            {
+                object v = args[int.Parse(m.Groups[1].Value)];
+                if (v is int || v is long || v is double || v is decimal)
+                    return Convert.ToString(v, CultureInfo.InvariantCulture);
+                cmd.Parameters.AddWithValue("", v is INullable && ((INullable)v).IsNull ? DBNull.Value : v ?? "");
+                return "?";
+            });
+            return cmd;
+        }
+
         // first value of the first row; null when there is no row or the statement fails, "" for a NULL value
-        public string excute_query(string sql)
+        public string excute_query(string sql, params object[] args)
         {
             try
             {
                 using (OdbcConnection conn = new OdbcConnection(conn_string))
                 {
                     conn.Open();
-                    object o = new OdbcCommand(sql, conn).ExecuteScalar();
+                    object o = command(sql, args, conn).ExecuteScalar();
                     return o == null ? null : Convert.ToString(o);
                 }
             }
@@ -33,14 +51,14 @@ namespace DB
             }
         }
 
-        public int excute_query_update_del(string sql)
+        public int excute_query_update_del(string sql, params object[] args)
         {
             try
             {
                 using (OdbcConnection conn = new OdbcConnection(conn_string))
                 {
                     conn.Open();
-                    return excute_query_update_del_b(sql, conn);
+                    return excute_query_update_del_b(sql, conn, args);
                 }
             }
             catch (Exception ex)
@@ -50,11 +68,11 @@ namespace DB
             }
         }
 
-        public int excute_query_update_del_b(string sql, OdbcConnection conn)
+        public int excute_query_update_del_b(string sql, OdbcConnection conn, params object[] args)
         {
             try
             {
-                return new OdbcCommand(sql, conn).ExecuteNonQuery();
+                return command(sql, args, conn).ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -63,12 +81,12 @@ namespace DB
             }
         }
 
-        public DataTable Get_Data(string sql)
+        public DataTable Get_Data(string sql, params object[] args)
         {
             try
             {
                 DataTable dt = new DataTable();
-                new OdbcDataAdapter(sql, conn_string).Fill(dt);
+                new OdbcDataAdapter(command(sql, args, new OdbcConnection(conn_string))).Fill(dt);
                 return dt;
             }
             catch (Exception ex)
@@ -78,14 +96,14 @@ namespace DB
             }
         }
 
-        public int ExecuteTransaction(string[] sqls)
+        public int ExecuteTransaction(string[] sqls, params object[] args)
         {
             try
             {
                 using (OdbcConnection conn = new OdbcConnection(conn_string))
                 {
                     conn.Open();
-                    return ExecuteTransaction(sqls, conn);
+                    return ExecuteTransaction(sqls, conn, args);
                 }
             }
             catch (Exception ex)
@@ -95,15 +113,15 @@ namespace DB
             }
         }
 
-        // all statements or none; 1 when committed
-        public int ExecuteTransaction(string[] sqls, OdbcConnection conn)
+        // all statements (each with the same args) or none; 1 when committed
+        public int ExecuteTransaction(string[] sqls, OdbcConnection conn, params object[] args)
         {
             OdbcTransaction tr = conn.BeginTransaction();
             try
             {
                 foreach (string sql in sqls)
                     if (!string.IsNullOrEmpty(sql))
-                        new OdbcCommand(sql, conn, tr).ExecuteNonQuery();
+                        command(sql, args, conn, tr).ExecuteNonQuery();
                 tr.Commit();
                 return 1;
             }
