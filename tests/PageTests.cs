@@ -9,7 +9,7 @@ public class PageTests(App app)
     public void Each_page_opens_for_the_admin_and_sends_a_user_without_its_right_to_sign_in()
     {
         app.Scalar("insert into roles(id,name) values(90,'بلا صلاحيات') on conflict do nothing;" +
-            "insert into users(id,name,password,role_id,comp_id,br_id) values(90,'nobody','1',90,1,0) on conflict do nothing");
+            "insert into users(id,name,password,role_id,comp_id,br_id) values(90,'nobody',crypt('1',gen_salt('bf')),90,1,0) on conflict do nothing");
         var admin = new Web(app);
         admin.SignIn();
         var nobody = new Web(app);

@@ -22,7 +22,7 @@ public class ReportTests
         if (seeded) return;
         seeded = true;
         app.Scalar(@"insert into companies(id,name) values(12,'شركة التقارير'); insert into branches(id,name,comp_id) values(12,'فرع التقارير',12);
-insert into users(id,name,password,comp_id,br_id,role_id) values(12,'محاسب','1',12,12,0);
+insert into users(id,name,password,comp_id,br_id,role_id) values(12,'محاسب',crypt('1',gen_salt('bf')),12,12,0);
 insert into customers(id,name,acc_p_id,comp_id) values(-3,'الصندوق الرئيسي',211,12),(-5,'المبيعات',41,12),(-6,'ضريبة القيمة المضافة',222,12),
 (-13,'رصيد أول المدة',23,12),(-14,'المخزون',13,12);
 insert into customers(name,acc_p_id,comp_id) values('عميل التقارير',123,12),('مورد التقارير',221,12);
@@ -99,7 +99,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
     public void A_list_exports_to_pdf_xls_and_xlsx_files_that_open()
     {
         // a company whose sum keeps a decimal place (50.0, shown as 50)
-        app.Scalar(@"insert into companies(id,name) values(13,'شركة التصدير'); insert into users(id,name,password,comp_id,br_id,role_id) values(13,'مصدر','1',13,12,0);
+        app.Scalar(@"insert into companies(id,name) values(13,'شركة التصدير'); insert into users(id,name,password,comp_id,br_id,role_id) values(13,'مصدر',crypt('1',gen_salt('bf')),13,12,0);
 insert into customers(id,name,acc_p_id,comp_id) values(-3,'صندوق التصدير',211,13);
 insert into transactions(cus_id,""in"",out,date_,comp_id) values(-3,1,12.5,'2024-01-01',13),(-3,1,37.5,'2024-01-01',13)");
         var web = new Web(app);

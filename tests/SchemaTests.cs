@@ -24,7 +24,7 @@ information_schema.views where table_name in ('transactions_v','cus_tr_curr_view
 'get_item_base_price','get_tax_value','get_disc_value','update_item_price','update_curr_trs','get_acc_no','get_acc_no_cc','validate_excel',
 'validate_excel_account','get_items_det_e_date','get_items_cost_total','get_account_det','get_cc_account_det'))"));
         string before = S(seeded);
-        Assert.Equal("admin", S("select name from users where id=0 and password='admin' and role_id=0"));
+        Assert.Equal("admin", S("select name from users where id=0 and password=crypt('admin',password) and role_id=0"));
 
         Q("update sys_conf set value_='تجربة' where id=8; delete from app_ver");
         app.Sh("stop");

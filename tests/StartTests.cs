@@ -35,6 +35,7 @@ public class StartTests(App app)
         admin.Callback(users, "ADDNEWROW");
         admin.Callback(users, "UPDATEEDIT", (users + "$E0", "سعيد"), (users + "$E1", "123"), (users + "$E2$V", role), (users + "$E3$V", "1"), (users + "$E4$V", "0"));
         Assert.Equal(1L, app.Scalar($"select count(*) from users where name='سعيد' and role_id={role}"));
+        Assert.Equal(0L, app.Scalar("select count(*) from users where password in ('123','admin')"));   // kept as hashes
 
         var user = new Web(app);
         user.SignIn("سعيد", "123", "/pages/users.aspx");

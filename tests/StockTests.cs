@@ -29,7 +29,7 @@ create table if not exists stock_check13(br_id int,br_name text,item_name text,u
 insert into stock_check13 select 0,'الفرع الرئيسي','سكر ناعم','حبة',33,35,-2,null where not exists(select 1 from stock_check13);
 insert into roles(id,name) values(1301,'مخزن') on conflict do nothing;
 insert into role_privilege select 1301,id from page_privilege where page_id in (2,6,7,8,13) and priv_id=1 on conflict do nothing;
-insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13','1',1301,1,0) on conflict do nothing");
+insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',crypt('1',gen_salt('bf')),1301,1,0) on conflict do nothing");
     }
 
     Web SignIn(string user)

@@ -3,9 +3,9 @@
 <asp:Content ContentPlaceHolderID="MainContent" runat="server">
     <h3>المستخدمون</h3>
     <asp:SqlDataSource ID="SqlDataSource_users" runat="server" ConnectionString="<%$ ConnectionStrings:connectionString %>" ProviderName="System.Data.Odbc"
-        SelectCommand="select id,name,password,role_id,comp_id,br_id from users order by id"
-        InsertCommand="insert into users(id,name,password,role_id,comp_id,br_id) values((select coalesce(max(id),0)+1 from users),?,?,?,?,?)"
-        UpdateCommand="update users set name=?,password=?,role_id=?,comp_id=?,br_id=? where id=?">
+        SelectCommand="select id,name,'' password,role_id,comp_id,br_id from users order by id"
+        InsertCommand="insert into users(id,name,password,role_id,comp_id,br_id) values((select coalesce(max(id),0)+1 from users),?,crypt(?,gen_salt('bf')),?,?,?)"
+        UpdateCommand="update users set name=?,password=coalesce(crypt(nullif(?,''),gen_salt('bf')),password),role_id=?,comp_id=?,br_id=? where id=?">
         <InsertParameters><asp:Parameter Name="name" /><asp:Parameter Name="password" /><asp:Parameter Name="role_id" /><asp:Parameter Name="comp_id" /><asp:Parameter Name="br_id" /></InsertParameters>
         <UpdateParameters><asp:Parameter Name="name" /><asp:Parameter Name="password" /><asp:Parameter Name="role_id" /><asp:Parameter Name="comp_id" /><asp:Parameter Name="br_id" /><asp:Parameter Name="id" /></UpdateParameters>
     </asp:SqlDataSource>
