@@ -21,6 +21,9 @@ public class StartTests(App app)
         Assert.Equal("/Default.aspx", web.Url);
         Assert.Contains("Ver 1.0", web.Html);
         Assert.Matches("color:Red;[^>]*>2020-01-02<", web.Html);
+
+        web.SignIn(url: "http://localhost:1/x");   // a link that leads to another site after sign-in: the dashboard
+        Assert.Equal("/Default.aspx", web.Url);
     }
 
     [Fact]

@@ -17,6 +17,7 @@ public class Account_Login : Page
         }
         FormsAuthentication.SetAuthCookie(user_name.Text, false);
         string url = Request.QueryString["url"];
-        Response.Redirect(string.IsNullOrEmpty(url) ? "~/Default.aspx" : url);
+        Uri to;
+        Response.Redirect(string.IsNullOrEmpty(url) || !Uri.TryCreate(Request.Url, url, out to) || to.Authority != Request.Url.Authority ? "~/Default.aspx" : url);
     }
 }
