@@ -106,6 +106,7 @@ public class Web
     public string Html, Url;
     public byte[] Bytes;   // the body of the last page as sent (a PDF)
     public HttpStatusCode Status;
+    public string CacheControl;   // of the last page
     Dictionary<string, string> renewed = new();   // fields of controls rendered anew by callbacks
 
     public Web(App app)
@@ -118,6 +119,7 @@ public class Web
     {
         Status = r.StatusCode;
         Url = r.RequestMessage.RequestUri.PathAndQuery;
+        CacheControl = "" + r.Headers.CacheControl;
         renewed = new();
         Bytes = r.Content.ReadAsByteArrayAsync().Result;
         return Html = r.Content.ReadAsStringAsync().Result;

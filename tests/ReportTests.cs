@@ -93,6 +93,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
         web.Get("/pages/report_customer_details.aspx");   // the account's statement over all dates, from its print link
         web.Follow("طباعة");
         App.PdfHas(web.Bytes, "كشف حساب", "عميل التقارير", "2024-01-01", "رصيد افتتاحي", "2024-03-15", "دفعة");
+        Assert.Equal("private", web.CacheControl);   // no shared cache keeps it
     }
 
     [Fact]

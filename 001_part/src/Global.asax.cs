@@ -52,7 +52,7 @@ namespace ASP
             fun.conn_string = System.Configuration.ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString;
 
             string connStr = System.Configuration.ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString.Replace("Dsn=", "");
-            fun.conn_string = "Dsn=" + connStr + ";uid=postgres;pwd=<password>";
+            fun.conn_string = "Dsn=" + connStr;
 
 
             string _theme = fun.get_sys_conf("23");

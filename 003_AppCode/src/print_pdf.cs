@@ -43,7 +43,7 @@ public class print_pdf
         DB.fun f_ = new DB.fun();
         f_.conn_string = ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString;
         string new_conn1 = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString.Replace("Dsn=", "");
-        f_.conn_string = "Dsn=" + new_conn1 + ";uid=postgres;pwd=YOUR_DB_PASSWORD";
+        f_.conn_string = "Dsn=" + new_conn1;
 
         return f_;
 
@@ -106,7 +106,8 @@ public class print_pdf
             byte[] itemLogoData = (byte[])dt.Rows[0]["logo"];
             using (var itemLogoStream = new MemoryStream(itemLogoData))
             {
-                gif = iTextSharp.text.Image.GetInstance(System.Drawing.Image.FromStream(itemLogoStream), head_color);
+                using (var itemLogo = System.Drawing.Image.FromStream(itemLogoStream))
+                    gif = iTextSharp.text.Image.GetInstance(itemLogo, head_color);
             }
 
 
@@ -971,6 +972,7 @@ and a.item_id=b.id and a.unit_id=c.id
                         empty_cells(headerTbl1, 3);
                         iTextSharp.text.Image gif_qr = null;
                         gif_qr = iTextSharp.text.Image.GetInstance(qrCodeImage, head_color, false);
+                        qrCodeImage.Dispose();
 
                         gif_qr.ScaleToFit(100, 100f);
                         PdfPCell qr_head = new PdfPCell(gif_qr);
@@ -2040,7 +2042,7 @@ and a.p_id={2}
         HttpContext.Current.Response.ClearHeaders();
         HttpContext.Current.Response.ContentType = "application/pdf";
         HttpContext.Current.Response.Charset = string.Empty;
-        HttpContext.Current.Response.Cache.SetCacheability(HttpCacheability.Public);
+        HttpContext.Current.Response.Cache.SetCacheability(HttpCacheability.Private);
         ContentDisposition cd = new ContentDisposition();
         cd.FileName = "Invoice.pdf";
         cd.DispositionType = DispositionTypeNames.Attachment.ToString();
