@@ -38,7 +38,8 @@ namespace Printer
         }
         string get_line_char(string chr, Graphics g)
         {
-            no_char = page_width / g.MeasureString(chr, new Font(FontFamily.GenericSansSerif, fnt_s, FontStyle.Regular)).Width;
+            using (Font font = new Font(FontFamily.GenericSansSerif, fnt_s, FontStyle.Regular))
+                no_char = page_width / g.MeasureString(chr, font).Width;
 
             string line = "";
             for (int cc = 0; cc < no_char / 2; cc++)
@@ -51,8 +52,9 @@ namespace Printer
         public Bitmap ByteArrayToImage(byte[] byteArrayIn)
         {
             using (var ms = new MemoryStream(byteArrayIn))
+            using (var streamImage = new Bitmap(ms))
             {
-                var returnImage = new Bitmap(ms);
+                var returnImage = new Bitmap(streamImage);
                 return returnImage;
             }
         }
@@ -81,11 +83,12 @@ namespace Printer
 
                     SolidBrush brush = new SolidBrush(Color.Transparent);
 
-                    Bitmap resizedImage = new Bitmap(newWidth, newHeight);
+                    Bitmap resizedImage = new Bitmap((int)targetWidth, (int)targetHeight);
                     Graphics graphics = Graphics.FromImage(resizedImage);
                     graphics.FillRectangle(brush, new RectangleF(0, 0, targetWidth, targetHeight));
                     graphics.DrawImage(img, ((int)targetWidth - newWidth) / 2, ((int)targetHeight - newHeight) / 2, newWidth, newHeight);
                     graphics.Dispose();
+                    brush.Dispose();
                     resizedImage.Save(folder_path + "logo.jpg");
 
                     resizedImage.Dispose();
@@ -113,7 +116,7 @@ namespace Printer
             curr_h += thr_empty_line;
             var bill_data = db.get_bill_info2(tr_id);
             DataTable dataTable = db.get_bill_info(tr_id);
-            if (dataTable == null || dataTable.Rows.Count == 0)
+            if (dataTable == null || dataTable.Rows.Count == 0 || bill_data == null || bill_data.Rows.Count == 0)
                 return;
             DataRow dataRow = dataTable.Rows[0];
 
@@ -167,7 +170,7 @@ namespace Printer
 
             string remarks = db.thermal_remarks;
 
-            if (remarks != null || remarks.Length > 0)
+            if (remarks != null && remarks.Length > 0)
                 curr_h += DrawTextColumns(g, curr_h, new TextColumn(remarks, 1, StringAlignment.Center, fnt_s2));
 
             curr_h += thr_empty_line;
@@ -187,11 +190,12 @@ namespace Printer
 
                 SolidBrush brush = new SolidBrush(Color.Transparent);
 
-                Bitmap resizedImage = new Bitmap(newWidth, newHeight);
+                Bitmap resizedImage = new Bitmap((int)targetWidth, (int)targetHeight);
                 Graphics graphics = Graphics.FromImage(resizedImage);
                 graphics.FillRectangle(brush, new RectangleF(0, 0, targetWidth, targetHeight));
                 graphics.DrawImage(image, ((int)targetWidth - newWidth) / 2, ((int)targetHeight - newHeight) / 2, newWidth, newHeight);
                 graphics.Dispose();
+                brush.Dispose();
                 resizedImage.Save(qr_path.Replace(".png", "_.png"));
                 resizedImage.Dispose();
 
@@ -202,7 +206,7 @@ namespace Printer
             curr_h += thr_empty_line;
 
             curr_h += thr_empty_line;
-            if (remarks != null || remarks.Length > 0)
+            if (remarks != null && remarks.Length > 0)
                 curr_h += DrawTextColumns(g, curr_h, new TextColumn("\x1bi" + "", 1, StringAlignment.Center, fnt_s2));
         }
         void Print_BARCODE(Graphics g)
@@ -240,11 +244,12 @@ namespace Printer
 
                 db.insert_log("w=" + resized_w + ":" + newWidth + ":" + scale + ":" + image.Width + ":" + image.Height + ",h=" + resized_h + ":" + newHeight + "#" + page_width);
 
-                Bitmap resizedImage = new Bitmap(newWidth, newHeight);
+                Bitmap resizedImage = new Bitmap((int)resized_w, (int)resized_h);
                 Graphics graphics = Graphics.FromImage(resizedImage);
                 graphics.FillRectangle(brush, new RectangleF(0, 0, resized_w, resized_h));
                 graphics.DrawImage(image, ((int)resized_w - newWidth) / 2, ((int)resized_h - newHeight) / 2, newWidth, newHeight);
                 graphics.Dispose();
+                brush.Dispose();
                 resizedImage.Save(qr_path.Replace(".png", "_.png"));
                 resizedImage.Dispose();
 
@@ -254,7 +259,7 @@ namespace Printer
                     curr_top = DrawQR_code_(g, next_left, curr_top, qr_path.Replace(".png", "_.png"));
                     db.insert_log("y=" + curr_top);
 
-                    next_left = resized_w + thr_cell_padding;
+                    next_left += resized_w + thr_cell_padding;
                     if (t >= thr_cells_cnt && t % thr_cells_cnt == 0)
                     {
                         next_left = thr_cell_padding;
