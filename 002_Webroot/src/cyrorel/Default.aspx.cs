@@ -71,7 +71,11 @@ public partial class _Default : PageBase
     {
         ThreadStart threadDelegate = new ThreadStart(update_db);
         Thread newThread = new Thread(threadDelegate);
-        newThread.Start();
+        lock (typeof(_Default))
+        {
+            newThread.Start();
+            newThread.Join();
+        }
     }
     private void update_db()
     {
