@@ -57,7 +57,7 @@ public class NumberWordConverter
 
         }
 
-        return convert(n / 1000000000) + " مليار" + (((int)n % 1000000000 !=0) ? " و " : "") + convert(n % 1000000000);
+        return convert(n / 1000000000) + " مليار" + (((long)n % 1000000000 !=0) ? " و " : "") + convert(n % 1000000000);
 
     }
 

@@ -458,7 +458,7 @@ public class ubl_xml
             if (a == null)
                 return "";
 
-            return a.Replace(item_name,"");
+            return a.Substring(item_name.Length);
         }
         catch (Exception ex)
         {

@@ -43,7 +43,7 @@ public class pages_download_ : PageBase
                  "'  and 'xml'='"+ Request.QueryString["name"].Replace("'", "''") + "'");
             if (r_ == null || r_.Rows.Count == 0)
                 return;
-            download_file(r_.Rows[0]["xml_file"].ToString(),"xml",r_.Rows[0]["xml_file"].ToString());
+            download_file(r_.Rows[0]["xml_file"].ToString(),"application/xml",r_.Rows[0]["xml_file"].ToString());
 
         }
     }

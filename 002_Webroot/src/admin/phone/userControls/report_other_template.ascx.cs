@@ -1165,7 +1165,7 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                     Session["item_name_inp"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f9").ToString();
                     Session["cus_name_inp"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f2").ToString();
                     DevExpress.Web.ASPxWebControl.RedirectOnCallback("report_other_template.aspx?id=8&cus=" 
-                        + Session["cus_name_inp"].ToString()+"&name="+ Request.QueryString["name"]);
+                        + HttpUtility.UrlEncode(Session["cus_name_inp"].ToString())+"&name="+ HttpUtility.UrlEncode(Request.QueryString["name"]));
                 }
                 else if (Request.QueryString["id"] == "6")
                 {
