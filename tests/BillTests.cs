@@ -92,6 +92,17 @@ update sys_conf set value_='0' where id=18");
     }
 
     [Fact]
+    public void A_line_in_a_unit_named_with_an_apostrophe_is_added_and_changed()
+    {
+        app.Scalar(@"insert into units(name,code) values('Baker''s dozen','BD') on conflict do nothing;
+insert into unit_item(item_id,unit_id,u_val) select id,(select id from units where name='Baker''s dozen'),13 from items where name='قلم رصاص' on conflict do nothing");
+        var web = Editor();
+        string key = Regex.Match(Html(Line(web, Id("قلم رصاص"), "Baker's dozen", 2, 39)), "data-k=\"(\\d+)\"").Groups[1].Value;
+        web.Callback(Grid, "BATCH|" + JsonSerializer.Serialize(new { update = new[] { new { key, values = new { qty = "3" } } } }));
+        Assert.Equal("3 13 3", app.Scalar($"select qty::float8||' '||u_val::float8||' '||price::float8 from items_temp where no_={key}"));
+    }
+
+    [Fact]
     public void Saving_printing_or_deleting_without_a_licence_lands_on_contact_us_and_writes_nothing()
     {
         var web = Editor("2");

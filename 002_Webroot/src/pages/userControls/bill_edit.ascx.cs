@@ -484,7 +484,7 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
         prams[1] = NewValues["unit_id"];
         prams[2] = Math.Abs(double.Parse(NewValues["qty"].ToString()));
         prams[3] = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
-        prams[4] = sql_text(NewValues["remark"]);
+        prams[4] = NewValues["remark"];
         prams[5] = NewValues["tax_id"];
         prams[6] = NewValues["item_total"];
         prams[7] = comp_id;
@@ -492,10 +492,10 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
         prams[11] = Session["session_id"];
         prams[12] = curr.Value;
         if (Session["tr_type"].ToString() == "2")
-            prams[13] = (NewValues["e_date"] == null || NewValues["e_date"].ToString().Length == 0) ? "null" : "date('" + Convert.ToDateTime(NewValues["e_date"]).ToString("yyyy-MM-dd") + "')";
+            prams[13] = (NewValues["e_date"] == null || NewValues["e_date"].ToString().Length == 0) ? (object)DBNull.Value : Convert.ToDateTime(NewValues["e_date"]).ToString("yyyy-MM-dd");
         else if (Session["tr_type"].ToString() == "1")
-            prams[13] = (NewValues["item_date"] == null || NewValues["item_date"].ToString().Length == 0) ? "null" : "date('" + Convert.ToDateTime(NewValues["item_date"]).ToString("yyyy-MM-dd") + "')";
-        string query = string.Format(
+            prams[13] = (NewValues["item_date"] == null || NewValues["item_date"].ToString().Length == 0) ? (object)DBNull.Value : Convert.ToDateTime(NewValues["item_date"]).ToString("yyyy-MM-dd");
+        string query =
                              @"insert into items_temp(item_id,item_type_id,qty,qty_t,price,curr_id,remark,unit_id,u_val,
 base_unit,qty_pr,tax_id,t_val,tax_type_id,e_date,
 user_id,session_id)
@@ -505,17 +505,17 @@ get_item_base_price({0},'{1}',{3})
             ,(select u_val from unit_item where item_id='{0}' and unit_id=(select id from units where name='{1}')),
 (select unit_id from items where id={0}),{2},{5},
 get_tax_value({5},{2}*{3}),(select tax_type_id from tax where id={5}),{13},
-{10},'{11}')", prams);
+{10},'{11}')";
 
-        int result = db.excute_query_update_del(query);
+        int result = db.excute_query_update_del(query, prams);
         if (result > 0)
             if (Session["tr_type"].ToString() == "1" && !chk_is_back.Checked)
             {
                 if (Session["param_15"] == null) get_params();
                 if (Session["param_15"].ToString() == "1")
                 {
-                    string query_u = String.Format(@"select update_item_price({0},'{1}','{12}','{3}')", prams);
-                    db.excute_query_update_del(query_u);
+                    string query_u = @"select update_item_price({0},'{1}','{12}','{3}')";
+                    db.excute_query_update_del(query_u, prams);
                 }
             }
         return result;
@@ -536,7 +536,7 @@ get_tax_value({5},{2}*{3}),(select tax_type_id from tax where id={5}),{13},
         prams[1] = NewValues["unit_id"];
         prams[2] = Math.Abs(double.Parse(NewValues["qty"].ToString()));
         prams[3] = Math.Abs(double.Parse(NewValues["item_price"].ToString()));
-        prams[4] = sql_text(NewValues["remark"]);
+        prams[4] = NewValues["remark"];
         prams[5] = (NewValues["tax_id"]);
         prams[6] = NewValues["item_total"];
         prams[7] = comp_id;
@@ -547,16 +547,16 @@ get_tax_value({5},{2}*{3}),(select tax_type_id from tax where id={5}),{13},
         prams[16] = Keys["id"];
         prams[17] = NewValues["selected"];
         if (Session["tr_type"].ToString() == "2")
-            prams[18] = (NewValues["e_date"] == null || NewValues["e_date"].ToString().Length == 0) ? "null" : "date('" + Convert.ToDateTime(NewValues["e_date"]).ToString("yyyy-MM-dd") + "')";
+            prams[18] = (NewValues["e_date"] == null || NewValues["e_date"].ToString().Length == 0) ? (object)DBNull.Value : Convert.ToDateTime(NewValues["e_date"]).ToString("yyyy-MM-dd");
         else if (Session["tr_type"].ToString() == "1")
-            prams[18] = (NewValues["item_date"] == null || NewValues["item_date"].ToString().Length == 0) ? "null" : "date('" + Convert.ToDateTime(NewValues["item_date"]).ToString("yyyy-MM-dd") + "')";
+            prams[18] = (NewValues["item_date"] == null || NewValues["item_date"].ToString().Length == 0) ? (object)DBNull.Value : Convert.ToDateTime(NewValues["item_date"]).ToString("yyyy-MM-dd");
         string query = "";
         if (prams[17] != null && prams[17].ToString() == "0")
-            query = string.Format(
+            query =
             @"delete from items_temp where no_='{16}' and session_id='{11}' 
-and user_id={10};", prams);
+and user_id={10};";
         else
-            query = string.Format(
+            query =
                     @"update items_temp set item_id='{0}',
 item_type_id=(select item_type_id from items where id='{0}'),unit_id=(select id from units where name='{1}'),qty={2},qty_t={2},qty_pr={2},
 price=get_item_base_price({0},'{1}',{3})
@@ -571,16 +571,16 @@ tax_id={5},t_val=get_tax_value({5},{2}*{3})
 
 ,user_id='{10}',session_id='{11}'
 
-where no_='{16}' and session_id='{11}' and user_id={10};", prams);
-        int result = db.excute_query_update_del(query);
+where no_='{16}' and session_id='{11}' and user_id={10};";
+        int result = db.excute_query_update_del(query, prams);
         if (result > 0)
         {
             string query_r = update_p_remarks();
             db.excute_query_update_del(query_r);
-            string query_u = String.Format(
-                          @"select update_item_price({0},'{1}','{12}','{3}')", prams);
+            string query_u =
+                          @"select update_item_price({0},'{1}','{12}','{3}')";
             if (Session["tr_type"].ToString() == "1" && !chk_is_back.Checked)
-                db.excute_query_update_del(query_u);
+                db.excute_query_update_del(query_u, prams);
         }
         return result;
     }
