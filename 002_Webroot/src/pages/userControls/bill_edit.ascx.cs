@@ -461,8 +461,8 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
     private void set_doc_no(bool force_update)
     {
         DB.fun db = define_db();
-        string q = db.excute_query(string.Format(
-            "select max(COALESCE(bill_no2,0)::numeric)+1  from bills where comp_id={0} and tr_type={1}", comp_id, Session["tr_type"]));
+        string q = db.excute_query(
+            "select max(COALESCE(bill_no2,0)::numeric)+1  from bills where comp_id={0} and tr_type={1}", comp_id, Session["tr_type"]);
         doc_ref_no.Text = (q != null && q.Length > 0 ? q : "1");
         if (tr_id.Text.Length == 0 || force_update)
             tr_id.Text = (q != null && q.Length > 0 ? q : "1");
@@ -712,10 +712,10 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
         DB.fun db = define_db();
         string query = "";
         double dic_ = Math.Abs(double.Parse(discount.Text.Length == 0 ? "0" : discount.Text));
-        query = String.Format(
-"update items_temp set  curr_id='" + curr.Value + "',discount_id='" + discount_type.Value + "',d_val=" + (discount_type.Value.ToString() == "0" ? "get_disc_value(" + discount_type.Value + ", " + dic_ + ", (qty * price * u_val)::numeric)" : "get_disc_value(" + discount_type.Value + ", " + dic_ + "/(select count(*)::numeric from items_temp where session_id='{0}' and user_id={1}), (qty * price * u_val)::numeric)") +
-"   where session_id='{0}' and user_id={1}", Session["session_id"], user_id);
-        if (db.excute_query_update_del(query) > 0)
+        query =
+"update items_temp set  curr_id='{2}',discount_id='{3}',d_val=" + (discount_type.Value.ToString() == "0" ? "get_disc_value({3}, " + dic_ + ", (qty * price * u_val)::numeric)" : "get_disc_value({3}, " + dic_ + "/(select count(*)::numeric from items_temp where session_id='{0}' and user_id={1}), (qty * price * u_val)::numeric)") +
+"   where session_id='{0}' and user_id={1}";
+        if (db.excute_query_update_del(query, Session["session_id"], user_id, curr.Value, discount_type.Value) > 0)
         {
 
             refresh_gv();
@@ -750,12 +750,12 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
         object[] prams = new object[30];
         prams[0] = tr_id.Text;
         prams[1] = GetTotalSummaryValue_total();
-        prams[2] = sql_text(this.remarks.Text);
+        prams[2] = this.remarks.Text;
         prams[3] = doc_ref_no.Text;
         prams[4] = date_.Text;
         prams[5] = due_date.Text;
         prams[6] = int.Parse(ASPxRadioButtonList2.Value.ToString());
-        prams[7] = sql_text(fund_name.Text);
+        prams[7] = fund_name.Text;
         prams[8] = Session["session_id"];
         prams[9] = user_id;
         prams[10] = comp_id;
@@ -770,7 +770,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
         prams[19] = chk_is_back.Checked == true ? 1 : 0;
         prams[20] = chk_is_back.Checked == true && Session["b_tr_id"] != null &&
             Session["b_tr_id"].ToString().Length > 0 ? Session["b_tr_id"] : "0";
-        prams[22] = sql_text(cus_name.Text);
+        prams[22] = cus_name.Text;
         if (!is_number(prams[16].ToString()) && ASPxRadioButtonList2.Value.ToString() != "2")
             prams[16] = System.Data.SqlTypes.SqlInt32.Null;
         prams[23] = cc_cus_id.Value;
@@ -783,31 +783,30 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
             prams[21] = Session["bill_tr_id"];
             if (db.excute_query("select count(*) from bills where id=" + prams[21] + " and length(xml_file)>2").Equals("0"))
             {
-                string query = string.Format(@"update bills set date_=date('{4}'),due_date=date('{5}')
+                string query = @"update bills set date_=date('{4}'),due_date=date('{5}')
 ,amount={1},discount_id={14},d_amount={15},tax_amount={13},cus_id={16},tran_status=2,bill_type={6},
 bill_no2='{3}',remarks='{2}',curr_id={17},br_id={18},cash_id=(select id from customers where name='{7}' and comp_id='{10}'),
 is_back={19},bill_no={20},user_id={11} ,param2='{22}',cc_cus_id={23}
-where id={21}"
-                , prams);
+where id={21}";
 
-                string query2 = string.Format(@"delete from bill_transactions where bill_id={21}", prams);
+                string query2 = @"delete from bill_transactions where bill_id={21}";
                 string query3 = "";
                 if (Session["tr_type"].ToString() == "2")
-                    query3 = string.Format(
+                    query3 =
                    @"insert into bill_transactions(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,cost_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date)
 select {21},item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date
- from items_temp where session_id='{8}' and user_id='{9}' ", prams);
+ from items_temp where session_id='{8}' and user_id='{9}' ";
                 else
-                    query3 = string.Format(
+                    query3 =
                   @"insert into bill_transactions(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date)
 select {21},item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date
- from items_temp where session_id='{8}' and user_id='{9}' ", prams);
+ from items_temp where session_id='{8}' and user_id='{9}' ";
                 if (pageEdit)
-                    result = db.ExecuteTransaction(new string[] { query, query2, query3 });
+                    result = db.ExecuteTransaction(new string[] { query, query2, query3 }, prams);
             }
 
         }
@@ -818,29 +817,28 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
                 redirect_login(); return;
             }
             prams[21] = db.excute_query("select COALESCE(max(id),0) +1  from bills ");
-            string query = string.Format(
+            string query =
  @"insert into bills(id,tr_type,date_,due_date,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,
 bill_type,bill_no2,remarks,curr_id,br_id,cash_id,is_back,bill_no,comp_id,user_id,r_user_id,param2,cc_cus_id,time_)
 values({21},{12},date('{4}'),date('{5}'),{1},{14},{15},{13}
 ,{16},'2',{6},'{3}','{2}',{17},{18},(select id from customers where name='{7}' and comp_id='{10}')
-,{19},{20},{10},{11},{11},'{22}',{23},to_char(current_timestamp, 'HH24:MI:SS'))"
-              , prams);
+,{19},{20},{10},{11},{11},'{22}',{23},to_char(current_timestamp, 'HH24:MI:SS'))";
             string query2 = "";
             if (Session["tr_type"].ToString() == "2")
-                query2 = string.Format(
+                query2 =
                @"insert into bill_transactions(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,cost_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date)
 select {21},item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date
- from items_temp where session_id='{8}' and user_id='{9}' ", prams);
+ from items_temp where session_id='{8}' and user_id='{9}' ";
             else
-                query2 = string.Format(
+                query2 =
               @"insert into bill_transactions(bill_id,item_id,item_type_id,
 qty,qty_t,qty_pr,sls_u_price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date)
 select {21},item_id,item_type_id,
 qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,discount_id,d_val,tax_type_id,e_date
- from items_temp where session_id='{8}' and user_id='{9}' ", prams);
-            result = db.ExecuteTransaction(new string[] { query, query2 });
+ from items_temp where session_id='{8}' and user_id='{9}' ";
+            result = db.ExecuteTransaction(new string[] { query, query2 }, prams);
         }
         if (result > 0)
         {
@@ -924,15 +922,15 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
         prams[8] = Session["session_id"];
         prams[9] = user_id;
         prams[10] = comp_id;
-        string query2 = string.Format(
+        string query2 =
          @"delete from bill_transactions 
-where bill_id={0}
-", prams);
-        string query = string.Format(
+where bill_id in (select id from bills where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
+";
+        string query =
        @"delete from bills 
 where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
-", prams);
-        int result = db.ExecuteTransaction(new string[] { query2, query });
+";
+        int result = db.ExecuteTransaction(new string[] { query2, query }, prams);
 
         if (result > 0)
         {
