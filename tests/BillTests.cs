@@ -142,6 +142,15 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
         Assert.Contains("الإجمالي= 222\nالضريبة=   33.30\nالخصم   =  10\nالصافي  =  245.30", web.Html);
         Assert.Equal(2L, app.Scalar("select count(*) from items_temp where price in (3,8) and qty in (10,2) and session_id=(select session_id from items_temp order by no_ desc limit 1)"));
 
+        // a seller who may delete sales deletes nothing of a bill another user entered
+        app.Scalar(@"insert into roles(id,name) values(91,'مبيعات فقط') on conflict do nothing;
+insert into role_privilege(role_id,page_priv_id) select 91,id from page_privilege where page_id=15 on conflict do nothing;
+insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع','1',91,1,0) on conflict do nothing");
+        var seller = new Web(app);
+        seller.SignIn("بائع", "1", "/pages/report_bills.aspx?t=1");
+        seller.Callback(List, "DELETEROW|9301");
+        Assert.Equal(3L, app.Scalar("select (select count(*) from bills where id=9301)+(select count(*) from bill_transactions where bill_id=9301)"));
+
         web.Get("/pages/report_bills.aspx?t=1");
         Assert.DoesNotContain("data-k=\"9301\"", Html(web.Callback(List, "DELETEROW|9301")));
         Assert.Equal(0L, app.Scalar("select (select count(*) from bills where id=9301)+(select count(*) from bill_transactions where bill_id=9301)"));

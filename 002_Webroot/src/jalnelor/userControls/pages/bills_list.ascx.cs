@@ -421,7 +421,7 @@ randomNumber));
         values[10] = Session["comp_id"];
 
         string query1 = string.Format(@"delete from bill_transactions 
-where bill_id={0}
+where bill_id in (select id from bills where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ", values);  // query for data transactions
 
         string query = string.Format(@"delete from bills 
