@@ -83,8 +83,8 @@ update sys_conf set value_='0' where id=18");
         app.Scalar("update sys_conf set value_='0' where id in (7,13)");
         try
         {
-            web = Editor();   // the stock of the branch is read after the page is sent
-            App.WaitFor(() => Line(web, Id("قلم رصاص"), "حبة", 101, 3).Contains("\"v\":\"الكمية المتاحة : 100\""), 30);
+            web = Editor();   // the stock of the branch is read with the page
+            Assert.Contains("\"v\":\"الكمية المتاحة : 100\"", Line(web, Id("قلم رصاص"), "حبة", 101, 3));
             Assert.Contains("\"v\":\"سعر التكلفة : 60\"", Line(web, Id("دفتر مدرسي"), "كرتون", 1, 50));
             Assert.Equal(0L, app.Scalar($"select count(*) from items_temp where item_id in ({Id("قلم رصاص")},{Id("دفتر مدرسي")}) and qty in (101,1)"));
         }

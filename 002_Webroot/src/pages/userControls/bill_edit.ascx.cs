@@ -227,9 +227,7 @@ public partial class userControls_bill_edit : dortenor.ControlBase
 
     private void item_qty_thread()
     {
-        System.Threading.ThreadStart job = new System.Threading.ThreadStart(update_item_qty);
-        System.Threading.Thread thread = new System.Threading.Thread(job);
-        thread.Start();
+        update_item_qty();
 
     }
     private void update_item_qty()
