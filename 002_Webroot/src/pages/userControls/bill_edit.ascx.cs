@@ -856,6 +856,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
             else
             {
                 Session["bill_tr_id"] = prams[21];
+                Session["p_tr_id"] = prams[21];
                 tr_id.Text = Session["bill_tr_id"].ToString();
                 this.ASPxFormLayout1.DataBind();
                 reset_fields(false);
