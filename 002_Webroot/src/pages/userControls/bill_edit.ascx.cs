@@ -1320,7 +1320,7 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
                 if (values.Length > 2)
                 {
                     DB.fun db = define_db();
-                    Session["b_tr_id"] = "0";
+                    if (Session["b_tr_id"] == null) Session["b_tr_id"] = "0";
                     double price = db.get_item_price(values[1], curr.Value.ToString(),int.Parse(Session["tr_type"].ToString()), chk_is_back.Checked,
                         Session["b_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), values[2]);
                     double qty = 10;
