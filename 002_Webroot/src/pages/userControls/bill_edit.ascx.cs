@@ -974,10 +974,11 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
         
         Bitmap qrCodeImage = qrCode.GetGraphic(20);
         qrCodeImage.Save(MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_" + "bill.png"));
-        Session["qr_code"] = MapPath("~/UploadFiles/" + tr_id.Text + "_" + Session["tr_type"] + "_" + "bill.png");
+        Session["qr_code"] = MapPath("~/UploadFiles/" + Session["p_tr_id"].ToString() + "_" + Session["tr_type"] + "_" + "bill.png");
            
             Bitmap qrhalf = new System.Drawing.Bitmap(qrCodeImage, new System.Drawing.Size(qrCodeImage.Width / 2, qrCodeImage.Height / 2));
             qrhalf.Save(Session["qr_code"].ToString());
+            qrhalf.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
 
         }
         else

@@ -185,6 +185,7 @@ public partial class userControls_bills_list : ControlBase
 
                     // Save the half-sized image
                     halfSizeImage.Save(Session["qr_code"].ToString());
+                    halfSizeImage.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
 
                 }
 
