@@ -814,7 +814,7 @@ qty,qty_t,qty_pr,price,curr_id,remark,unit_id,u_val,base_unit,tax_id,t_val,disco
             {
                 redirect_login(); return;
             }
-            prams[21] = db.excute_query("select COALESCE(max(id),0) +1  from bills ");
+            prams[21] = db.excute_query("select nextval('bills_id_seq')");
             string query =
  @"insert into bills(id,tr_type,date_,due_date,amount,discount_id,d_amount,tax_amount,cus_id,tran_status,
 bill_type,bill_no2,remarks,curr_id,br_id,cash_id,is_back,bill_no,comp_id,user_id,r_user_id,param2,cc_cus_id,time_)
