@@ -339,6 +339,7 @@ randomNumber));
         catch (Exception e)
         {
             my_DB.insert_log("fill_bill_json_err=" + e.Message + ":" + e.InnerException + ":" + bj);
+            throw;
         }
 
 
