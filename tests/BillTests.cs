@@ -83,12 +83,23 @@ update sys_conf set value_='0' where id=18");
         app.Scalar("update sys_conf set value_='0' where id in (7,13)");
         try
         {
-            web = Editor();   // the stock of the branch is read after the page is sent
-            App.WaitFor(() => Line(web, Id("قلم رصاص"), "حبة", 101, 3).Contains("\"v\":\"الكمية المتاحة : 100\""), 30);
+            web = Editor();   // the stock of the branch is read with the page
+            Assert.Contains("\"v\":\"الكمية المتاحة : 100\"", Line(web, Id("قلم رصاص"), "حبة", 101, 3));
             Assert.Contains("\"v\":\"سعر التكلفة : 60\"", Line(web, Id("دفتر مدرسي"), "كرتون", 1, 50));
             Assert.Equal(0L, app.Scalar($"select count(*) from items_temp where item_id in ({Id("قلم رصاص")},{Id("دفتر مدرسي")}) and qty in (101,1)"));
         }
         finally { app.Scalar("update sys_conf set value_='1' where id in (7,13)"); }
+    }
+
+    [Fact]
+    public void A_line_in_a_unit_named_with_an_apostrophe_is_added_and_changed()
+    {
+        app.Scalar(@"insert into units(name,code) values('Baker''s dozen','BD') on conflict do nothing;
+insert into unit_item(item_id,unit_id,u_val) select id,(select id from units where name='Baker''s dozen'),13 from items where name='قلم رصاص' on conflict do nothing");
+        var web = Editor();
+        string key = Regex.Match(Html(Line(web, Id("قلم رصاص"), "Baker's dozen", 2, 39)), "data-k=\"(\\d+)\"").Groups[1].Value;
+        web.Callback(Grid, "BATCH|" + JsonSerializer.Serialize(new { update = new[] { new { key, values = new { qty = "3" } } } }));
+        Assert.Equal("3 13 3", app.Scalar($"select qty::float8||' '||u_val::float8||' '||price::float8 from items_temp where no_={key}"));
     }
 
     [Fact]
@@ -130,6 +141,15 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
         Assert.Contains("doc_ref_no\" value=\"9301\"", web.Html);
         Assert.Contains("الإجمالي= 222\nالضريبة=   33.30\nالخصم   =  10\nالصافي  =  245.30", web.Html);
         Assert.Equal(2L, app.Scalar("select count(*) from items_temp where price in (3,8) and qty in (10,2) and session_id=(select session_id from items_temp order by no_ desc limit 1)"));
+
+        // a seller who may delete sales deletes nothing of a bill another user entered
+        app.Scalar(@"insert into roles(id,name) values(91,'مبيعات فقط') on conflict do nothing;
+insert into role_privilege(role_id,page_priv_id) select 91,id from page_privilege where page_id=15 on conflict do nothing;
+insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع','1',91,1,0) on conflict do nothing");
+        var seller = new Web(app);
+        seller.SignIn("بائع", "1", "/pages/report_bills.aspx?t=1");
+        seller.Callback(List, "DELETEROW|9301");
+        Assert.Equal(3L, app.Scalar("select (select count(*) from bills where id=9301)+(select count(*) from bill_transactions where bill_id=9301)"));
 
         web.Get("/pages/report_bills.aspx?t=1");
         Assert.DoesNotContain("data-k=\"9301\"", Html(web.Callback(List, "DELETEROW|9301")));

@@ -185,6 +185,7 @@ public partial class userControls_bills_list : ControlBase
 
                     // Save the half-sized image
                     halfSizeImage.Save(Session["qr_code"].ToString());
+                    halfSizeImage.Dispose(); qrCodeImage.Dispose(); qrCode.Dispose(); qrCodeData.Dispose(); qrGenerator.Dispose();
 
                 }
 
@@ -338,6 +339,7 @@ randomNumber));
         catch (Exception e)
         {
             my_DB.insert_log("fill_bill_json_err=" + e.Message + ":" + e.InnerException + ":" + bj);
+            throw;
         }
 
 
@@ -421,7 +423,7 @@ randomNumber));
         values[10] = Session["comp_id"];
 
         string query1 = string.Format(@"delete from bill_transactions 
-where bill_id={0}
+where bill_id in (select id from bills where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9}))
 ", values);  // query for data transactions
 
         string query = string.Format(@"delete from bills 
