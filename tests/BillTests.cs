@@ -169,9 +169,14 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع','
                 foreach (string s in new[] { "ملق", "رتفد", "34.50", "220.80", "222", "33.30", "245.30" }) Assert.Contains(s, text);
             }
 
-            app.Scalar("update sys_conf set value_='1' where id=10; update sys_conf set value_='thermal' where id=9");
+            // a logo three times as wide as high (red, its bottom fifth blue) is drawn whole on the receipt
+            app.Scalar("update companies set logo=decode('iVBORw0KGgoAAAANSUhEUgAAAB4AAAAKCAYAAACjd+4vAAAABGdBTUEAALGPC/xhBQAAAAFzUkdCAK7OHOkAAAAgY0hSTQAAeiYAAICEAAD6AAAAgOgAAHUwAADqYAAAOpgAABdwnLpRPAAAACNJREFUOI1j/M/A8J9hAADTQFg6avGoxcPTYkYGhv8jKx8DAHRlBA+waJhnAAAAAElFTkSuQmCC','base64') where id=1;" +
+                "update sys_conf set value_='1' where id=10; update sys_conf set value_='thermal' where id=9");
             string receipt = app.PrintThermal(() => web.Callback(List, "TOOLBAR|Print"));
             App.WaitFor(() => { using var r = PdfDocument.Open(receipt); return r.GetPage(1).Text.Contains("245.3"); }, 30);
+            var logo = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(Path.Combine(App.Root, "002_Webroot/UploadFiles/logo.jpg")), StbImageSharp.ColorComponents.RedGreenBlueAlpha).Data
+                .Chunk(4).Where(p => p[3] > 200).Select(p => p[0] > 200 ? "red" : p[2] > 200 ? "blue" : "").Where(c => c != "").Distinct().Order();
+            Assert.Equal("blue red", string.Join(" ", logo));
 
             app.Scalar("update sys_conf set value_='2' where id=10");
             string file = JsonDocument.Parse(web.Callback(List, "TOOLBAR|Print")[2..]).RootElement.GetProperty("p").GetProperty("cp_print_file").ToString();
@@ -179,6 +184,6 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع','
             Assert.Equal("9302 245.3 222.0 33.3 10", string.Join(" ", new[] { "bill_no", "amount", "total", "tax_amount", "d_amount" }.Select(k => bill.GetProperty(k).GetString())));
             Assert.Equal("حبة قلم رصاص/10.0, كرتون دفتر مدرسي/2.0", string.Join(", ", bill.GetProperty("items").EnumerateArray().Select(i => i.GetProperty("name") + "/" + i.GetProperty("qty"))));
         }
-        finally { app.Scalar("update sys_conf set value_='0' where id=10; update sys_conf set value_='' where id=9; delete from bill_transactions where bill_id=9302; delete from bills where id=9302"); }
+        finally { app.Scalar("update companies set logo=null where id=1; update sys_conf set value_='0' where id=10; update sys_conf set value_='' where id=9; delete from bill_transactions where bill_id=9302; delete from bills where id=9302"); }
     }
 }
