@@ -60,6 +60,17 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',
         Assert.Equal("4", qty("1302", "حبة")[qty_col]);
     }
 
+    // a signed-in user without the view right of the bill (ids 15, 16) and count (id 8) pages gets nothing from their page methods
+    [Fact]
+    public void Page_methods_answer_nothing_without_the_view_right_of_their_page()
+    {
+        app.Scalar("insert into users(id,name,password,role_id,comp_id,br_id) values(1302,'clerk13','1',1302,1,0) on conflict do nothing");
+        var web = SignIn("clerk13");
+        Assert.Equal("{\"d\":null}", web.PostJson("/pages/add_bill.aspx/ProcessRequest_qty", JsonSerializer.Serialize(new { item_id_ = "1301", unit_name_ = "كرتون",
+            curr_name_ = "0", tr_type_ = "1", is_back_ = false, branch_id_ = "0", b_tr_id = "0", item_date_ = "", end_date_flag = false })));
+        Assert.Equal("{\"d\":null}", web.PostJson("/pages/add_inv.aspx/ProcessRequest_item_id", "{\"item_name_\":\"سكر ناعم\"}"));
+    }
+
     // the editor names the document in the session and links its print, which streams its PDF
     [Theory]
     [InlineData("add_move.aspx?id=1303", "print_move", "تحويل مخزني|فرع جدة|سكر ناعم|5")]

@@ -31,6 +31,8 @@ public partial class pages_add_inv : PageBase
     [WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_, string item_date_,bool end_date_flag)
     {
+        if (!get_permissions(8)[0])
+            return null;
         DB.fun db = ControlBase.define_db2();
         double item_price = 0;
         double item_qty = 0;
@@ -77,6 +79,8 @@ public partial class pages_add_inv : PageBase
     {
         if (item_name_ == null || item_name_.Length == 0)
             return null;
+        if (!get_permissions(8)[0])
+            return null;
         DB.fun db = ControlBase.define_db2();
         string[] item_id = db.get_item_id(item_name_, HttpContext.Current.Session["comp_id"].ToString());
         if (item_id == null)
@@ -90,11 +94,15 @@ public partial class pages_add_inv : PageBase
     [WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
+        if (!get_permissions(8)[0])
+            return null;
         return DataProvider.GetCities(item_id_);
     }
     [WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_end_date(int br_id_,int item_id_)
     {
+        if (!get_permissions(8)[0])
+            return null;
         return DataProvider.GetEnd_date(br_id_, item_id_);
     }
 

@@ -29,6 +29,8 @@ public partial class pages_add_offer : PageBase
     [WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_, string b_tr_id)
     {
+        if (!get_permissions(class_permision.offers)[0])
+            return null;
         DB.fun db = ControlBase.define_db2();
         double item_price = db.get_item_price(item_id_, curr_name_, int.Parse(tr_type_), is_back_, "0", int.Parse(tr_type_), unit_name_);
         double item_qty = 0;
@@ -49,6 +51,8 @@ public partial class pages_add_offer : PageBase
     {
         if (item_name_ == null || item_name_.Length == 0)
             return null;
+        if (!get_permissions(class_permision.offers)[0])
+            return null;
         DB.fun db = ControlBase.define_db2();
         string[] item_id = db.get_item_id(item_name_, HttpContext.Current.Session["comp_id"].ToString());
         if (item_id == null)
@@ -59,6 +63,8 @@ public partial class pages_add_offer : PageBase
     [WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
+        if (!get_permissions(class_permision.offers)[0])
+            return null;
         return DataProvider.GetCities(item_id_);
     }
 
