@@ -146,4 +146,16 @@ public class ItemTests(App app)
         Assert.Contains("\"cpFailure\":true", answer);
         Assert.Equal(0L, app.Scalar(notImported));
     }
+
+    // columns past the import's layout (nine for items, six for accounts) are left out; the rows land under the user
+    [Theory]
+    [InlineData("excel_import", "items", "name,type,qty,cost,unit,price,barcode,unit2,factor,notes,more\nمقص,أدوات,1,1,حبة,4,,,,7,x\n", "select count(*) from items where name='مقص'")]
+    [InlineData("excel_import_account", "add_account_tree", "name,parent,no,debit,credit,phone,notes,more\nعميل هـ,العملاء,,0,0,,7,x\n", "select count(*) from customers where name='عميل هـ'")]
+    public void Columns_past_the_layout_of_the_sheet_are_left_out(string page, string list, string sheet, string imported)
+    {
+        var web = new Web(app);
+        web.SignIn();
+        Assert.Equal("{\"r\":\"/pages/" + list + ".aspx\"}", Import(web, page, sheet));
+        Assert.Equal(1L, app.Scalar(imported));
+    }
 }

@@ -161,7 +161,7 @@ public partial class userControls_excel_import : dortenor.ControlBase
 
                 str[9] = user_id;
 
-                for (int j = 1; j <= noOfCol; j++)
+                for (int j = 1; j <= noOfCol && j <= 9; j++)   // f1..f9; str[9] is the user id
                 {
                     Microsoft.Office.Interop.Excel.Range celll = (Microsoft.Office.Interop.Excel.Range)sheet.Cells[i, j];
                     string col_value = celll.Value == null ? "" : celll.Value.ToString().Trim();

@@ -101,7 +101,7 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
                 f[4] = "0";
                 f[6] = user_id;
 
-                for (int cl = 1; cl <= ColumnsNum; cl++)
+                for (int cl = 1; cl <= ColumnsNum && cl <= 6; cl++)   // f1..f6; f[6] is the user id
                 {
                     Microsoft.Office.Interop.Excel.Range cell = (worksheet.Cells[rw, cl]) as Microsoft.Office.Interop.Excel.Range;
 
