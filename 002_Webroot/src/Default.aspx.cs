@@ -126,7 +126,10 @@ public partial class userControls_excel_import : dortenor.ControlBase
         {
 
 
-            Microsoft.Office.Interop.Excel.Workbook workBook = ExcelApp.Workbooks.Open(  file_name,
+            Microsoft.Office.Interop.Excel.Workbook workBook = null;
+            try
+            {
+            workBook = ExcelApp.Workbooks.Open(  file_name,
                                                                                    0,
                                                                                    true,
                                                                                    5,
@@ -183,8 +186,13 @@ public partial class userControls_excel_import : dortenor.ControlBase
 
             }//end for loop i
 
-            workBook.Close(null, null, null);
-            ExcelApp.Quit();
+            }
+            finally
+            {
+                if (workBook != null)
+                    workBook.Close(null, null, null);
+                ExcelApp.Quit();
+            }
 
 
 

@@ -74,7 +74,10 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
 
         if (ExcelObj != null)
         {
-            Microsoft.Office.Interop.Excel.Workbook theWorkbook =
+            Microsoft.Office.Interop.Excel.Workbook theWorkbook = null;
+            try
+            {
+            theWorkbook =
              ExcelObj.Workbooks.Open(file_name, 0, true, 5, "", "", true,
                                                     Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t",
                                                     false, false, 0, true, 1, 0);
@@ -119,9 +122,14 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
             }
 
 
-            theWorkbook.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+            }
+            finally
+            {
+                if (theWorkbook != null)
+                    theWorkbook.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
-            ExcelObj.Quit();
+                ExcelObj.Quit();
+            }
         }
 
 
