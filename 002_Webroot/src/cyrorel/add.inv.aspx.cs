@@ -45,8 +45,8 @@ public partial class pages_add_inv : PageBase
         DataTable dtab = HttpContext.Current.Session["item_balance"] as DataTable;
 
         DataRow[] dr = null;
-        dr = dtab.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
-        dr = dtab.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_, branch_id_, item_date_));
+        dr = dtab == null ? new DataRow[0] : dtab.Select(string.Format("item_name={0} and br_id={1}", long.Parse(item_id_), int.Parse(branch_id_)));
+        dr = dtab == null ? new DataRow[0] : dtab.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", long.Parse(item_id_), int.Parse(branch_id_), sql_text(item_date_)));
         foreach (DataRow dr_ in dr)
         {
             if (double.Parse(dr_["item_qty"].ToString()) > 0)
@@ -58,7 +58,7 @@ public partial class pages_add_inv : PageBase
         }
 
     
-        dr = dtab.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+        dr = dtab == null ? new DataRow[0] : dtab.Select(string.Format("item_name={0} and br_id={1}", long.Parse(item_id_), int.Parse(branch_id_)));
         foreach (DataRow dr_ in dr)
         {
             total_qty += double.Parse(dr_["item_qty"].ToString()) / u_val;

@@ -39,7 +39,7 @@ public partial class pages_add_offer : PageBase
         DataTable dtab = HttpContext.Current.Session["item_balance"] as DataTable;
         if (dtab != null)
         {
-            DataRow[] dr = dtab.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            DataRow[] dr = dtab.Select(string.Format("item_name={0} and br_id={1}", long.Parse(item_id_), int.Parse(branch_id_)));
             if (dr.Length > 0)
                 item_qty = double.Parse(dr[0]["item_qty"].ToString()) / u_val;
         }

@@ -62,7 +62,7 @@ public partial class pages_add_bill : PageBase
         if (dt != null)
         {
             System.Data.DataRow[] b = null;
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
             foreach (System.Data.DataRow dr in b)
             {
                 if (double.Parse(dr["item_qty"].ToString()) > 0)
@@ -72,7 +72,7 @@ public partial class pages_add_bill : PageBase
                     break;
                 }
             }
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
             foreach (System.Data.DataRow dr in b)
             {
                 item_qty_average += double.Parse(dr["item_qty"].ToString()) / unit_value;

@@ -48,8 +48,8 @@ public partial class pages_add_move : PageBase
         double unit_value = double.Parse(db.excute_query("select a.u_val from unit_item a,units b where a.unit_id=b.id  and a.item_id=" + item_id_sql + " and b.name='" + unit_name_sql + "' "));
         System.Data.DataTable dt = System.Web.HttpContext.Current.Session["item_balance"] as System.Data.DataTable;
         System.Data.DataRow[] b = null;
-        b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
-        b = dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_, branch_id_, item_date_));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_sql, int.Parse(branch_id_), (item_date_ ?? "").Replace("'", "''")));
         foreach (System.Data.DataRow dr in b)
         {
             if (double.Parse(dr["item_qty"].ToString()) > 0)
@@ -59,7 +59,7 @@ public partial class pages_add_move : PageBase
                 break;
             }
         }
-        b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
         foreach (System.Data.DataRow dr in b)
         {
             item_qty_current += double.Parse(dr["item_qty"].ToString()) / unit_value;
