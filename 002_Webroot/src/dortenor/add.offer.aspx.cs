@@ -51,7 +51,7 @@ public partial class pages_add_offer : PageBase
     {
         if (item_name_ == null || item_name_.Length == 0)
             return null;
-        if (!get_permissions(class_permision.offers)[0])
+        if (!get_permissions(class_permision.offers)[0] || !read_user_info())
             return null;
         DB.fun db = ControlBase.define_db2();
         string[] item_id = db.get_item_id(item_name_, HttpContext.Current.Session["comp_id"].ToString());

@@ -98,6 +98,7 @@ public partial class pages_add_bill : PageBase
     {
         if (item_name_ == null || item_name_.Length == 0) return null;
         if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
+        if (!read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
        string[] xx= db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());

@@ -74,7 +74,7 @@ public partial class pages_add_move : PageBase
     public static string[] ProcessRequest_item_id(string item_name_)
     {
         if (item_name_ == null || item_name_.Length == 0) return null;
-        if (!get_permissions(6)[0]) return null;
+        if (!get_permissions(6)[0] || !read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
         string[] xx = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
