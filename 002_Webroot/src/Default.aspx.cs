@@ -126,7 +126,10 @@ public partial class userControls_excel_import : dortenor.ControlBase
         {
 
 
-            Microsoft.Office.Interop.Excel.Workbook workBook = ExcelApp.Workbooks.Open(  file_name,
+            Microsoft.Office.Interop.Excel.Workbook workBook = null;
+            try
+            {
+            workBook = ExcelApp.Workbooks.Open(  file_name,
                                                                                    0,
                                                                                    true,
                                                                                    5,
@@ -161,7 +164,7 @@ public partial class userControls_excel_import : dortenor.ControlBase
 
                 str[9] = user_id;
 
-                for (int j = 1; j <= noOfCol; j++)
+                for (int j = 1; j <= noOfCol && j <= 9; j++)   // f1..f9; str[9] is the user id
                 {
                     Microsoft.Office.Interop.Excel.Range celll = (Microsoft.Office.Interop.Excel.Range)sheet.Cells[i, j];
                     string col_value = celll.Value == null ? "" : celll.Value.ToString().Trim();
@@ -183,8 +186,13 @@ public partial class userControls_excel_import : dortenor.ControlBase
 
             }//end for loop i
 
-            workBook.Close(null, null, null);
-            ExcelApp.Quit();
+            }
+            finally
+            {
+                if (workBook != null)
+                    workBook.Close(null, null, null);
+                ExcelApp.Quit();
+            }
 
 
 

@@ -29,6 +29,8 @@ public partial class pages_add_offer : PageBase
     [WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, bool is_back_, string branch_id_, string b_tr_id)
     {
+        if (!get_permissions(class_permision.offers)[0])
+            return null;
         DB.fun db = ControlBase.define_db2();
         double item_price = db.get_item_price(item_id_, curr_name_, int.Parse(tr_type_), is_back_, "0", int.Parse(tr_type_), unit_name_);
         double item_qty = 0;
@@ -37,7 +39,7 @@ public partial class pages_add_offer : PageBase
         DataTable dtab = HttpContext.Current.Session["item_balance"] as DataTable;
         if (dtab != null)
         {
-            DataRow[] dr = dtab.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            DataRow[] dr = dtab.Select(string.Format("item_name={0} and br_id={1}", long.Parse(item_id_), int.Parse(branch_id_)));
             if (dr.Length > 0)
                 item_qty = double.Parse(dr[0]["item_qty"].ToString()) / u_val;
         }
@@ -49,6 +51,8 @@ public partial class pages_add_offer : PageBase
     {
         if (item_name_ == null || item_name_.Length == 0)
             return null;
+        if (!get_permissions(class_permision.offers)[0] || !read_user_info())
+            return null;
         DB.fun db = ControlBase.define_db2();
         string[] item_id = db.get_item_id(item_name_, HttpContext.Current.Session["comp_id"].ToString());
         if (item_id == null)
@@ -59,6 +63,8 @@ public partial class pages_add_offer : PageBase
     [WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
+        if (!get_permissions(class_permision.offers)[0])
+            return null;
         return DataProvider.GetCities(item_id_);
     }
 

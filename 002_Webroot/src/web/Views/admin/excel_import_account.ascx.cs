@@ -74,7 +74,10 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
 
         if (ExcelObj != null)
         {
-            Microsoft.Office.Interop.Excel.Workbook theWorkbook =
+            Microsoft.Office.Interop.Excel.Workbook theWorkbook = null;
+            try
+            {
+            theWorkbook =
              ExcelObj.Workbooks.Open(file_name, 0, true, 5, "", "", true,
                                                     Microsoft.Office.Interop.Excel.XlPlatform.xlWindows, "\t",
                                                     false, false, 0, true, 1, 0);
@@ -101,7 +104,7 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
                 f[4] = "0";
                 f[6] = user_id;
 
-                for (int cl = 1; cl <= ColumnsNum; cl++)
+                for (int cl = 1; cl <= ColumnsNum && cl <= 6; cl++)   // f1..f6; f[6] is the user id
                 {
                     Microsoft.Office.Interop.Excel.Range cell = (worksheet.Cells[rw, cl]) as Microsoft.Office.Interop.Excel.Range;
 
@@ -119,9 +122,14 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
             }
 
 
-            theWorkbook.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
+            }
+            finally
+            {
+                if (theWorkbook != null)
+                    theWorkbook.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
-            ExcelObj.Quit();
+                ExcelObj.Quit();
+            }
         }
 
 

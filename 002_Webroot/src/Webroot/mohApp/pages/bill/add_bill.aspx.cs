@@ -45,6 +45,7 @@ public partial class pages_add_bill : PageBase
     [System.Web.Services.WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_,string tr_type_,Boolean is_back_,string branch_id_,string b_tr_id,string item_date_,bool end_date_flag)
     {
+        if (!get_permissions(tr_type_ == "1" ? 15 : 16)[0]) return null;
         DB.fun db = ControlBase.define_db2();
         long item_id_value;
         string item_id_sql = long.TryParse(item_id_, out item_id_value) ? item_id_value.ToString() : "0";
@@ -61,7 +62,7 @@ public partial class pages_add_bill : PageBase
         if (dt != null)
         {
             System.Data.DataRow[] b = null;
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
             foreach (System.Data.DataRow dr in b)
             {
                 if (double.Parse(dr["item_qty"].ToString()) > 0)
@@ -71,7 +72,7 @@ public partial class pages_add_bill : PageBase
                     break;
                 }
             }
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
             foreach (System.Data.DataRow dr in b)
             {
                 item_qty_average += double.Parse(dr["item_qty"].ToString()) / unit_value;
@@ -96,6 +97,8 @@ public partial class pages_add_bill : PageBase
     public static string[] ProcessRequest_item_id(string item_name_)
     {
         if (item_name_ == null || item_name_.Length == 0) return null;
+        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
+        if (!read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
        string[] xx= db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
@@ -106,12 +109,14 @@ public partial class pages_add_bill : PageBase
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
+        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
         return DataProvider.GetCities(item_id_);
     }
 
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_end_date(int br_id_, int item_id_)
     {
+        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
         return DataProvider.GetEnd_date(br_id_, item_id_);
     }
     #endregion

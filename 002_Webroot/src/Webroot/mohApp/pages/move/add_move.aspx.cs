@@ -35,6 +35,7 @@ public partial class pages_add_move : PageBase
     [System.Web.Services.WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_, string tr_type_, Boolean is_back_, string branch_id_, string item_date_, bool end_date_flag)
     {
+        if (!get_permissions(6)[0]) return null;
         DB.fun db = ControlBase.define_db2();
         long item_id_value;
         string item_id_sql = long.TryParse(item_id_, out item_id_value) ? item_id_value.ToString() : "0";
@@ -47,8 +48,8 @@ public partial class pages_add_move : PageBase
         double unit_value = double.Parse(db.excute_query("select a.u_val from unit_item a,units b where a.unit_id=b.id  and a.item_id=" + item_id_sql + " and b.name='" + unit_name_sql + "' "));
         System.Data.DataTable dt = System.Web.HttpContext.Current.Session["item_balance"] as System.Data.DataTable;
         System.Data.DataRow[] b = null;
-        b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
-        b = dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_, branch_id_, item_date_));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_sql, int.Parse(branch_id_), (item_date_ ?? "").Replace("'", "''")));
         foreach (System.Data.DataRow dr in b)
         {
             if (double.Parse(dr["item_qty"].ToString()) > 0)
@@ -58,7 +59,7 @@ public partial class pages_add_move : PageBase
                 break;
             }
         }
-        b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_, branch_id_));
+        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
         foreach (System.Data.DataRow dr in b)
         {
             item_qty_current += double.Parse(dr["item_qty"].ToString()) / unit_value;
@@ -73,6 +74,7 @@ public partial class pages_add_move : PageBase
     public static string[] ProcessRequest_item_id(string item_name_)
     {
         if (item_name_ == null || item_name_.Length == 0) return null;
+        if (!get_permissions(6)[0] || !read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
         string[] xx = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
@@ -83,12 +85,14 @@ public partial class pages_add_move : PageBase
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
+        if (!get_permissions(6)[0]) return null;
         return DataProvider.GetCities(item_id_);
     }
 
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_end_date(int br_id_, int item_id_)
     {
+        if (!get_permissions(6)[0]) return null;
         return DataProvider.GetEnd_date(br_id_, item_id_);
     }
 
