@@ -359,11 +359,11 @@ public partial class userControls_items : dortenor.ControlBase
         ia[0] = hf.Get("cbVal");
         ia[1] = e.NewValues["unit_id"];
         ia[2] = e.NewValues["u_val"];
-        ia[3] = sql_text(e.NewValues["barcode"]);
+        ia[3] = e.NewValues["barcode"];
         DB.fun dbs = define_db();
 
-        string st = string.Format("insert into unit_item(item_id,unit_id,u_val,barcode) values({0},{1},abs({2}),'{3}')", ia);
-        int r = dbs.excute_query_update_del(st);
+        string st = "insert into unit_item(item_id,unit_id,u_val,barcode) values({0},{1},abs({2}),'{3}')";
+        int r = dbs.excute_query_update_del(st, ia);
         ASPxGridView4.JSProperties["cpUpdate"] = true;
         if (r > 0)
         {
@@ -416,7 +416,7 @@ public partial class userControls_items : dortenor.ControlBase
         if (e.NewValues["o_qty"] == null) e.NewValues["o_qty"] = 0;
         if (e.NewValues["o_cost"] == null) e.NewValues["o_cost"] = 0;
         object[] ia = new object[15];
-        ia[0] = sql_text(e.NewValues["name"]);
+        ia[0] = e.NewValues["name"];
         ia[1] = e.NewValues["item_type_id"];
         ia[2] = e.NewValues["is_active"];
         ia[3] = e.NewValues["o_qty"];
@@ -425,29 +425,29 @@ public partial class userControls_items : dortenor.ControlBase
         if (ia[5] != null) ia[5] = Convert.ToDateTime(ia[5], System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
         ia[6] = e.NewValues["e_date"];
         if (ia[6] != null) ia[6] = Convert.ToDateTime(ia[6], System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
-        ia[7] = sql_text(e.NewValues["remarks"]);
+        ia[7] = e.NewValues["remarks"];
         ia[8] = e.NewValues["unit_id"];
-        ia[9] = sql_text(e.NewValues["barcode"]);
+        ia[9] = e.NewValues["barcode"];
         ia[10] = ASPxComboBox1.Value;
         ia[11] = e.NewValues["unit_item_id"];
         ia[12] = e.NewValues["unit_item_val"];
 
-        string sql = string.Format("INSERT INTO items(name, item_type_id, is_active, o_qty, o_cost, o_date"
+        string sql = "INSERT INTO items(name, item_type_id, is_active, o_qty, o_cost, o_date"
             + (ia[6] != null ? ",e_date" : "") + ",  remarks, unit_id, barcode,comp_id,o_br_id) \r\n" +
             "        VALUES ('{0}','{1}','{2}','{3}','{4}','{5}'" +
-            (ia[6] != null ? ",'{6}'" : "") + ",'{7}','{8}',(case when '{9}'='' then null else '{9}' end),'{10}',(select id from branches where comp_id='{10}' and id>=0 order by id limit 1))", ia);
+            (ia[6] != null ? ",'{6}'" : "") + ",'{7}','{8}',(case when '{9}'='' then null else '{9}' end),'{10}',(select id from branches where comp_id='{10}' and id>=0 order by id limit 1))";
         DB.fun dbs = define_db();
 
 
-        int r = dbs.excute_query_update_del(sql);
+        int r = dbs.excute_query_update_del(sql, ia);
         if (r > 0)
         {
             if (e.NewValues["unit_item_id"] != null && e.NewValues["unit_item_val"] != null && e.NewValues["unit_item_val"].ToString() != "0" &&
                 !object.Equals(e.NewValues["unit_item_id"], e.NewValues["unit_id"]))
             {
-                sql = string.Format("insert into unit_item(item_id,unit_id,u_val)\r\n" +
-"values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs({12}::numeric))", ia);
-                dbs.excute_query_update_del(sql);
+                sql = "insert into unit_item(item_id,unit_id,u_val)\r\n" +
+"values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs({12}::numeric))";
+                dbs.excute_query_update_del(sql, ia);
             }
             e.Cancel = true;
             ASPxGridView1.CancelEdit();
@@ -515,12 +515,12 @@ public partial class userControls_items : dortenor.ControlBase
         ia[1] =ASPxComboBox1.Value;
         DB.fun dbs = define_db();
         //عدم الحذف للصنف المستخدم سابقاً للتاكد من سلامة قيم المخزون والتكلفة
-        string st = string.Format("delete from item_price where item_id={0}  and not exists(select * from bill_transactions where bill_transactions.item_id=item_price.item_id) ", ia);
-        string st1 = string.Format("update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
-        string st2=string.Format("delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=unit_item.item_id) ", ia);
-        string st22= string.Format("delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
-        dbs.ExecuteTransaction(new string[] { st, st1, st2, st22});
-        int r_ce_db= int.Parse(dbs.excute_query(string.Format("select count(*) from items where id={0} and comp_id={1}", ia)));
+        string st = "delete from item_price where item_id={0}  and not exists(select * from bill_transactions where bill_transactions.item_id=item_price.item_id) ";
+        string st1 = "update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ";
+        string st2="delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=unit_item.item_id) ";
+        string st22= "delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ";
+        dbs.ExecuteTransaction(new string[] { st, st1, st2, st22}, ia);
+        int r_ce_db= int.Parse(dbs.excute_query("select count(*) from items where id={0} and comp_id={1}", ia));
         if (r_ce_db > 0)
             ASPxGridView1.JSProperties["cpError"] = true;
         e.Cancel = true;
