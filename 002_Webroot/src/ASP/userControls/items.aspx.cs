@@ -176,7 +176,7 @@ public partial class userControls_items : dortenor.ControlBase
     {
         using (MemoryStream ms = new MemoryStream())
         {
-            string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id"));
             if (id == null || id.Length == 0) return;
             DB.fun db = define_db();
             System.Data.DataTable dt = db.Get_Data("select a.*,(select name from units b where b.id=a.unit_id ) unit_name,(select code_name from currency b where b.id=a.curr_id ) curr_code,to_char(now(),'yyyymmddhh24miss') barcode2  from items a where a.id=" + id);
@@ -224,7 +224,7 @@ public partial class userControls_items : dortenor.ControlBase
             BaseFont basefont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
             iTextSharp.text.Font font = new iTextSharp.text.Font(basefont, float.Parse( ConfigurationManager.AppSettings["a4_font_size"]) , iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK);
 
-           PdfPTable tbl = new PdfPTable(4);
+           PdfPTable tbl = new PdfPTable((int)cnt_per_row);
             tbl.RunDirection = PdfWriter.RUN_DIRECTION_RTL;
             tbl.WidthPercentage = 100;
 
@@ -244,6 +244,7 @@ public partial class userControls_items : dortenor.ControlBase
 
             for (int i = 0; i < cnt_all; i++)
                     tbl.AddCell(cell);
+            tbl.CompleteRow();
             document.Add(tbl);
             document.Close();
             writer.Close();
@@ -251,7 +252,7 @@ public partial class userControls_items : dortenor.ControlBase
             Response.ContentType = "application/pdf";
             Response.AddHeader("content-disposition", "filename=" + fname+".pdf");
 
-            Response.OutputStream.Write(ms.GetBuffer(), 0, ms.GetBuffer().Length);
+            Response.OutputStream.Write(ms.ToArray(), 0, ms.ToArray().Length);
             Response.End();
         }
     }
@@ -262,7 +263,7 @@ public partial class userControls_items : dortenor.ControlBase
         Session["barcode"] = null;
         using (MemoryStream ms = new MemoryStream())
         {
-            string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id"));
             if (id == null || id.Length == 0) return;
             System.Data.DataTable dt = db.Get_Data("select a.*,(select name from units b where b.id=a.unit_id ) unit_name,(select code_name from currency b where b.id=a.curr_id ) curr_code,to_char(now(),'yyyymmddhh24miss') barcode2  from items a where a.id=" + id);
             if (dt == null || dt.Rows.Count == 0) return;
@@ -296,20 +297,21 @@ public partial class userControls_items : dortenor.ControlBase
             cell_w = (cell_w/2.539993f)*10;
             cell_h = (cell_h / 2.539993f) * 10;
             db.insert_log("w:h=" + cell_w + ":" + cell_h);
-            Bitmap bitmap = new Bitmap((int)cell_w, (int)cell_h);
-            Graphics graph = Graphics.FromImage(bitmap);
+            using Bitmap bitmap = new Bitmap((int)cell_w, (int)cell_h);
+            using Graphics graph = Graphics.FromImage(bitmap);
             graph.Clear(System.Drawing.Color.White);
 
 
-            Bitmap bitmap2 = new Bitmap(iTextSharp5Compat.ToDrawingBitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White)));
+            using Bitmap bitmap2 = new Bitmap(iTextSharp5Compat.ToDrawingBitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White)));
             iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
             graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
             System.Drawing.Rectangle rectf2
                 = new System.Drawing.Rectangle(0, (int)(cell_h*0.4f), (int)cell_w, (int)(cell_h *0.6f));
-            var stringFormat2 = new System.Drawing.StringFormat();
+            using var stringFormat2 = new System.Drawing.StringFormat();
             stringFormat2.LineAlignment = System.Drawing.StringAlignment.Center;
             stringFormat2.Alignment = System.Drawing.StringAlignment.Center;
-            graph.DrawString(barcode, new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular), System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
+            using var font2 = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
+            graph.DrawString(barcode, font2, System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
 
 
             bitmap.Save(MapPath("~/UploadFiles/" + dt.Rows[0]["id"] + "_item.png"));
@@ -478,7 +480,7 @@ public partial class userControls_items : dortenor.ControlBase
         ia[14] = e.Keys["unit_item_id_no"];
         string sql = string.Format("update items set name ='{0}', item_type_id ='{1}', is_active ='{2}'\r\n" +
                ", o_qty ='{3}', o_cost ='{4}', o_date ='{5}' "
-                + (ia[6] != null ? ",e_date ='{6}'" : "") +
+                + (ia[6] != null ? ",e_date ='{6}'" : ",e_date =null") +
                 " , remarks ='{7}', unit_id ='{8}', barcode =(case when '{9}'='' then null else '{9}' end) where id ='{13}' ", ia);
         DB.fun dbs = define_db();
 
