@@ -89,7 +89,7 @@ public partial class userControls_account_tree2_cc : dortenor.ControlBase
     private DataTable GetDataTable()
     {
         DataTable dt = new DataTable();       
-        string sql = string.Format(
+        string sql = 
       @"select a.acc_id id,a.acc_name title,a.parent_id parentid,a.id_no
 from
 (
@@ -104,9 +104,9 @@ select a.id::text,  a.id::text order_id
 (select b.name from cc_account_tree b where b.id = a.parent_id and a.comp_id=b.comp_id ) acc_parent,0 acc_type,'' phone,'' email,'' address
 	,a.id
   from cc_account_tree a where a.comp_id={0}  order by  order_id,order_id2 desc
-	) as a", ASPxComboBox1.Value.ToString());
+	) as a";
         DB.fun db = define_db();
-        dt = db.Get_Data(sql);        
+        dt = db.Get_Data(sql, ASPxComboBox1.Value.ToString());        
         return dt;
     }
 
@@ -117,10 +117,9 @@ select a.id::text,  a.id::text order_id
         {
             DB.fun db = define_db();
             int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
-            string str = "insert into cc_account_tree(id,name,parent_id,p,comp_id) values(('" +
-                parent_id + "'||(select count(*)+1 from (select comp_id,parent_id from cc_account_tree union all select comp_id,acc_p_id from cc_customers) a where comp_id=" + ASPxComboBox1.Value + " and parent_id=" +
-                parent_id + "))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1,'" + ASPxComboBox1.Value + "')";
-            db.excute_query_update_del(str);
+            string str = "insert into cc_account_tree(id,name,parent_id,p,comp_id) values(get_acc_no_cc(" +
+                parent_id + ",{1}),'{0}'," + parent_id + ",1,'{1}')";
+            db.excute_query_update_del(str, e.NewValues["acc_name"], ASPxComboBox1.Value);
             Session["cc_parent_id"] = e.NewValues["parent_id"];
             refresh_gv_datasource();
             ASPxGridView1.DataBind();
@@ -132,12 +131,12 @@ select a.id::text,  a.id::text order_id
             {
                 DB.fun db = define_db();
                 int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
-                string str = string.Format(
+                string str = 
          @"insert into cc_customers(name,acc_p_id,comp_id,acc_no) 
-             values('{0}','{4}','{5}',(select get_acc_no_cc({4},{5})) )",
-                    sql_text(e.NewValues["acc_name"]), null, null, null
+             values('{0}','{4}','{5}',(select get_acc_no_cc({4},{5})) )";
+                db.excute_query_update_del(str,
+                    e.NewValues["acc_name"], null, null, null
                    , e.NewValues["parent_id"], ASPxComboBox1.Value);
-                db.excute_query_update_del(str);
                 Session["cc_parent_id"] = e.NewValues["parent_id"];
                 refresh_gv_datasource();
             
@@ -156,9 +155,9 @@ select a.id::text,  a.id::text order_id
         {
             DB.fun db = define_db();
             int new_parent_id = int.Parse(e.NewValues["parent_id"].ToString());
-            string str = string.Format(@"update cc_account_tree set name='{0}' where id={1} and admin<>1
- and comp_id={2}", sql_text(e.NewValues["acc_name"]), id, ASPxComboBox1.Value);
-            db.excute_query_update_del(str);
+            string str = @"update cc_account_tree set name='{0}' where id={1} and admin<>1
+ and comp_id={2}";
+            db.excute_query_update_del(str, e.NewValues["acc_name"], id, ASPxComboBox1.Value);
             Session["cc_parent_id"] = e.NewValues["parent_id"];
             refresh_gv_datasource();
             ASPxGridView1.DataBind();
@@ -198,14 +197,14 @@ select a.id::text,  a.id::text order_id
     }
     void DoSelect()
     {
-        string str = string.Format(@"select  a.id from cc_account_tree a,cc_customers b 
+        string str = @"select  a.id from cc_account_tree a,cc_customers b 
         where a.id=b.acc_p_id and a.comp_id=b.comp_id  and b.comp_id={0}
         union select a.id from cc_account_tree a,cc_account_tree b where a.id=b.parent_id
- and a.comp_id=b.comp_id and a.comp_id={0}", ASPxComboBox1.Value);
+ and a.comp_id=b.comp_id and a.comp_id={0}";
 
         DB.fun db = define_db();
         ArrayList list = new ArrayList();
-        DataTable dr = db.Get_Data(str);
+        DataTable dr = db.Get_Data(str, ASPxComboBox1.Value);
         foreach (DataRow oRow in dr.Rows)
             list.Add(oRow["id"]);
 
@@ -225,8 +224,8 @@ select a.id::text,  a.id::text order_id
         if (e.Parameters.ToString().Length > 0)
         {
             DB.fun db = define_db();
-            string sql = string.Format("select id from cc_account_tree where name='{0}' and comp_id={1} ", sql_text(e.Parameters.ToString()), ASPxComboBox1.Value);
-            parent_id = db.excute_query(sql);
+            string sql = "select id from cc_account_tree where name='{0}' and comp_id={1} ";
+            parent_id = db.excute_query(sql, e.Parameters.ToString(), ASPxComboBox1.Value);
             if (parent_id == null)
                 parent_id = "-1";
             Session["cc_parent_id"] = parent_id;
@@ -263,7 +262,7 @@ select a.id::text,  a.id::text order_id
     protected void ASPxComboBox_OnItemsRequestedByFilterCondition_SQL(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         DB.fun db = define_db();
-        string sql = string.Format(@"
+        string sql = @"
 select a.acc_id,a.acc_name,a.acc_parent
 from(
 select a.acc_no as acc_id, acc_p_id::text order_id ,a.id order_id2,name acc_name,acc_p_id::text parent_id,
@@ -275,8 +274,8 @@ select a.acc_no as acc_id, acc_p_id::text order_id ,a.id order_id2,name acc_name
         ,id as acc_id, name as acc_name, parent_id::text,
         (select b.name from cc_account_tree b where b.id = a.parent_id and b.comp_id=a.comp_id ) acc_parent,0 acc_type,'' phone,'' email,'' address
       from cc_account_tree a where a.comp_id={0}  order by  order_id,order_id2 desc
-) as a where (a.acc_id::text||a.acc_name||a.acc_parent) like '%{1}%'", ASPxComboBox1.Value.ToString(), sql_text(e.Filter));
-        DataTable gt = db.Get_Data(sql);
+) as a where (a.acc_id::text||a.acc_name||a.acc_parent) like '%'||{1}||'%'";
+        DataTable gt = db.Get_Data(sql, ASPxComboBox1.Value.ToString(), e.Filter);
         ASPxComboBox2.DataSource = gt;
         ASPxComboBox2.DataBind();
     }
@@ -293,7 +292,7 @@ select a.acc_no as acc_id, acc_p_id::text order_id ,a.id order_id2,name acc_name
     void populate_search_data()
     {
         DB.fun db = define_db();
-        string sql = string.Format(@"
+        string sql = @"
 select a.acc_id,a.acc_name,a.acc_parent
 from(
 select a.acc_no as acc_id, acc_p_id::text order_id ,a.id order_id2,name acc_name,acc_p_id::text parent_id,
@@ -305,8 +304,8 @@ select a.acc_no as acc_id, acc_p_id::text order_id ,a.id order_id2,name acc_name
         ,id as acc_id, name as acc_name, parent_id::text,
         (select b.name from cc_account_tree b where b.id = a.parent_id and b.comp_id=a.comp_id ) acc_parent,0 acc_type,'' phone,'' email,'' address
       from cc_account_tree a where a.comp_id={0}  order by  order_id,order_id2 desc
-) as a", ASPxComboBox1.Value.ToString());
-        DataTable gt = db.Get_Data(sql);
+) as a";
+        DataTable gt = db.Get_Data(sql, ASPxComboBox1.Value.ToString());
         ASPxComboBox2.DataSource = gt;
         ASPxComboBox2.DataBind();
     }
