@@ -33,13 +33,14 @@ public partial class userControls_account_tree : dortenor.ControlBase
         SqlDataSource1.SelectCommand = string.Format(
       @"select a.id+1000000 acc_id,name acc_name,acc_p_id::text parent_id,
 (select b.name from account_tree b where b.id = a.acc_p_id ) acc_parent, 'فرعي' acc_type,gsm phone,a.email,a.address address
-from customers a where a.acc_p_id={0} and a.comp_id={1}
+from customers a where a.acc_p_id={0} and a.comp_id=?
 
 union
 select 
 id as acc_id, name as acc_name, parent_id::text,
 (select b.name from account_tree b where b.id = a.parent_id ) acc_parent,'رئيسي' acc_type,'' phone,'' email,'' address
   from account_tree a where a.parent_id={2}  order by  acc_id ", reportsTo, comp_id,reportsTo);
+        SqlDataSource1.SelectParameters.Add("comp_id", Convert.ToString(comp_id));
         DataView view = SqlDataSource1.Select(DataSourceSelectArguments.Empty) as DataView;
         return view;
     }
@@ -71,7 +72,7 @@ id as acc_id, name as acc_name, parent_id::text,
         {
             DB.fun db = define_db();
             int parent_id = int.Parse(e.NewValues["parent_id"].ToString());
-            string str = "insert into account_tree(id,name,parent_id,p) values(('" + parent_id + "'||(select count(*)+1 from account_tree where parent_id=" + parent_id + "))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1)";
+            string str = "insert into account_tree(id,name,parent_id,p) values(('" + parent_id + "'||(select min(n) from generate_series((select count(*)+1 from account_tree where parent_id=" + parent_id + "),(select 2*count(*)+1 from account_tree)) n where '" + parent_id + "'||n not in (select id::text from account_tree)))::integer,'" + sql_text(e.NewValues["acc_name"]) + "'," + parent_id + ",1)";
             db.excute_query_update_del(str);
             ASPxGridView1.DataBind();
             ASPxGridView1.CancelEdit();
@@ -105,7 +106,7 @@ id as acc_id, name as acc_name, parent_id::text,
         if (e.OldValues["acc_type"].ToString().Equals("0"))
         {
             DB.fun db = define_db();
-            int new_parent_id = int.Parse(e.NewValues["parent_id"].ToString());
+            int new_parent_id; int.TryParse(Convert.ToString(e.NewValues["parent_id"]), out new_parent_id);
             string str = string.Format(@"update account_tree set name='{0}' where id={1} and admin<>1", sql_text(e.NewValues["acc_name"]), id);
             db.excute_query_update_del(str);
             ASPxGridView1.DataBind();
@@ -148,13 +149,13 @@ id as acc_id, name as acc_name, parent_id::text,
     }
     void DoSelect()
     {
-        string str = string.Format(@"select  a.id from account_tree a,customers b 
+        string str = @"select  a.id from account_tree a,customers b 
         where a.id=b.acc_p_id and b.comp_id={0}
-        union select a.id from account_tree a,account_tree b where a.id=b.parent_id", ASPxComboBox1.Value);
+        union select a.id from account_tree a,account_tree b where a.id=b.parent_id";
 
         DB.fun db = define_db();
         ArrayList list = new ArrayList();
-        DataTable dr = db.Get_Data(str);
+        DataTable dr = db.Get_Data(str, ASPxComboBox1.Value);
         foreach (DataRow oRow in dr.Rows)
             list.Add(oRow["id"]);
 
@@ -197,7 +198,7 @@ id as acc_id, name as acc_name, parent_id::text,
                     DB.fun db = define_db();
                     string sql = "";
                     if (sid[1] == "0")
-                        sql = "select '" + sid[0] + "'||count(*)+1 from account_tree where parent_id=" + sid[0];
+                        sql = "select '" + sid[0] + "'||min(n) from generate_series((select count(*)+1 from account_tree where parent_id=" + sid[0] + "),(select 2*count(*)+1 from account_tree)) n where '" + sid[0] + "'||n not in (select id::text from account_tree)";
                     else
                     sql = "select get_acc_no("+ sid[0]+","+comp_id+")";
                     acc_no_edit.Text = db.excute_query(sql);
