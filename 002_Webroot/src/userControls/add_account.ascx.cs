@@ -12,7 +12,7 @@ public partial class userControls_add_account : ControlBase
 
     protected void ASPxCallbackPanel2_Callback(object sender, CallbackEventArgsBase e)
     {
-        define_db().excute_query_update_del(string.Format(insert_sql, acc_name_add.Text.Replace("'", "''"), acc_parent_add.Value, hf_comp_id.Get("cpVal")));
+        define_db().excute_query_update_del(insert_sql, acc_name_add.Text, acc_parent_add.Value, hf_comp_id.Get("cpVal"));
         ASPxPopupControl2.ShowOnPageLoad = false;
     }
 }
