@@ -36,6 +36,14 @@ public class AccountTests(App app)
         web.Callback(g, "STARTEDIT|" + (1000000 + int.Parse(id)));
         web.Callback(g, "UPDATEEDIT", (g + "$E0", "مؤسسة النور للتجارة"));
         Assert.Equal("مؤسسة النور للتجارة", S($"select name from customers where id={id}"));
+
+        // ten main accounts under it and one under its first: the next one under it takes the first number that no account holds
+        app.Scalar($"insert into account_tree(id,name,parent_id) select ('{main}'||n)::int,'حساب '||n,{main} from generate_series(1,10) n union all select {main}11,'حساب فرعي',{main}1");
+        web.Callback(g, "ADDNEWROW");
+        web.Callback(g, $"CUSTOMCALLBACK|{main}|0", (g + "$E1$V", main), (g + "$E2$V", "0"));
+        Assert.Equal(main + "12", web.Fields()[g + "$E3"]);
+        web.Callback(g, "UPDATEEDIT", (g + "$E0", "حساب جديد"), (g + "$E1$V", main), (g + "$E2$V", "0"));
+        Assert.Equal(main + "12", S("select id from account_tree where name='حساب جديد'"));
     }
 
     [Fact]
@@ -64,6 +72,14 @@ public class AccountTests(App app)
 
         Assert.Contains("مشروع البرج الشمالي", web.Callback(uc + "ASPxCallbackPanel1", "1"));
         Assert.Contains($"[\"مشروع البرج الشمالي\",\"{group}1\"]", web.Callback(uc + "ASPxComboBox2", "F|الشمالي|0|10"));
+
+        // likewise for a group under a group with ten children and a child under its first
+        string branches = S("select id from cc_account_tree where name='الفروع' and comp_id=1");
+        app.Scalar($"insert into cc_account_tree(id,name,parent_id,comp_id) select ('{branches}'||n)::int,'فرع '||n,{branches},1 from generate_series(1,10) n union all select {branches}11,'فرع فرعي',{branches}1,1");
+        web.Callback(g, "CUSTOMCALLBACK|الفروع");
+        web.Callback(g, "ADDNEWROW");
+        web.Callback(g, "UPDATEEDIT", (g + "$E0", "فرع جديد"), (g + "$E1$V", "0"));
+        Assert.Equal(branches + "12", S("select id from cc_account_tree where name='فرع جديد' and comp_id=1"));
     }
 
     [Fact]
