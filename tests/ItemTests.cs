@@ -81,6 +81,7 @@ public class ItemTests(App app)
         Assert.Equal(24m, app.Scalar($"select u_val from unit_item where id={key.Split('|')[0]}"));
         web.Callback(units, "DELETEROW|" + key);
         Assert.Equal(1L, app.Scalar($"select count(*) from unit_item where item_id={item}"));   // its base unit stays
+        Assert.Contains("data-cmd=\\\"update\\\"", web.Callback(units, "ADDNEWROW", (grid, "{\"f\":-1,\"p\":0}")));   // no item focused
     }
 
     [Fact]

@@ -347,7 +347,7 @@ public partial class userControls_items : dortenor.ControlBase
     protected void ASPxGridView4_InitNewRow(object sender, ASPxDataInitNewRowEventArgs e)
     {
         object[] item_unit = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "name","unit_id" }) as object[];
-        if (item_unit.Length>0)
+        if (item_unit != null && item_unit.Length>0)
             e.NewValues["item_name"] = item_unit[0];
     }
     protected void ASPxGridView4_CellEditorInitialize(object sender, ASPxGridViewEditorEventArgs e)
