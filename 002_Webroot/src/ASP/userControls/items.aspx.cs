@@ -176,7 +176,7 @@ public partial class userControls_items : dortenor.ControlBase
     {
         using (MemoryStream ms = new MemoryStream())
         {
-            string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id"));
             if (id == null || id.Length == 0) return;
             DB.fun db = define_db();
             System.Data.DataTable dt = db.Get_Data("select a.*,(select name from units b where b.id=a.unit_id ) unit_name,(select code_name from currency b where b.id=a.curr_id ) curr_code,to_char(now(),'yyyymmddhh24miss') barcode2  from items a where a.id=" + id);
@@ -224,7 +224,7 @@ public partial class userControls_items : dortenor.ControlBase
             BaseFont basefont = BaseFont.CreateFont(fontpath, BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
             iTextSharp.text.Font font = new iTextSharp.text.Font(basefont, float.Parse( ConfigurationManager.AppSettings["a4_font_size"]) , iTextSharp.text.Font.NORMAL, iTextSharp.text.BaseColor.BLACK);
 
-           PdfPTable tbl = new PdfPTable(4);
+           PdfPTable tbl = new PdfPTable((int)cnt_per_row);
             tbl.RunDirection = PdfWriter.RUN_DIRECTION_RTL;
             tbl.WidthPercentage = 100;
 
@@ -244,6 +244,7 @@ public partial class userControls_items : dortenor.ControlBase
 
             for (int i = 0; i < cnt_all; i++)
                     tbl.AddCell(cell);
+            tbl.CompleteRow();
             document.Add(tbl);
             document.Close();
             writer.Close();
@@ -251,7 +252,7 @@ public partial class userControls_items : dortenor.ControlBase
             Response.ContentType = "application/pdf";
             Response.AddHeader("content-disposition", "filename=" + fname+".pdf");
 
-            Response.OutputStream.Write(ms.GetBuffer(), 0, ms.GetBuffer().Length);
+            Response.OutputStream.Write(ms.ToArray(), 0, ms.ToArray().Length);
             Response.End();
         }
     }
@@ -262,7 +263,7 @@ public partial class userControls_items : dortenor.ControlBase
         Session["barcode"] = null;
         using (MemoryStream ms = new MemoryStream())
         {
-            string id = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
+            string id = Convert.ToString(ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id"));
             if (id == null || id.Length == 0) return;
             System.Data.DataTable dt = db.Get_Data("select a.*,(select name from units b where b.id=a.unit_id ) unit_name,(select code_name from currency b where b.id=a.curr_id ) curr_code,to_char(now(),'yyyymmddhh24miss') barcode2  from items a where a.id=" + id);
             if (dt == null || dt.Rows.Count == 0) return;
@@ -296,20 +297,21 @@ public partial class userControls_items : dortenor.ControlBase
             cell_w = (cell_w/2.539993f)*10;
             cell_h = (cell_h / 2.539993f) * 10;
             db.insert_log("w:h=" + cell_w + ":" + cell_h);
-            Bitmap bitmap = new Bitmap((int)cell_w, (int)cell_h);
-            Graphics graph = Graphics.FromImage(bitmap);
+            using Bitmap bitmap = new Bitmap((int)cell_w, (int)cell_h);
+            using Graphics graph = Graphics.FromImage(bitmap);
             graph.Clear(System.Drawing.Color.White);
 
 
-            Bitmap bitmap2 = new Bitmap(iTextSharp5Compat.ToDrawingBitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White)));
+            using Bitmap bitmap2 = new Bitmap(iTextSharp5Compat.ToDrawingBitmap(code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White)));
             iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
             graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
             System.Drawing.Rectangle rectf2
                 = new System.Drawing.Rectangle(0, (int)(cell_h*0.4f), (int)cell_w, (int)(cell_h *0.6f));
-            var stringFormat2 = new System.Drawing.StringFormat();
+            using var stringFormat2 = new System.Drawing.StringFormat();
             stringFormat2.LineAlignment = System.Drawing.StringAlignment.Center;
             stringFormat2.Alignment = System.Drawing.StringAlignment.Center;
-            graph.DrawString(barcode, new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular), System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
+            using var font2 = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
+            graph.DrawString(barcode, font2, System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
 
 
             bitmap.Save(MapPath("~/UploadFiles/" + dt.Rows[0]["id"] + "_item.png"));
@@ -345,7 +347,7 @@ public partial class userControls_items : dortenor.ControlBase
     protected void ASPxGridView4_InitNewRow(object sender, ASPxDataInitNewRowEventArgs e)
     {
         object[] item_unit = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, new string[] { "name","unit_id" }) as object[];
-        if (item_unit.Length>0)
+        if (item_unit != null && item_unit.Length>0)
             e.NewValues["item_name"] = item_unit[0];
     }
     protected void ASPxGridView4_CellEditorInitialize(object sender, ASPxGridViewEditorEventArgs e)
@@ -359,11 +361,11 @@ public partial class userControls_items : dortenor.ControlBase
         ia[0] = hf.Get("cbVal");
         ia[1] = e.NewValues["unit_id"];
         ia[2] = e.NewValues["u_val"];
-        ia[3] = sql_text(e.NewValues["barcode"]);
+        ia[3] = e.NewValues["barcode"];
         DB.fun dbs = define_db();
 
-        string st = string.Format("insert into unit_item(item_id,unit_id,u_val,barcode) values({0},{1},abs({2}),'{3}')", ia);
-        int r = dbs.excute_query_update_del(st);
+        string st = "insert into unit_item(item_id,unit_id,u_val,barcode) values({0},{1},abs({2}),'{3}')";
+        int r = dbs.excute_query_update_del(st, ia);
         ASPxGridView4.JSProperties["cpUpdate"] = true;
         if (r > 0)
         {
@@ -416,7 +418,7 @@ public partial class userControls_items : dortenor.ControlBase
         if (e.NewValues["o_qty"] == null) e.NewValues["o_qty"] = 0;
         if (e.NewValues["o_cost"] == null) e.NewValues["o_cost"] = 0;
         object[] ia = new object[15];
-        ia[0] = sql_text(e.NewValues["name"]);
+        ia[0] = e.NewValues["name"];
         ia[1] = e.NewValues["item_type_id"];
         ia[2] = e.NewValues["is_active"];
         ia[3] = e.NewValues["o_qty"];
@@ -425,29 +427,29 @@ public partial class userControls_items : dortenor.ControlBase
         if (ia[5] != null) ia[5] = Convert.ToDateTime(ia[5], System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
         ia[6] = e.NewValues["e_date"];
         if (ia[6] != null) ia[6] = Convert.ToDateTime(ia[6], System.Globalization.CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
-        ia[7] = sql_text(e.NewValues["remarks"]);
+        ia[7] = e.NewValues["remarks"];
         ia[8] = e.NewValues["unit_id"];
-        ia[9] = sql_text(e.NewValues["barcode"]);
+        ia[9] = e.NewValues["barcode"];
         ia[10] = ASPxComboBox1.Value;
         ia[11] = e.NewValues["unit_item_id"];
         ia[12] = e.NewValues["unit_item_val"];
 
-        string sql = string.Format("INSERT INTO items(name, item_type_id, is_active, o_qty, o_cost, o_date"
+        string sql = "INSERT INTO items(name, item_type_id, is_active, o_qty, o_cost, o_date"
             + (ia[6] != null ? ",e_date" : "") + ",  remarks, unit_id, barcode,comp_id,o_br_id) \r\n" +
             "        VALUES ('{0}','{1}','{2}','{3}','{4}','{5}'" +
-            (ia[6] != null ? ",'{6}'" : "") + ",'{7}','{8}',(case when '{9}'='' then null else '{9}' end),'{10}',(select id from branches where comp_id='{10}' and id>=0 order by id limit 1))", ia);
+            (ia[6] != null ? ",'{6}'" : "") + ",'{7}','{8}',(case when '{9}'='' then null else '{9}' end),'{10}',(select id from branches where comp_id='{10}' and id>=0 order by id limit 1))";
         DB.fun dbs = define_db();
 
 
-        int r = dbs.excute_query_update_del(sql);
+        int r = dbs.excute_query_update_del(sql, ia);
         if (r > 0)
         {
             if (e.NewValues["unit_item_id"] != null && e.NewValues["unit_item_val"] != null && e.NewValues["unit_item_val"].ToString() != "0" &&
                 !object.Equals(e.NewValues["unit_item_id"], e.NewValues["unit_id"]))
             {
-                sql = string.Format("insert into unit_item(item_id,unit_id,u_val)\r\n" +
-"values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs({12}::numeric))", ia);
-                dbs.excute_query_update_del(sql);
+                sql = "insert into unit_item(item_id,unit_id,u_val)\r\n" +
+"values((select id from items where name='{0}' and comp_id='{10}'),'{11}',abs({12}::numeric))";
+                dbs.excute_query_update_del(sql, ia);
             }
             e.Cancel = true;
             ASPxGridView1.CancelEdit();
@@ -478,7 +480,7 @@ public partial class userControls_items : dortenor.ControlBase
         ia[14] = e.Keys["unit_item_id_no"];
         string sql = string.Format("update items set name ='{0}', item_type_id ='{1}', is_active ='{2}'\r\n" +
                ", o_qty ='{3}', o_cost ='{4}', o_date ='{5}' "
-                + (ia[6] != null ? ",e_date ='{6}'" : "") +
+                + (ia[6] != null ? ",e_date ='{6}'" : ",e_date =null") +
                 " , remarks ='{7}', unit_id ='{8}', barcode =(case when '{9}'='' then null else '{9}' end) where id ='{13}' ", ia);
         DB.fun dbs = define_db();
 
@@ -515,12 +517,12 @@ public partial class userControls_items : dortenor.ControlBase
         ia[1] =ASPxComboBox1.Value;
         DB.fun dbs = define_db();
         //عدم الحذف للصنف المستخدم سابقاً للتاكد من سلامة قيم المخزون والتكلفة
-        string st = string.Format("delete from item_price where item_id={0}  and not exists(select * from bill_transactions where bill_transactions.item_id=item_price.item_id) ", ia);
-        string st1 = string.Format("update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
-        string st2=string.Format("delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=unit_item.item_id) ", ia);
-        string st22= string.Format("delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ", ia);
-        dbs.ExecuteTransaction(new string[] { st, st1, st2, st22});
-        int r_ce_db= int.Parse(dbs.excute_query(string.Format("select count(*) from items where id={0} and comp_id={1}", ia)));
+        string st = "delete from item_price where item_id={0}  and not exists(select * from bill_transactions where bill_transactions.item_id=item_price.item_id) ";
+        string st1 = "update items set unit_id=null where id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ";
+        string st2="delete from unit_item  where item_id={0} and not exists(select * from bill_transactions where bill_transactions.item_id=unit_item.item_id) ";
+        string st22= "delete from items  where id={0} and comp_id={1}  and not exists(select * from bill_transactions where bill_transactions.item_id=items.id) ";
+        dbs.ExecuteTransaction(new string[] { st, st1, st2, st22}, ia);
+        int r_ce_db= int.Parse(dbs.excute_query("select count(*) from items where id={0} and comp_id={1}", ia));
         if (r_ce_db > 0)
             ASPxGridView1.JSProperties["cpError"] = true;
         e.Cancel = true;
