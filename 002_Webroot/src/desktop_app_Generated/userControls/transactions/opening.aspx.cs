@@ -236,8 +236,8 @@ public class userControls_transactions_opening : ControlBase
 
             object[] parameters = new object[12]
             {
-                        acc_name.Value,date_.Text,"1",Math.Abs(double.Parse(amount.Text)),sql_text(remarks.Text),"-1",
-            sql_text(hf.Get("cbVal")==null?fund_name.Text:hf.Get("cbVal"))    ,comp_id,curr.Value,tr_id.Text,user_id,cc_cus_id.Value
+                        acc_name.Value,date_.Text,"1",Math.Abs(double.Parse(amount.Text)),remarks.Text,"-1",
+            hf.Get("cbVal")==null?fund_name.Text:hf.Get("cbVal")    ,comp_id,curr.Value,tr_id.Text,user_id,cc_cus_id.Value
             };
 
             int result = -1;
@@ -265,9 +265,7 @@ comp_id={7},
             ,fund_id=(select id from customers where name='{6}' and comp_id={7}),user_id={10},
            curr_id={8},cc_cus_id={11} where id={9} and bill_id=-1 and comp_id={7} and check_user(r_user_id,{10})";
 
-            c1 = String.Format(c1, parameters);
-
-            result = f.excute_query_update_del(c1);
+            result = f.excute_query_update_del(c1, parameters);
 
             if (result <= 0)
             {
@@ -295,9 +293,7 @@ comp_id={7},
             c1 = @"delete from transactions where id={0} and comp_id={1} 
 and bill_id=-1 and check_user(r_user_id,{2})";
 
-            c1 = String.Format(c1, parameters);
-
-            int result = f.excute_query_update_del(c1);
+            int result = f.excute_query_update_del(c1, parameters);
 
             if (result <= 0)
             {
@@ -318,19 +314,19 @@ and bill_id=-1 and check_user(r_user_id,{2})";
 
         object[] parameters1 = new object[11]
        {
-                        acc_name.Value,date_.Text,bill_id,Math.Abs(double.Parse(amount.Text)),sql_text(remarks.Text),"-1",
-                       sql_text(hf.Get("cbVal")==null?fund_name.Text:hf.Get("cbVal")),comp_id,curr.Value,user_id,cc_cus_id.Value
+                        acc_name.Value,date_.Text,bill_id,Math.Abs(double.Parse(amount.Text)),remarks.Text,"-1",
+                       hf.Get("cbVal")==null?fund_name.Text:hf.Get("cbVal"),comp_id,curr.Value,user_id,cc_cus_id.Value
        };
 
         if (parameters1[10] == null)
             parameters1[10] = SqlBoolean.Null;
         
-        string c = string.Format(@"insert into transactions
+        string c = @"insert into transactions
 (cus_id,date_,""in"",out,remarks,bill_id,fund_id,curr_id,r_user_id,user_id,comp_id,cc_cus_id) 
 values('{0}','{1}','{2}','{3}','{4}','{5}'
-            ,(select id from customers where name='{6}' and comp_id={7}),{8},{9},{9},{7},{10})", parameters1);
+            ,(select id from customers where name='{6}' and comp_id={7}),{8},{9},{9},{7},{10})";
 
-        int result1 = f.excute_query_update_del(c);
+        int result1 = f.excute_query_update_del(c, parameters1);
 
         if (result1 > 0)
         {
