@@ -504,6 +504,12 @@ values('{0}','{1}','{2}','{3}','{4}','{5}'
     protected void ASPxGridView1_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
         DB.fun f = define_db();
+        if (!pageDelete)
+        {
+            e.Cancel = true;
+            redirect_login();
+            return;
+        }
 
         string sql = string.Format(@"delete from transactions where id={0} 
 and comp_id={1} and check_user(r_user_id,{2}) and bill_id=-1",
