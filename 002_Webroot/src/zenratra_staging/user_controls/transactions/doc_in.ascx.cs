@@ -187,9 +187,8 @@ public partial class userControls_transactions_doc_in : dortenor.ControlBase
     {
         reset_table();
         DB.fun f = define_db();
-        string s= string.Format("delete from tr_p_temps where p_id={0} and session_id='{1}' \r\nand check_user(user_id,{2}) ",
-                                    tr_id_,session_id,user_id_);
-        string st = string.Format(@"
+        string s= "delete from tr_p_temps where p_id={0} and session_id='{2}' \r\nand check_user(user_id,{3}) ";
+        string st = @"
 insert into tr_p_temps(p_id,p_amount,date_,p_date,p_remarks,p_ref_no 
              ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,tr_type,cash_id
              ,curr_price,p_curr_price,curr_mod ,param1,param2,session_id,user_id,cc_cus_id,p_cc_cus_id,pay_id,cheque_no,cheque_date) 
@@ -203,9 +202,9 @@ insert into tr_p_temps(p_id,p_amount,date_,p_date,p_remarks,p_ref_no
 where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}') 
  and tr_type={4}
 
-", tr_id_, comp_id_, session_id, user_id_,tr_type_);
+";
 
-        f.ExecuteTransaction(new String[] { s,st }, conn);
+        f.ExecuteTransaction(new String[] { s,st }, conn, tr_id_, comp_id_, session_id, user_id_,tr_type_);
         delete_cash_transactions();
     }
     
@@ -320,7 +319,7 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
             return 0;
         DB.fun f = define_db();
         object[] s = new object[20];
-        s[0] = sql_str(NewValues["cus_name"]);
+        s[0] = NewValues["cus_name"];
         s[1] = date_.Text;
         if (int.Parse(ASPxRadioButtonList2.Value.ToString()) == 5)
             s[2] = "-1";
@@ -328,9 +327,9 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
             s[2] = "1";
 
         s[3] = Math.Abs(double.Parse(NewValues["amount"].ToString()));
-        s[4] = sql_str(NewValues["remarks"]);
+        s[4] = NewValues["remarks"];
         s[5] = "-3";
-        s[6] = sql_str(fund_name.Text);
+        s[6] = fund_name.Text;
         s[7] = comp_id;
         s[8] = NewValues["curr_name"];
         s[9] = int.Parse(ASPxRadioButtonList2.Value.ToString());
@@ -338,7 +337,7 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
         s[11] = Session["session_id"];
         s[12] = curr.Value;
         s[13] = tr_id.Text;
-        s[14] = sql_str(remarks.Text);
+        s[14] = remarks.Text;
         s[15] = doc_ref_no.Text;
         s[16] = NewValues["cc_cus_id"];
         if (s[16]==null)
@@ -346,7 +345,7 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
 
         s[17] =int.Parse(ASPxRadioButtonList3.Value.ToString());
 
-        s[18] = sql_str(NewValues["cheque_no"]);
+        s[18] = NewValues["cheque_no"];
         s[19] = NewValues["cheque_date"];
         if (s[17] == null)
             s[17] = SqlBoolean.Null;
@@ -354,7 +353,7 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
             s[19] = Convert.ToDateTime(NewValues["cheque_date"]).ToString("yyyy-MM-dd");
         else
             s[19] = "";
-        string st = String.Format(@"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,cash_id,
+        string st = @"insert into tr_p_temps(cus_id,date_,p_date,""in_"",out,remarks,bill_id,cash_id,
             curr_id,tr_type,user_id,session_id,param2,p_curr_id,p_id,p_remarks,p_ref_no
 ,cc_cus_id,pay_id,cheque_no,cheque_date)
             values('{0}',date('{1}'),date('{1}'),'{2}','{3}','{4}','{5}'
@@ -363,10 +362,10 @@ where bill_id=-3 and p_id={0} and comp_id='{1}' and check_user(r_user_id,'{3}')
 (case when length('{18}')=0 then null else '{18}' end),
 date(case when length('{19}')=0 then null else '{19}' end)
 )
-", s);
+";
 
         string st2 = update_p_remarks();
-        int x= f.excute_query_update_del(st);
+        int x= f.excute_query_update_del(st, s);
         if (x > 0)
             f.excute_query_update_del(st2);
         return x;
@@ -381,7 +380,7 @@ date(case when length('{19}')=0 then null else '{19}' end)
         DB.fun f = define_db();
         object[] s = new object[21];
       
-        s[0] = sql_str(NewValues["cus_name"]);
+        s[0] = NewValues["cus_name"];
         s[1] = date_.Text;
         if (int.Parse(ASPxRadioButtonList2.Value.ToString()) == 5)
             s[2] = "-1";
@@ -389,9 +388,9 @@ date(case when length('{19}')=0 then null else '{19}' end)
             s[2] = "1";
         
         s[3] = Math.Abs(double.Parse(NewValues["amount"].ToString()));
-        s[4] = sql_str(NewValues["remarks"]);
+        s[4] = NewValues["remarks"];
         s[5] = "-3";
-        s[6] = sql_str(fund_name.Text);
+        s[6] = fund_name.Text;
         s[7] = comp_id;
         s[8] = NewValues["curr_name"].ToString();
         s[9] = int.Parse(ASPxRadioButtonList2.Value.ToString());
@@ -400,7 +399,7 @@ date(case when length('{19}')=0 then null else '{19}' end)
 
         s[12] = curr.Value;
         s[13] = tr_id.Text;
-        s[14] = sql_str(remarks.Text);
+        s[14] = remarks.Text;
         s[15] = doc_ref_no.Text;
         s[16] = Keys["id"];
 
@@ -409,7 +408,7 @@ date(case when length('{19}')=0 then null else '{19}' end)
             s[17] = SqlBoolean.Null;
 
         s[18] = int.Parse(ASPxRadioButtonList3.Value.ToString());
-        s[19] = sql_str(NewValues["cheque_no"]);
+        s[19] = NewValues["cheque_no"];
         s[20] = NewValues["cheque_date"];
         if (s[18] == null)
             s[18] = SqlBoolean.Null;
@@ -418,17 +417,17 @@ date(case when length('{19}')=0 then null else '{19}' end)
         else
             s[20] = "";
 
-        string st = String.Format(@"update tr_p_temps set cus_id='{0}',
+        string st = @"update tr_p_temps set cus_id='{0}',
 date_=date('{1}'),""in_""='{2}',out='{3}',
 remarks='{4}',bill_id='{5}',cash_id=(select id from customers where name='{6}' and comp_id={7})
 ,curr_id='{8}',tr_type='{9}',user_id='{10}',session_id='{11}'
 ,p_date=date('{1}'),p_curr_id={12},p_remarks='{14}',cc_cus_id={17}
 ,pay_id={18},cheque_no=case when length('{19}')=0 then null else '{19}' end
 ,cheque_date=date(case when length('{20}')=0 then null else '{20}' end)
-where no_='{16}' and session_id='{11}' and user_id={10};", s);
+where no_='{16}' and session_id='{11}' and user_id={10};";
 
         string st2 = update_p_remarks();
-        int x = f.excute_query_update_del(st);
+        int x = f.excute_query_update_del(st, s);
         if (x > 0)
             f.excute_query_update_del(st2);
         return x;
@@ -569,19 +568,19 @@ where no_='{16}' and session_id='{11}' and user_id={10};", s);
         }
         string s;
         if (!new_p_id)
-            s = string.Format("update tr_p_temps set curr_price=0,p_date=date('" + date_.Text + "')," +
-                "date_=date('" + date_.Text + "'),p_curr_id='" + curr.Value + "',p_curr_price=0,curr_mod=0," +
-                "cash_id=(select id from customers where name='" + sql_str(fund_name.Text) + "'  and comp_id='" + comp_id + "') " +
-                "  where p_id=" + tr_id.Text + " and session_id='{0}' and user_id={1}", Session["session_id"], user_id);
+            s = "update tr_p_temps set curr_price=0,p_date=date('{2}')," +
+                "date_=date('{2}'),p_curr_id='{3}',p_curr_price=0,curr_mod=0," +
+                "cash_id=(select id from customers where name='{4}'  and comp_id='{5}') " +
+                "  where p_id={6} and session_id='{0}' and user_id={1}";
         else
-            s = string.Format("update tr_p_temps set curr_price=0,p_date=date('" + date_.Text + "')," +
-               "date_=date('" + date_.Text + "'),p_curr_id='" + curr.Value + "',p_curr_price=0,curr_mod=0," +
-               "cash_id=(select id from customers where name='" + sql_str(fund_name.Text) + "'  and comp_id='" + comp_id + "') " +
-               "  , p_id=" + tr_id.Text + ",tr_type=" + ASPxRadioButtonList2.Value.ToString() +
-               ",in_=" + fund_ + " where session_id='{0}' and user_id={1}",
-               Session["session_id"], user_id);
+            s = "update tr_p_temps set curr_price=0,p_date=date('{2}')," +
+               "date_=date('{2}'),p_curr_id='{3}',p_curr_price=0,curr_mod=0," +
+               "cash_id=(select id from customers where name='{4}'  and comp_id='{5}') " +
+               "  , p_id={6},tr_type={7}" +
+               ",in_={8} where session_id='{0}' and user_id={1}";
         
-        if (f.excute_query_update_del(s) > 0)
+        if (f.excute_query_update_del(s, Session["session_id"], user_id, date_.Text, curr.Value, fund_name.Text, comp_id,
+               tr_id.Text, ASPxRadioButtonList2.Value.ToString(), fund_) > 0)
             refresh_gv();
     }
     void delete_cash_transactions()
@@ -611,10 +610,9 @@ where no_='{16}' and session_id='{11}' and user_id={10};", s);
             return fund_name.Text;
 
         DB.fun f = define_db();
-        string sp = string.Format(@"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
-                and p_id={0} and session_id='{1}' and user_id={2} and b.comp_id={3} order by no_ limit 1",
-                                    Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
-        string username = f.excute_query(sp);
+        string sp = @"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
+                and p_id={0} and session_id='{1}' and user_id={2} and b.comp_id={3} order by no_ limit 1";
+        string username = f.excute_query(sp, Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
         return username;
     }
     void bill_save(bool reset)
@@ -640,12 +638,12 @@ where no_='{16}' and session_id='{11}' and user_id={10};", s);
         s[0] = tr_id.Text;
         s[1] = f.get_doc_account_pending(Session["session_id"].ToString(), user_id,
                                         tr_id.Text, comp_id);
-        s[2] = sql_str(remarks.Text);
+        s[2] = remarks.Text;
         s[3] = doc_ref_no.Text;
         s[4] = date_.Text;
         s[5] = "-3";
         s[6] = int.Parse(ASPxRadioButtonList2.Value.ToString());
-        s[7] = sql_str(fund_name.Text);
+        s[7] = fund_name.Text;
         s[8] = Session["session_id"];
         s[9] = user_id;
         s[10] = comp_id;
@@ -658,19 +656,19 @@ where no_='{16}' and session_id='{11}' and user_id={10};", s);
             s[13] = SqlBoolean.Null;
 
         if (hf_opt.Get("cbVal").ToString() == "2" && Session["doc_tr_id"] != null && Session["doc_tr_id"].ToString() != "")
-            s[11] = f.excute_query(string.Format(@"select distinct r_user_id from transactions where p_id={0} and comp_id={10} 
-   and bill_id=-3 and p_id<>0", s));
+            s[11] = f.excute_query(@"select distinct r_user_id from transactions where p_id={0} and comp_id={10} 
+   and bill_id=-3 and p_id<>0", s);
 
-        string st = String.Format(@"update tr_p_temps set
+        string st = @"update tr_p_temps set
 p_amount={1},p_remarks='{2}',p_ref_no='{3}',p_date=date('{4}'),date_=date('{4}'),bill_id='{5}',tr_type='{6}',
 cash_id=(select id from customers where name='{7}' and comp_id='{10}'),pay_id={13}
 where p_id={0} and session_id='{8}' and user_id='{9}'
-", s);
+";
 
-        string st2 = String.Format(@"delete from transactions 
-where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ", s);
+        string st2 = @"delete from transactions 
+where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ";
 
-        string st3 = string.Format(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
+        string st3 = @"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
     ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,date_,
     p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod ,param1,param2,user_id,r_user_id,comp_id
 ,cc_cus_id,pay_id,cheque_no,cheque_date)
@@ -678,8 +676,8 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 ", s);
     select p_id,p_amount,p_remarks,p_ref_no
 ,cus_id,t_cus_id,out,in_,curr_id,p_curr_id,bill_id,remarks,date_,p_date,curr_price,p_curr_price,tr_type,
 cash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,cheque_date
-     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' ", s);
-        string st4 = string.Format(@"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
+     from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' ";
+        string st4 = @"insert into transactions(p_id,p_amount,p_remarks,p_ref_no
           ,cus_id,t_cus_id,out,""in"",curr_id,p_curr_id,bill_id,remarks,date_,
           p_date,curr_price,p_curr_price,tr_type,cash_id,curr_mod,param2,user_id,r_user_id,comp_id
 ,p_cc_cus_id,pay_id)
@@ -696,16 +694,16 @@ cash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,ch
           p_curr_price, p_curr_price
           , tr_type, cash_id, curr_mod, param2,user_id,{11},{10},{12},{13}
            from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' 
-order by p_id desc limit 1 ", s);
+order by p_id desc limit 1 ";
 
         int x = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
         {
             if (pageEdit)
-                x = f.ExecuteTransaction(new string[] { st, st2, st3, st4 });
+                x = f.ExecuteTransaction(new string[] { st, st2, st3, st4 }, s);
         }
         else if (pageAdd)
-                x = f.ExecuteTransaction(new string[] { st, st3, st4 });
+                x = f.ExecuteTransaction(new string[] { st, st3, st4 }, s);
         else
         {
             redirect_login();
@@ -753,17 +751,17 @@ order by p_id desc limit 1 ", s);
             redirect_login();
             return;
         }
-        string s = string.Format(@"delete from transactions 
+        string s = @"delete from transactions 
 where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
-",      
+";
+
+        int x = f.ExecuteTransaction(new string[] { s },
         tr_id.Text, GetTotalSummaryValue(),
        
         remarks.Text, doc_ref_no.Text,
         date_.Text, "-3", int.Parse(ASPxRadioButtonList2.Value.ToString()),
        fund_name.Text, Session["session_id"], user_id, comp_id
         );
-
-        int x = f.ExecuteTransaction(new string[] { s });
         if (x > 0)
         {
             tr_id.Text = "";
