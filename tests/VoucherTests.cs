@@ -30,6 +30,8 @@ public class VoucherTests(App app)
 
         Assert.Contains("*Required", web.Callback(grid, Lines(new { cus_name = a, curr_name = "0" })));
         Assert.Equal(2L, app.Scalar($"select count(*) from tr_p_temps where cus_id in ({a},{b})"));
+        web.Callback(doc + "ASPxCallbackPanel1", "حساب جديد");   // a name that is no account yet: the lines stay
+        Assert.Equal(2L, app.Scalar($"select count(*) from tr_p_temps where cus_id in ({a},{b})"));
 
         Assert.Equal("{\"r\":\"/pages/contact_us.aspx\"}", web.Callback(doc + "ASPxCallbackPanel1", "1"));
         Assert.Equal(0L, app.Scalar($"select count(*) from transactions where cus_id in ({a},{b})"));

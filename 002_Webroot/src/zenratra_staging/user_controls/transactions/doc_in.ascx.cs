@@ -858,7 +858,7 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
                 check_cus_exist(e.Parameter.ToString(), comp_id) == 0)
             {
 
-                if (ASPxRadioButtonList2.Value != Request.QueryString["t"])//don't refresh  
+                if (ASPxRadioButtonList2.Value.ToString() != Request.QueryString["t"])//don't refresh  
                 {
                     ASPxFormLayout1.DataBind();
                     reset_fields(true);
