@@ -20,6 +20,8 @@ public class VoucherTests(App app)
     public void A_receipt_voucher_takes_lines_by_account_refuses_one_without_amount_and_is_not_saved_without_a_licence()
     {
         string a = Account("عميل السند", 123), b = Account("مصروف السند", 31);
+        long conns() => (long)app.Scalar("select count(*) from pg_stat_activity where datname='acc' and pid<>pg_backend_pid()");
+        long before = conns();
         var web = new Web(app);
         web.SignIn(url: "/pages/add_doc.aspx?t=5");
         Assert.Contains("سند قبض", web.Html);
@@ -35,6 +37,7 @@ public class VoucherTests(App app)
 
         Assert.Equal("{\"r\":\"/pages/contact_us.aspx\"}", web.Callback(doc + "ASPxCallbackPanel1", "1"));
         Assert.Equal(0L, app.Scalar($"select count(*) from transactions where cus_id in ({a},{b})"));
+        App.WaitFor(() => conns() <= before, 10);   // the page's connection is closed after each request
     }
 
     [Fact]

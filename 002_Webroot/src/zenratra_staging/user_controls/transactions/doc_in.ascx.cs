@@ -121,6 +121,11 @@ public partial class userControls_transactions_doc_in : dortenor.ControlBase
     protected void Page_Init(object sender, EventArgs e)
     {
     }
+    protected void Page_Unload(object sender, EventArgs e)
+    {
+        if (conn != null)
+            conn.Close();
+    }
     public void hide_controls(bool b)
     {
         btn_add.ClientVisible = true;
