@@ -85,16 +85,16 @@ id as acc_id, name as acc_name, parent_id::text,
 
         for (int ii = 1; ii <= 4; ii++)
         {
-            qs[0] = string.Format(@"delete from role_privilege where role_id={1} 
+            qs[0] = @"delete from role_privilege where role_id={1} 
         and page_priv_id=(select id from page_privilege where page_id={0} and priv_id={2}) 
-        and role_id<>0", a[0], a[1], ii);
+        and role_id<>0";
             if ((int)a[ii + 1] == 1)
-                qs[1] = string.Format(@"insert into role_privilege(role_id,page_priv_id)
-                values({1} ,(select id from page_privilege where page_id={0} and priv_id={2}))", a[0], a[1], ii);
+                qs[1] = @"insert into role_privilege(role_id,page_priv_id)
+                values({1} ,(select id from page_privilege where page_id={0} and priv_id={2}))";
             else
                 qs[1] = qs[0];
             DB.fun db = define_db();
-            db.ExecuteTransaction(qs);
+            db.ExecuteTransaction(qs, a[0], a[1], ii);
 
         }
 
