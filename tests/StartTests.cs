@@ -46,6 +46,7 @@ public class StartTests(App app)
         string h = System.Text.Json.JsonDocument.Parse(body[2..]).RootElement.GetProperty("h").GetString();
         Assert.Equal(2, Regex.Matches(h, "checked=").Count);
         Assert.Equal("1100", string.Concat(Regex.Matches(Regex.Match(h, "<tr data-i=\"21\" data-k=\"22\">.*?</table>", RegexOptions.Singleline).Value, ">(\\d)</td>").Skip(4).Select(m => m.Groups[1].Value)));
+        Assert.Contains("ASPxGridView2", admin.Callback(roles + "ASPxGridView1", "EXPAND|22", (roles + "ASPxComboBox1$V", role)));   // a detail row expanded
         user.Get("/pages/users.aspx");
         Assert.Equal("/pages/users.aspx", user.Url);
     }

@@ -51,7 +51,11 @@ namespace DevExpress.Web
 
     public class ASPxGridViewTableDataCellEventArgs : EventArgs { }
 
-    public class ASPxGridViewDetailRowEventArgs : EventArgs { }
+    public class ASPxGridViewDetailRowEventArgs : EventArgs
+    {
+        public ASPxGridViewDetailRowEventArgs(int visibleIndex) { VisibleIndex = visibleIndex; }
+        public int VisibleIndex { get; private set; }
+    }
 
     public class ASPxGridViewDetailRowButtonEventArgs : ASPxGridViewTableRowEventArgs
     {

@@ -546,7 +546,7 @@ namespace DevExpress.Web
                 case "EXPAND":
                 case "COLLAPSE":
                     SetExpanded(p, command == "EXPAND");
-                    DetailRowExpandedChanged?.Invoke(this, new ASPxGridViewDetailRowEventArgs());
+                    DetailRowExpandedChanged?.Invoke(this, new ASPxGridViewDetailRowEventArgs(FindVisibleIndexByKeyValue(p)));
                     break;
                 case "EXPANDALL": ExpandAll(); break;
                 case "COLLAPSEALL": CollapseAll(); break;

@@ -183,7 +183,7 @@ id as acc_id, name as acc_name, parent_id::text,
     }
     protected void ASPxGridView1_DetailRowExpandedChanged(object sender, ASPxGridViewDetailRowEventArgs e)
     {
-        var rowIndex = ASPxGridView1.FindVisibleIndexByKeyValue(ASPxGridView1.GetMasterRowKeyValue());
+        var rowIndex = e.VisibleIndex;
         var detailGrid = ASPxGridView1.FindDetailRowTemplateControl(rowIndex, "ASPxGridView2") as ASPxVerticalGrid;
         detailGrid.DataBind();
 
