@@ -147,6 +147,8 @@ public partial class userControls_trail_balance : dortenor.ControlBase
                 // benhandel men hena 
 
 
+                if (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id") == null)
+                    break;
                 Session["cus_details_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "id").ToString();
                 Session["cus_details_name"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "f1").ToString();
 
