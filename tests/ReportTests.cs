@@ -144,10 +144,14 @@ insert into transactions(cus_id,""in"",out,date_,comp_id) values(-3,1,12.5,'2024
         App.PdfHas(web.Bytes, "كشف مركز تكلفة", "مركز التقارير", "مبيعات آجل", "80", "12", "92", "دائن");
         Assert.DoesNotContain("100", App.PdfText(web.Bytes));   // the purchase falls before the dates
 
+        web.Get(url);   // printed with no centre chosen in the box: the centre shown
+        Assert.Contains("print_cost.aspx", web.Callback(p + "ASPxCallbackPanel1", "200", (p + "cus_name", ""), (p + "cus_name$V", "")));
         web.Get("/pages/report_cost_details.aspx");   // another centre chosen in the box shows its own lines
         string other = web.Callback(p + "ASPxCallbackPanel1", "100", (p + "cus_name", "مركز آخر"), (p + "cus_name$V", (int.Parse(cc) + 1).ToString()));
         Assert.Contains("مركز آخر :", Html(other));
         Assert.Equal("", Rows(other));
+        web.Post(("__EVENTTARGET", p + "ASPxGridView1"), ("__EVENTARGUMENT", "TOOLBAR|Edit"));   // فتح المستند with no line
+        Assert.Equal(HttpStatusCode.OK, web.Status);
     }
 
     // each report's rows against the data; a drill row opens the report from a double click on that row of the one before

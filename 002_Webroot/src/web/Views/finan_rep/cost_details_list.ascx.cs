@@ -153,6 +153,8 @@ public partial class userControls_cost_details_list : dortenor.ControlBase
 
 
             case ("Edit"):
+                if (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "bill_id") == null)
+                    break;
                 string url = get_tr_url();
                 Response.Redirect(url);
 
@@ -348,7 +350,7 @@ public partial class userControls_cost_details_list : dortenor.ControlBase
     private void print_bill()
     {
         Session["inp_cost_id"] = inp_cus_name.Value;
-        if (!is_number(Session["inp_cost_id"].ToString()) && Session["cost_details_id"] != null)
+        if (!is_number(Convert.ToString(Session["inp_cost_id"])) && Session["cost_details_id"] != null)
             Session["inp_cost_id"] = Session["cost_details_id"];
         Session["inp_cost_name"] = inp_cus_name.Text;
         Session["inp_f_date"] = (f_date_.Text.Length == 0 ? "%" : f_date_.Text);
