@@ -110,6 +110,8 @@ public partial class userControls_docs_list : dortenor.ControlBase
 
             case "Edit":
 
+                if (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id") == null)
+                    break;
                 Session["doc_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id").ToString();
                 Session["tr_type"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "tr_type").ToString();
                 Response.Redirect("add_doc.aspx?t=" + Session["tr_type"].ToString());
@@ -120,6 +122,8 @@ public partial class userControls_docs_list : dortenor.ControlBase
 
             case "Print":
 
+                if (ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id") == null)
+                    break;
                 Session["doc_p_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "p_id").ToString();
                 ASPxGridView1.JSProperties["cp_redirect"] = true;
                 ASPxGridView1.JSProperties["cp_redirect_url"] = "print_doc.aspx";
