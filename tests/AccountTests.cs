@@ -131,7 +131,7 @@ values({cus},1,250,'رصيد سابق',-1,-13,0,'2024-01-01',0,0,1) returning id
 
         // a user whose role may view, add and edit opening balances but not delete them
         app.Scalar(@"insert into roles(id,name) values(1004,'بلا حذف'); insert into role_privilege select 1004,id from page_privilege where page_id=4 and priv_id<4;
-insert into users(id,name,password,role_id,comp_id,br_id) values(1004,'opener','1',1004,1,0)");
+insert into users(id,name,password,role_id,comp_id,br_id) values(1004,'opener',crypt('1',gen_salt('bf')),1004,1,0)");
         string own = S($@"insert into transactions(cus_id,""in"",out,bill_id,fund_id,curr_id,date_,r_user_id,user_id,comp_id) values({cus},1,80,-1,-13,0,'2024-01-02',1004,1004,1) returning id");
         var user = new Web(app);
         user.SignIn("opener", "1", "/pages/add_open_tr.aspx");

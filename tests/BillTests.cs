@@ -145,7 +145,7 @@ union all select {id},id,1,2,2,2,8,0,(select id from units where name='كرتو�
         // a seller who may delete sales deletes nothing of a bill another user entered
         app.Scalar(@"insert into roles(id,name) values(91,'مبيعات فقط') on conflict do nothing;
 insert into role_privilege(role_id,page_priv_id) select 91,id from page_privilege where page_id=15 on conflict do nothing;
-insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع','1',91,1,0) on conflict do nothing");
+insert into users(id,name,password,role_id,comp_id,br_id) values(91,'بائع',crypt('1',gen_salt('bf')),91,1,0) on conflict do nothing");
         var seller = new Web(app);
         seller.SignIn("بائع", "1", "/pages/report_bills.aspx?t=1");
         seller.Callback(List, "DELETEROW|9301");

@@ -86,7 +86,7 @@ from (values(12001,'عميل التقارير',-1,50,'',-3,5,'2024-03-15','دف�
 
         string empty = web.Callback(tb, "TOOLBAR|Refresh", (tb + "$f_date", "2024-05-01"), (tb + "$t_date", "2024-05-31"));
         Assert.Equal("", Rows(empty));
-        app.Scalar(@"insert into companies(id,name) values(14,'شركة بلا قيود'); insert into users(id,name,password,comp_id,br_id,role_id) values(14,'جديد','1',14,12,0)");
+        app.Scalar(@"insert into companies(id,name) values(14,'شركة بلا قيود'); insert into users(id,name,password,comp_id,br_id,role_id) values(14,'جديد',crypt('1',gen_salt('bf')),14,12,0)");
         var fresh = new Web(app);   // كشف الحساب on a balance with no rows stays on it
         fresh.SignIn("جديد", "1", "/pages/report_trail_balance.aspx");
         fresh.Post(("__EVENTTARGET", tb), ("__EVENTARGUMENT", "TOOLBAR|Edit"));

@@ -64,7 +64,7 @@ insert into users(id,name,password,role_id,comp_id,br_id) values(1301,'stock13',
     [Fact]
     public void Page_methods_answer_nothing_without_the_view_right_of_their_page()
     {
-        app.Scalar("insert into users(id,name,password,role_id,comp_id,br_id) values(1302,'clerk13','1',1302,1,0) on conflict do nothing");
+        app.Scalar("insert into users(id,name,password,role_id,comp_id,br_id) values(1302,'clerk13',crypt('1',gen_salt('bf')),1302,1,0) on conflict do nothing");
         var web = SignIn("clerk13");
         Assert.Equal("{\"d\":null}", web.PostJson("/pages/add_bill.aspx/ProcessRequest_qty", JsonSerializer.Serialize(new { item_id_ = "1301", unit_name_ = "كرتون",
             curr_name_ = "0", tr_type_ = "1", is_back_ = false, branch_id_ = "0", b_tr_id = "0", item_date_ = "", end_date_flag = false })));
