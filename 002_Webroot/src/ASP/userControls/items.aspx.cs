@@ -252,7 +252,7 @@ public partial class userControls_items : dortenor.ControlBase
             Response.ContentType = "application/pdf";
             Response.AddHeader("content-disposition", "filename=" + fname+".pdf");
 
-            Response.OutputStream.Write(ms.ToArray(), 0, ms.ToArray().Length);
+            Response.OutputStream.Write(ms.GetBuffer(), 0, (int)ms.Length);
             Response.End();
         }
     }
