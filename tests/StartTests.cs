@@ -24,6 +24,10 @@ public class StartTests(App app)
 
         web.SignIn(url: "http://localhost:1/x");   // a link that leads to another site after sign-in: the dashboard
         Assert.Equal("/Default.aspx", web.Url);
+        web.Get("/Account/Login.aspx?url=%2F%09%2Fevil.com");   // a browser drops the tab of "/<tab>/evil.com" and goes to //evil.com
+        var f = web.Fields(); f["user_name"] = f["password"] = "admin"; f["btn_login"] = "دخول";
+        var sent = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }).PostAsync($"http://127.0.0.1:{app.Port}{web.Url}", new FormUrlEncodedContent(f)).Result;
+        Assert.Equal($"http://127.0.0.1:{app.Port}/%09/evil.com", sent.Headers.Location.OriginalString);
     }
 
     [Fact]

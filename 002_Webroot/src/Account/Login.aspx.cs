@@ -18,6 +18,6 @@ public class Account_Login : Page
         FormsAuthentication.SetAuthCookie(user_name.Text, false);
         string url = Request.QueryString["url"];
         Uri to;
-        Response.Redirect(string.IsNullOrEmpty(url) || !Uri.TryCreate(Request.Url, url, out to) || to.Authority != Request.Url.Authority ? "~/Default.aspx" : url);
+        Response.Redirect(string.IsNullOrEmpty(url) || !Uri.TryCreate(Request.Url, url, out to) || to.Authority != Request.Url.Authority ? "~/Default.aspx" : to.AbsoluteUri);
     }
 }
