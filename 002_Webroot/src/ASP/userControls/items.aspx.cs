@@ -303,8 +303,7 @@ public partial class userControls_items : dortenor.ControlBase
 
 
             using SkiaSharp.SKBitmap bitmap0 = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
-            using Bitmap bitmap1 = iTextSharp5Compat.ToDrawingBitmap(bitmap0);
-            using Bitmap bitmap2 = new Bitmap(bitmap1);
+            using Bitmap bitmap2 = iTextSharp5Compat.ToDrawingBitmap(bitmap0);
             iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
             graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
             System.Drawing.Rectangle rectf2
