@@ -1,244 +1,134 @@
-#region Using Directives
-
 using System;
 using System.Web;
-using System.Web.Security;
 using System.Web.UI;
-using System.Web.UI.WebControls;
-using System.Web.UI.WebControls.WebParts;
-using System.Web.UI.HtmlControls;
+using dortenor;
+using System.Threading;
+using System.Configuration;
 using DevExpress.Web;
-using DevExpress.Web.Data;
-#endregion
+using System.Web.UI.WebControls;
+using System.Security.Cryptography;
+using System.Data.Common;
+using System.Web.Security;
+using Microsoft.AspNet.Identity;
+using System.Management;
+using System.Drawing;
 
-public partial class userControls_excel_import : dortenor.ControlBase
+public partial class _Default : PageBase
 {
-    public const string UploadDirectory = "~/UploadFiles/";
-
-    private string comp_id = "0";
-    private string user_id = "1";
-
     protected void Page_Load(object sender, EventArgs e)
     {
-
-        base.reset_sessions_info();
-        comp_id = Session["comp_id"].ToString();
-        user_id = Session["user_id"].ToString();
-
-
         if (!IsPostBack)
         {
-            base.reset_sessions_info();
-            comp_id = Session["comp_id"].ToString();
-            user_id = Session["user_id"].ToString();
-
-
-
-
-            create_table();
-            ASPxGridView1.DataBind();
-            ASPxGridView1.ClientVisible = false;
-         
-
-        }
-    }
-
-    void create_table()
-    {
-
-        DB.fun db = define_db();
-
-
-        //table columns
-        string str = "create table if not exists excel_log(id serial,f1 text,f2 text,f3 text,f4 text,f5 text,f6 text,f7 text,f8 text,user_id integer,error text)";
-        string str2 = "delete from excel_log where user_id=" + user_id;
-
-        db.ExecuteTransaction(new string[] { str ,str2});
-        
-        string str3 = "alter table excel_log add f9 text,add f10 text";
-        db.excute_query(str3);
-
-
-
-    }
-
-
-    protected void ASPxUploadControl2_FileUploadComplete(object sender, DevExpress.Web.FileUploadCompleteEventArgs e)
-    {
-
-
-        //-----------------------------
-        //دلوقتي بنحفظ التشكيله بي لوقتي
-        string fileExtension = System.IO.Path.GetExtension(e.UploadedFile.FileName);
-        if (!is_spreadsheet_extension(fileExtension))
-        {
-            e.IsValid = false;
-            e.ErrorText = "Unsupported file type";
-            return;
-        }
-        string randomFileName = System.IO.Path.ChangeExtension(System.IO.Path.GetRandomFileName(), fileExtension);
-
-        string filePath = UploadDirectory + randomFileName;
-
-        string fileNameToSave = MapPath(filePath);
-
-        e.UploadedFile.SaveAs(fileNameToSave);
-
-        // returning some information about uploaded files
-
-        string fileName = e.UploadedFile.FileName;
-        string fileUrl = this.ResolveClientUrl(filePath);
-        long fileSizeInKB = e.UploadedFile.ContentLength / 1024;
-        string fileSize = fileSizeInKB.ToString() + " KB";
-
-        e.CallbackData = fileName + "|" + fileUrl + "|" + fileSize;
-
-        //---------------------
-        //وبعدين نعدل علي الملف فعليا
-
-
-        process_data(fileNameToSave);
-    }
-
-
-    private static bool is_spreadsheet_extension(string extension)
-    {
-        string[] allowed = { ".xls", ".xlsx", ".xlsm", ".xlsb", ".csv", ".txt", ".ods" };
-        foreach (string ext in allowed)
-        {
-            if (string.Equals(ext, extension, StringComparison.OrdinalIgnoreCase))
-                return true;
-        }
-        return false;
-    }
-
-
-    void process_data(string file_name) {
-
-
-        base.reset_sessions_info();
-        comp_id = Session["comp_id"].ToString();
-        user_id = Session["user_id"].ToString();
-
-
-        Microsoft.Office.Interop.Excel.Application ExcelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
-        if (ExcelApp != null)
-        {
-
-
-            Microsoft.Office.Interop.Excel.Workbook workBook = null;
-            try
-            {
-            workBook = ExcelApp.Workbooks.Open(  file_name,
-                                                                                   0,
-                                                                                   true,
-                                                                                   5,
-                                                                                   "",
-                                                                                   "",
-                                                                                   true,
-                                                                                   Microsoft.Office.Interop.Excel.XlPlatform.xlWindows,
-                                                                                   "\t",
-                                                                                   false,
-                                                                                   false,
-                                                                                   0,
-                                                                                   true,
-                                                                                   1,
-                                                                                   0);
-            Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Sheets[1];
-            Microsoft.Office.Interop.Excel.Range range = (Microsoft.Office.Interop.Excel.Range)sheet.UsedRange;
-
-            int noOfRow = range.Rows.Count;
-            int noOfCol = range.Columns.Count;
-
+            update_db_thread();
+            reset_sessions_info();
             DB.fun db = define_db();
-            db.excute_query_update_del("delete from excel_log where user_id=" + user_id);
 
-          
-            for (int i = 2; i <= noOfRow; i++)
+            ASPxRadioButtonList2.Value = db.get_sys_conf("23");
+            string last_backup_date_ = db.get_sys_conf("22");
+            if (last_backup_date_ != null && last_backup_date_.Length > 0)
             {
-
-
-                string[] str = new string[10];
-                str[2] = "0";
-                str[3] = "0";
-
-                str[9] = user_id;
-
-                for (int j = 1; j <= noOfCol && j <= 9; j++)   // f1..f9; str[9] is the user id
+                last_backup_date.Text = last_backup_date_;
+                if (!last_backup_date_.Equals(db.excute_query("select to_char(now(),'yyyy-mm-dd')")))
                 {
-                    Microsoft.Office.Interop.Excel.Range celll = (Microsoft.Office.Interop.Excel.Range)sheet.Cells[i, j];
-                    string col_value = celll.Value == null ? "" : celll.Value.ToString().Trim();
-
-                    str[j - 1] = col_value.Replace("'", "''");
-
-                   
-
-
-                }//end for loop j
-
-                string query1 = string.Format(@"insert into excel_log(f1,f2,f3,f4,f5,f6,f7,f8,f9,user_id) values('{0}',
-            '{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}')", str);
-
-                if (str[0].Length > 0)
-                {
-                    db.excute_query_update_del(query1);
+                    last_backup_date.ForeColor = Color.Red;
+                    last_backup.ForeColor = Color.DarkRed;
                 }
-
-            }//end for loop i
-
             }
-            finally
-            {
-                if (workBook != null)
-                    workBook.Close(null, null, null);
-                ExcelApp.Quit();
-            }
+            
+            string ver_ = db.excute_query("select ver from app_notif where app_id=3");
+            app_ver.Text = "Ver " + ConfigurationManager.AppSettings["app_ver"];
+            app_support.Text = ConfigurationManager.AppSettings["app_support"];
+            if (app_support.Text.Length == 0)
+                app_support.Visible = false;
+            update_link.Text = string.Format(ConfigurationManager.AppSettings["app_update"],ver_, ConfigurationManager.AppSettings["app_name"]);
 
-
-
-        }//end if exist
-
-
-
+        }
 
     }
 
-
-   
-
-    protected void ASPxGridView1_CustomCallback(object sender, DevExpress.Web.ASPxGridViewCustomCallbackEventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
-
-        DB.fun db = define_db();
-
-        //  benhandel az el call back 
-
-        if (e.Parameters.Length > 0 && e.Parameters.ToString().Equals("1"))
+        Session["mobile"] = null;
+        if (Request.Browser.IsMobileDevice)
         {
-
-            if (db.excute_query("select validate_excel(" + comp_id + "," + user_id + ")").Equals("0"))
-            {
-                if (db.excute_query(" select count(*) from excel_log where user_id=" + Session["user_id"].ToString()) != "0")
-                {
-
-                    ASPxWebControl.RedirectOnCallback("items.aspx");
-                    return;
-                }
-            }
-            else
-            {
-                ASPxGridView1.DataBind();
-
-                ASPxGridView1.JSProperties["cpFailure"] = true;
-
-                return;
-            }
-
+            MasterPageFile = "~/Main2.Master";
+            Session["mobile"] = "1";
+        }
+    }
+    private void read_hard_disk_SR()
+    {
+        ManagementObjectSearcher searcher_item = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive"); // Class for storage device
+        foreach (ManagementObject share in searcher_item.Get())
+        {
+            Response.Write("Model : " + share["Model"].ToString() + "***");
+            Response.Write("Type : " + share["InterfaceType"].ToString() + "***");
+            Response.Write("Media Type : " + share["MediaType"].ToString() + "***");
+            Response.Write(" Serial Number : " + share["SerialNumber"].ToString() + "###");
         }
     }
 
-    protected void ASPxButton1_Command(object sender, System.Web.UI.WebControls.CommandEventArgs e)
+    private void update_db_thread()
     {
-        Response.Redirect("~/UploadFiles/Items_Sample.xlsx");
+        ThreadStart threadDelegate = new ThreadStart(update_db);
+        Thread newThread = new Thread(threadDelegate);
+        lock (typeof(_Default))
+        {
+            newThread.Start();
+            newThread.Join();
+        }
+    }
+    private void update_db()
+    {
+        DB.fun d = define_db();
+        d.excute_query_update_del("create table if not exists logs(id serial,name text unique,date_ date default date (now()));");
+        d.excute_query_update_del("delete from logs where date_<=date(now())-1;");
+        
+        string db_ver = d.excute_query("select name from app_ver where name='" + DB.fun.app_ver + "'");
+
+        if (Application["db_date"] == null || db_ver == null || db_ver != DB.fun.app_ver || Application["db_date"].ToString() != DateTime.Now.ToShortDateString())
+        {
+            Application["db_date"] = DateTime.Now.ToShortDateString();
+            
+            d.read_xml_file(Server.MapPath("sql\\sql.xml"));
+			d.read_xml_file(Server.MapPath("sql\\fn.xml"));
+            d.read_xml_file(Server.MapPath("sql\\all.xml"));
+            d.read_xml_file(Server.MapPath("sql\\tree.xml"));
+        }
+        if (Application["block_date"] == null || DB.fun.block_done == false || Application["block_date"].ToString() != DateTime.Now.ToShortDateString())
+        {
+            if (Application["block_date"] != null)
+                if (Application["block_date"].ToString() != DateTime.Now.ToShortDateString())
+                    DB.fun.block_done = false;
+            d.read_imei();
+            d.check_black_list_mac(DB.fun.imei);
+            if (DB.fun.block_done)
+                Application["block_date"] = DateTime.Now.ToShortDateString();
+        }
+        if (Application["update_date"] != null && DB.fun.update_done == true && Application["update_date"].ToString() == DateTime.Now.ToShortDateString())
+            return;
+        if (Application["update_date"] != null)
+            if (Application["update_date"].ToString() != DateTime.Now.ToShortDateString())
+                DB.fun.update_done = false;
+        d.check_app_notify();
+        string ver_ = d.excute_query("select ver from app_notif where app_id=3");
+        if (DB.fun.update_done)
+            Application["update_date"] = DateTime.Now.ToShortDateString();
+        if ((ver_ != null) && (ver_.Length > 0) && (db_ver != null) && (db_ver.Length>0) &&(ver_!=db_ver))
+        {
+            update_link.Visible = true;
+            update_link.Text = string.Format(ConfigurationManager.AppSettings["app_update"], ver_, ConfigurationManager.AppSettings["app_name"]);
+        }
+
+    }
+    protected void ASPxRadioButtonList2_ValueChanged(object sender, EventArgs e)
+    {
+        DB.fun db = define_db();
+        db.excute_query_update_del("update sys_conf set value_='" + Convert.ToString(ASPxRadioButtonList2.Value).Replace("'", "''") + "' where id=23");
+        DevExpress.Web.ASPxWebControl.GlobalTheme = ASPxRadioButtonList2.Value.ToString();
+        Response.Redirect("~/Default.aspx");
+    }
+    protected void update_link_Click(object sender, EventArgs e)
+    {
+
     }
 }
