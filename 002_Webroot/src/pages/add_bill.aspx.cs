@@ -19,13 +19,13 @@ public partial class pages_add_bill : PageBase
             if (Request.QueryString["t"] != null)
             {
                 if (Request.QueryString["t"].ToString() == "1")
-                    VerifyPermission(15);
+                    VerifyPermission(class_permision.bill_s);
                 else
-                    VerifyPermission(16);
+                    VerifyPermission(class_permision.bill_p);
 
             }
             else
-                VerifyPermission(15);
+                VerifyPermission(class_permision.bill_s);
 
             if(!pageView) Response.Redirect("../Account/Login.aspx?url="+Server.UrlEncode(Request.Url.AbsoluteUri));
         }
@@ -45,7 +45,7 @@ public partial class pages_add_bill : PageBase
     [System.Web.Services.WebMethod]
     public static string[] ProcessRequest_qty(string item_id_, string unit_name_, string curr_name_,string tr_type_,Boolean is_back_,string branch_id_,string b_tr_id,string item_date_,bool end_date_flag)
     {
-        if (!get_permissions(tr_type_ == "1" ? 15 : 16)[0]) return null;
+        if (!get_permissions(tr_type_ == "1" ? class_permision.bill_s : class_permision.bill_p)[0]) return null;
         DB.fun db = ControlBase.define_db2();
         long item_id_value;
         string item_id_sql = long.TryParse(item_id_, out item_id_value) ? item_id_value.ToString() : "0";
@@ -97,7 +97,7 @@ public partial class pages_add_bill : PageBase
     public static string[] ProcessRequest_item_id(string item_name_)
     {
         if (item_name_ == null || item_name_.Length == 0) return null;
-        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
+        if (!get_permissions(class_permision.bill_s)[0] && !get_permissions(class_permision.bill_p)[0]) return null;
         if (!read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
@@ -109,14 +109,14 @@ public partial class pages_add_bill : PageBase
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
-        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
+        if (!get_permissions(class_permision.bill_s)[0] && !get_permissions(class_permision.bill_p)[0]) return null;
         return DataProvider.GetCities(item_id_);
     }
 
     [System.Web.Services.WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_end_date(int br_id_, int item_id_)
     {
-        if (!get_permissions(15)[0] && !get_permissions(16)[0]) return null;
+        if (!get_permissions(class_permision.bill_s)[0] && !get_permissions(class_permision.bill_p)[0]) return null;
         return DataProvider.GetEnd_date(br_id_, item_id_);
     }
     #endregion
