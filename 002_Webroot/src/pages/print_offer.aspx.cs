@@ -12,7 +12,7 @@ public partial class pages_print_offer : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(13);
+            VerifyPermission(class_permision.offers);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }

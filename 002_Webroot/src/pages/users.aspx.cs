@@ -13,7 +13,7 @@ public partial class pages_users : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(22);
+            VerifyPermission(class_permision.users);
             if (!pageAdd) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }
