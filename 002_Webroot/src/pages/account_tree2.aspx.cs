@@ -12,7 +12,7 @@ public partial class pages_account_tree2 : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(1);
+            VerifyPermission(TransType.ACCOUNT_TREE);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }

@@ -12,7 +12,7 @@ public partial class pages_excel_import_account : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(1);
+            VerifyPermission(TransType.ACCOUNT_TREE);
             if (!pageAdd) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }

@@ -12,7 +12,7 @@ public partial class pages_report_adj : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(7);
+            VerifyPermission(TransType.MODIFIED_BALANCE);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }

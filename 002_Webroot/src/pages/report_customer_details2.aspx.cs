@@ -12,7 +12,7 @@ public partial class pages_report_customer_details2 : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(17);
+            VerifyPermission(TransType.CUSTOMER_DETAIL);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }

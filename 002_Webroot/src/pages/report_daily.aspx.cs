@@ -12,7 +12,7 @@ public partial class pages_report_daily : PageBase
     {
         if (!IsPostBack)
         {
-            VerifyPermission(3);
+            VerifyPermission(TransType.ACCOUNTANT_DAILY_REPORT);
             if (!pageView) Response.Redirect("../Account/Login.aspx?url=" + Server.UrlEncode(Request.Url.AbsoluteUri));
 
         }
