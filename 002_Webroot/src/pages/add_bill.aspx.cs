@@ -81,7 +81,7 @@ public partial class pages_add_bill : PageBase
         }
 
         double item_price_purchase = 0;
-        item_price_purchase = db.get_item_price(item_id_, curr_name_, int.Parse("2"), is_back_, is_back_ ? b_tr_id : "0", int.Parse("2"), unit_name_);
+        item_price_purchase = db.get_item_price(item_id_, curr_name_, 2, is_back_, is_back_ ? b_tr_id : "0", 2, unit_name_);
 
         double item_tax = -1;
         if (db.get_sys_conf("18") == "1")
