@@ -61,9 +61,9 @@ public partial class pages_add_bill : PageBase
         System.Data.DataTable dt = System.Web.HttpContext.Current.Session["item_balance"] as System.Data.DataTable;
         if (dt != null)
         {
-            System.Data.DataRow[] b = null;
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
-            foreach (System.Data.DataRow dr in b)
+            System.Data.DataRow[] rows = null;
+            rows = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+            foreach (System.Data.DataRow dr in rows)
             {
                 if (double.Parse(dr["item_qty"].ToString()) > 0)
                 {
@@ -72,8 +72,8 @@ public partial class pages_add_bill : PageBase
                     break;
                 }
             }
-            b = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
-            foreach (System.Data.DataRow dr in b)
+            rows = dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+            foreach (System.Data.DataRow dr in rows)
             {
                 item_qty_average += double.Parse(dr["item_qty"].ToString()) / unit_value;
                 current_dates = current_dates + "\n(" + dr["item_date"].ToString() + ")" + dr["item_qty"].ToString();
@@ -101,9 +101,9 @@ public partial class pages_add_bill : PageBase
         if (!read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
-       string[] xx= db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
-       if (xx == null) return null;
-       return xx;
+       string[] item_id= db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
+       if (item_id == null) return null;
+       return item_id;
     }
 
     [System.Web.Services.WebMethod]

@@ -47,10 +47,10 @@ public partial class pages_add_move : PageBase
         string current_dates = "";
         double unit_value = double.Parse(db.excute_query("select a.u_val from unit_item a,units b where a.unit_id=b.id  and a.item_id=" + item_id_sql + " and b.name='" + unit_name_sql + "' "));
         System.Data.DataTable dt = System.Web.HttpContext.Current.Session["item_balance"] as System.Data.DataTable;
-        System.Data.DataRow[] b = null;
-        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
-        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_sql, int.Parse(branch_id_), (item_date_ ?? "").Replace("'", "''")));
-        foreach (System.Data.DataRow dr in b)
+        System.Data.DataRow[] rows = null;
+        rows = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+        rows = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1} and item_date='{2}'", item_id_sql, int.Parse(branch_id_), (item_date_ ?? "").Replace("'", "''")));
+        foreach (System.Data.DataRow dr in rows)
         {
             if (double.Parse(dr["item_qty"].ToString()) > 0)
             {
@@ -59,8 +59,8 @@ public partial class pages_add_move : PageBase
                 break;
             }
         }
-        b = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
-        foreach (System.Data.DataRow dr in b)
+        rows = dt == null ? new System.Data.DataRow[0] : dt.Select(string.Format("item_name={0} and br_id={1}", item_id_sql, int.Parse(branch_id_)));
+        foreach (System.Data.DataRow dr in rows)
         {
             item_qty_current += double.Parse(dr["item_qty"].ToString()) / unit_value;
             current_dates = current_dates + "\n(" + dr["item_date"].ToString() + ")" + dr["item_qty"].ToString();
@@ -77,9 +77,9 @@ public partial class pages_add_move : PageBase
         if (!get_permissions(6)[0] || !read_user_info()) return null;
         DB.fun db = ControlBase.define_db2();
 
-        string[] xx = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
-        if (xx == null) return null;
-        return xx;
+        string[] item_id = db.get_item_id(item_name_, System.Web.HttpContext.Current.Session["comp_id"].ToString());
+        if (item_id == null) return null;
+        return item_id;
     }
 
     [System.Web.Services.WebMethod]
