@@ -23,7 +23,6 @@ public class pages_download_ : PageBase
                 string jsonP = dbP.excute_query("select json_ from thr_bills where file_name=" + sql_quote(Request.QueryString["print"]) +
                     " and EXTRACT(EPOCH FROM (current_timestamp - date_))/60 <=2"
                     );
-                string coBaseURL = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority);
                 Response.Write(jsonP);
                 return;
             }
@@ -75,7 +74,7 @@ public class pages_download_ : PageBase
 
 
                 client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                var response = client.UploadString(URI, json_);
+                client.UploadString(URI, json_);
 
             }
             } catch (Exception ex) { throw ex; }
