@@ -9,7 +9,7 @@ public partial class pages_report_bills : PageBase
         {
             if (Request.QueryString["t"] != null)
             {
-                if (Request.QueryString["t"].ToString() == "1")
+                if (Request.QueryString["t"] == "1")
                     VerifyPermission(class_permision.bill_s);
                 else
                     VerifyPermission(class_permision.bill_p);
