@@ -51,7 +51,7 @@ public partial class MainMaster2 : System.Web.UI.MasterPage
         }
         else if (e.Item.Name == "4")
             e.Item.NavigateUrl = "pages/add_adj.aspx?id=0";
-        else if (e.Item.Name == ("7"))
+        else if (e.Item.Name == "7")
             e.Item.NavigateUrl = "pages/add_inv.aspx?id=0";
 
 
