@@ -54,8 +54,7 @@ namespace Printer
             using (var ms = new MemoryStream(byteArrayIn))
             using (var streamImage = new Bitmap(ms))
             {
-                var returnImage = new Bitmap(streamImage);
-                return returnImage;
+                return new Bitmap(streamImage);
             }
         }
 
@@ -124,7 +123,7 @@ namespace Printer
             {
                 string invoiceNumber = dataRow["f2"].ToString();
                 string billDate = dataRow["f3"].ToString();
-                string fixedDateTime = dataRow["f4"].ToString();
+                string cus_name = dataRow["f4"].ToString();
                 string billTime = bill_data.Rows[0]["time_"].ToString();
                 string label = (bill_data.Rows[0]["f5"].ToString() == "1" ? "مرتجع" + "#" : "") + bill_data.Rows[0]["f7"].ToString() + "#" + dataRow["f11"].ToString();
 
@@ -139,16 +138,16 @@ namespace Printer
                     curr_h += DrawTextColumns(g, curr_h, new TextColumn(invoiceNumber, 0.5f, StringAlignment.Far, fnt_s), new TextColumn(":رقم الفاتورة", 0.5f, StringAlignment.Far, fnt_h));
                 }
                 curr_h += DrawTextColumns(g, curr_h, new TextColumn(billTime, 0.5f, StringAlignment.Far, fnt_s), new TextColumn(":الوقت", 0.5f, StringAlignment.Far, fnt_h));
-                curr_h += DrawTextColumns(g, curr_h, new TextColumn(fixedDateTime, 1, StringAlignment.Center, fnt_s));
+                curr_h += DrawTextColumns(g, curr_h, new TextColumn(cus_name, 1, StringAlignment.Center, fnt_s));
 
                 curr_h += thr_empty_line;
                 Draw_line(g, curr_h);
                 curr_h += DrawTextColumns(g, curr_h, new TextColumn("الكمية", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("السعر", 0.25f, StringAlignment.Near, fnt_h), new TextColumn("المجموع", 0.2f, StringAlignment.Near, fnt_h), new TextColumn("الصنف", 0.3f, StringAlignment.Far, fnt_h));
                 for (int t = 0; t < dataTable.Rows.Count; t++)
                 {
-                    string f12 = (dataTable.Rows[t]["f13"] == null || dataTable.Rows[t]["f13"].ToString() == "." ? "" : dataTable.Rows[t]["f13"].ToString() + " ") + dataTable.Rows[t]["f5"].ToString() + dataTable.Rows[t]["f15"].ToString();
+                    string item_name = (dataTable.Rows[t]["f13"] == null || dataTable.Rows[t]["f13"].ToString() == "." ? "" : dataTable.Rows[t]["f13"].ToString() + " ") + dataTable.Rows[t]["f5"].ToString() + dataTable.Rows[t]["f15"].ToString();
 
-                    curr_h += DrawTextColumns(g, curr_h, new TextColumn(dataTable.Rows[t]["f7"].ToString(), 0.25F, StringAlignment.Near, fnt_s), new TextColumn(dataTable.Rows[t]["f14"].ToString(), 0.25F, StringAlignment.Near, fnt_s), new TextColumn(dataTable.Rows[t]["f6"].ToString(), 0.2F, StringAlignment.Near, fnt_s), new TextColumn(f12.ToString(), 0.3F, StringAlignment.Far, fnt_s));
+                    curr_h += DrawTextColumns(g, curr_h, new TextColumn(dataTable.Rows[t]["f7"].ToString(), 0.25F, StringAlignment.Near, fnt_s), new TextColumn(dataTable.Rows[t]["f14"].ToString(), 0.25F, StringAlignment.Near, fnt_s), new TextColumn(dataTable.Rows[t]["f6"].ToString(), 0.2F, StringAlignment.Near, fnt_s), new TextColumn(item_name, 0.3F, StringAlignment.Far, fnt_s));
                 }
             }
             curr_h += thr_empty_line;
@@ -207,7 +206,7 @@ namespace Printer
 
             curr_h += thr_empty_line;
             if (remarks != null && remarks.Length > 0)
-                curr_h += DrawTextColumns(g, curr_h, new TextColumn("\x1bi" + "", 1, StringAlignment.Center, fnt_s2));
+                curr_h += DrawTextColumns(g, curr_h, new TextColumn("\x1bi", 1, StringAlignment.Center, fnt_s2));
         }
         void Print_BARCODE(Graphics g)
         {
@@ -275,7 +274,7 @@ namespace Printer
             }
             curr_h = curr_top;
 
-            curr_h += DrawTextColumns(g, curr_h, new TextColumn("\x1bi" + "", 1, StringAlignment.Center, fnt_s2));
+            curr_h += DrawTextColumns(g, curr_h, new TextColumn("\x1bi", 1, StringAlignment.Center, fnt_s2));
         }
     }
 }
