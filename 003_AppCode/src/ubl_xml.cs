@@ -243,7 +243,6 @@ public class ubl_xml
     {
         try
         {
-            KeyInfo KI = new KeyInfo();
             System.Security.Cryptography.X509Certificates.X509Certificate X509Cert = System.Security.Cryptography.X509Certificates.X509Certificate.CreateFromCertFile(cert_path);
 
             return X509Cert.GetRawCertData();
@@ -284,7 +283,6 @@ public class ubl_xml
         string Pm = "";
         try
         {
-            KeyInfo KI = new KeyInfo();
             System.Security.Cryptography.X509Certificates.X509Certificate X509Cert = System.Security.Cryptography.X509Certificates.X509Certificate.CreateFromCertFile(cert_path);
             
 
@@ -787,18 +785,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             invoice.Signature = new SignatureType[]{signatureObject   };
 
 
-            XmlQualifiedName[] xmlqname;
-            xmlqname = new XmlQualifiedName[]
-            {
-
-                new XmlQualifiedName( "sig", "urn:oasis:names:specification:ubl:schema:xsd:CommonSignatureComponents-2" )
-                ,
-                new XmlQualifiedName( "sac"  ,"urn:oasis:names:specification:ubl:schema:xsd:SignatureAggregateComponents-2" )
-                ,
-                new XmlQualifiedName( "sbc"  ,"urn:oasis:names:specification:ubl:schema:xsd:SignatureBasicComponents-2" )
-
-            };
-            var xmlNameSpace = new XmlSerializerNamespaces(xmlqname);
 
 
             XmlDocument document = new XmlDocument();
@@ -858,8 +844,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             string bb = System.IO.File.ReadAllText(save_path1);
 
-            UTF8Encoding uTF8Encoding = new UTF8Encoding();
-
             byte[] aa= ECDSA_Sign2(hash_invoice2, get_config(vat_conf, "pem"));
 
 
@@ -867,8 +851,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
 
             bb = bb.Replace("\r\n", "\n");
-            var keyInfoData = new KeyInfoX509Data(certificate);
-            var x2 = keyInfoData.GetXml().InnerText;
 
 
 
@@ -931,11 +913,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                     XmlDocument signxml = new XmlDocument();
                     signxml.PreserveWhitespace = true;
                     signxml.LoadXml(signedXml.GetXml().OuterXml);
-                    XmlNamespaceManager nsmgr = new XmlNamespaceManager(signxml.NameTable);
-                    nsmgr.AddNamespace("ext", "urn:oasis:names:specification:ubl:schema:xsd:CommonExtensionComponents-2");
-                    nsmgr.AddNamespace("sac", "urn:oasis:names:specification:ubl:schema:xsd:SignatureAggregateComponents-2");
-                    nsmgr.AddNamespace("sig", "urn:oasis:names:specification:ubl:schema:xsd:CommonSignatureComponents-2");
-                    nsmgr.AddNamespace("ds", "http://www.w3.org/2000/09/xmldsig#");
                     if (signxml.DocumentElement.ChildNodes.Count>3)
                     signed_props_text = signxml.DocumentElement.ChildNodes[3].InnerXml;
 
