@@ -750,9 +750,8 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             var stringwriter = new StreamWriter(save_path);
             var writer = XmlWriter.Create(stringwriter, xml_setting);
-            var y = invoice;
             var serializer = new XmlSerializer(typeof(InvoiceType));
-            serializer.Serialize(writer, y, xmlSerializeNameSpaces);
+            serializer.Serialize(writer, invoice, xmlSerializeNameSpaces);
 
             writer.Dispose();
             stringwriter.Close();
@@ -789,8 +788,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             XmlDocument document = new XmlDocument();
             document.PreserveWhitespace = true;
-            var signing_invoice = invoice;
-            var m = SerializeToXml(signing_invoice);
+            var m = SerializeToXml(invoice);
             document.LoadXml(m);
 
 
@@ -831,14 +829,13 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             invoice.UBLExtensions = new UBLExtensionType[1];
 
             invoice.UBLExtensions[0] = ext3;
-            y.UBLExtensions = ext2;
+            invoice.UBLExtensions = ext2;
             var save_path1 = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_toSign.xml";
             stringwriter = new StreamWriter(save_path1);
             xml_setting = get_xml_write_setting();
             writer = XmlWriter.Create(stringwriter, xml_setting);
-            var y2 = invoice;
 
-            serializer.Serialize(writer, y2, xmlSerializeNameSpaces);
+            serializer.Serialize(writer, invoice, xmlSerializeNameSpaces);
             writer.Dispose();
             stringwriter.Close();
 
@@ -850,7 +847,6 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             var signedXml = SignDocument2(bb, certificate, aa, hash_invoice2);
 
 
-            bb = bb.Replace("\r\n", "\n");
 
 
 
@@ -890,9 +886,8 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             stringwriter = new StreamWriter(save_path1);
             xml_setting = get_xml_write_setting();
             writer = XmlWriter.Create(stringwriter, xml_setting);
-            var y3 = invoice;
 
-            serializer.Serialize(writer, y3, xmlSerializeNameSpaces);
+            serializer.Serialize(writer, invoice, xmlSerializeNameSpaces);
             writer.Dispose();
             stringwriter.Close();
 
@@ -985,8 +980,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
     public byte[] to_bytes(string s)
     {
         string[] split_hex = s.Split('-');
-        byte[] bt_to_sign = split_hex.Select(b => Convert.ToByte(b, 16)).ToArray();
-        return bt_to_sign;
+        return split_hex.Select(b => Convert.ToByte(b, 16)).ToArray();
     }
     public void fatoora_sign(string file_path,string out_path,string app_path)
     {
@@ -1188,11 +1182,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
 
             // signature1 can be placed into an XML document
-            byte[] sign3 = ecdsa.SignData(data);
-
-
-
-            return sign3;
+            return ecdsa.SignData(data);
 
 
         }
@@ -1250,8 +1240,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             ecdsaCng.HashAlgorithm = CngAlgorithm.Sha256;
             ecdsaCng.KeySize = 256;
             key_ = ecdsaCng.Key.Export(CngKeyBlobFormat.EccPublicBlob);
-            byte[] bt_to_encr = message;
-            var signature = ecdsaCng.SignData(bt_to_encr);
+            var signature = ecdsaCng.SignData(message);
 
             return signature;
         }
