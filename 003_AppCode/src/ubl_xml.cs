@@ -94,11 +94,11 @@ public class ubl_xml
                     hash += String.Format("{0:x2}", x1);
 
 
-                byte[] bytes2 = System.Text.Encoding.UTF8.GetBytes(hash);
+                byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hash);
                 if (type_bytes == 1)
                     return bytes;
                 else
-                    return bytes2;
+                    return hex_bytes;
             }
         }
         catch (Exception ex)
@@ -133,11 +133,11 @@ public class ubl_xml
                     hash += String.Format("{0:x2}", x);
 
 
-                byte[] bytes2 = System.Text.Encoding.UTF8.GetBytes(hash);
+                byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hash);
                 if (type_bytes == 1)
                     return bytes;
                 else
-                    return bytes2;
+                    return hex_bytes;
             }
         }
         catch (Exception ex)
@@ -168,13 +168,13 @@ public class ubl_xml
     {
         
 
-        string crypto2 = string.Empty;
+        string hex = string.Empty;
         foreach (byte x in crypto)
-            crypto2 += String.Format("{0:x2}", x);
+            hex += String.Format("{0:x2}", x);
 
 
-        byte[] crypto3 = System.Text.Encoding.UTF8.GetBytes(crypto2);
-        return crypto3;
+        byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hex);
+        return hex_bytes;
     }
     public byte[] sha_256(string text, int type_bytes = 0)
     {
@@ -186,20 +186,20 @@ public class ubl_xml
             using (var sha = System.Security.Cryptography.SHA256.Create())
             {
                 //converting the hashed string into a byte for input in the invoice structure    
-                byte[] textData2 = System.Text.Encoding.UTF8.GetBytes(text);
-                string crypto = string.Empty;
+                byte[] textData = System.Text.Encoding.UTF8.GetBytes(text);
+                string hash = string.Empty;
 
-                byte[] crypto2 = sha.ComputeHash(textData2);
+                byte[] bytes = sha.ComputeHash(textData);
 
-                foreach (byte x in crypto2)
-                    crypto += String.Format("{0:x2}", x);
+                foreach (byte x in bytes)
+                    hash += String.Format("{0:x2}", x);
 
 
-                byte[] crypto3 = System.Text.Encoding.UTF8.GetBytes(crypto);
+                byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hash);
                 if (type_bytes == 1)
-                    return crypto2;
+                    return bytes;
                 else
-                    return crypto3;
+                    return hex_bytes;
             }
         }
         catch (Exception ex)
@@ -218,19 +218,19 @@ public class ubl_xml
             using (var sha = System.Security.Cryptography.SHA256.Create())
             {
 
-                string crypto = string.Empty;
+                string hash = string.Empty;
 
-                byte[] crypto2 = sha.ComputeHash(textData);
+                byte[] bytes = sha.ComputeHash(textData);
 
-                foreach (byte x in crypto2)
-                    crypto += String.Format("{0:x2}", x);
+                foreach (byte x in bytes)
+                    hash += String.Format("{0:x2}", x);
 
 
-                byte[] crypto3 = System.Text.Encoding.UTF8.GetBytes(crypto);
+                byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hash);
                 if (type_bytes == 1)
-                    return crypto2;
+                    return bytes;
                 else
-                    return crypto3;
+                    return hex_bytes;
             }
         }
         catch (Exception ex)
@@ -370,25 +370,25 @@ public class ubl_xml
 
         var certDigest = document.CreateElement("xades", "CertDigest", "http://uri.etsi.org/01903/v1.3.2#");
         cert.AppendChild(certDigest);
-        var s = "http://www.w3.org/2000/09/xmldsig#";
-        var digestMethod = document.CreateElement("ds", "DigestMethod", s);
+        var xmldsig_ns = "http://www.w3.org/2000/09/xmldsig#";
+        var digestMethod = document.CreateElement("ds", "DigestMethod", xmldsig_ns);
         var xa = document.CreateAttribute("Algorithm");
         xa.InnerText = "http://www.w3.org/2001/04/xmlenc#sha256";
         digestMethod.Attributes.Append(xa);
         certDigest.AppendChild(digestMethod);
 
-        var digestValueElement = document.CreateElement("ds", "DigestValue", s);
+        var digestValueElement = document.CreateElement("ds", "DigestValue", xmldsig_ns);
         digestValueElement.InnerText = Convert.ToBase64String(sha_256(Convert.ToBase64String(signingCertificate.RawData)));
         certDigest.AppendChild(digestValueElement);
 
         var issuerSerial = document.CreateElement("xades", "IssuerSerial", "http://uri.etsi.org/01903/v1.3.2#");
         cert.AppendChild(issuerSerial);
 
-        var issuerName = document.CreateElement("ds", "X509IssuerName", s);
+        var issuerName = document.CreateElement("ds", "X509IssuerName", xmldsig_ns);
         issuerName.InnerText = signingCertificate.Issuer;
         issuerSerial.AppendChild(issuerName);
 
-        var serialNumber = document.CreateElement("ds", "X509SerialNumber", s);
+        var serialNumber = document.CreateElement("ds", "X509SerialNumber", xmldsig_ns);
         serialNumber.InnerText = ToDecimalString(signingCertificate.SerialNumber);
         issuerSerial.AppendChild(serialNumber);
 
@@ -519,11 +519,11 @@ public class ubl_xml
               new XmlQualifiedName("ds", "http://www.w3.org/2000/09/xmldsig#") ,
               new XmlQualifiedName("xades", "http://uri.etsi.org/01903/v1.3.2#")}
           );
-            string gg = "0211010";
+            string type_code_name = "0211010";
             if (dt.Rows[0]["cus_vat_no"].ToString().Length > 0)
-                gg = "0100000";
+                type_code_name = "0100000";
             InvoiceTypeCodeType invoiceTypeCode = new InvoiceTypeCodeType()
-            {   name= gg , Value= "388" };
+            {   name= type_code_name , Value= "388" };
             invoice.InvoiceTypeCode= invoiceTypeCode;
             DocumentReferenceType documentDeclarationReference = new DocumentReferenceType
             {
@@ -620,7 +620,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                 DataTable dtc = long.TryParse(cus_id, out cus_key) ? f.Get_Data("select * from customers where id=" + cus_key) : null;
                 if (dtc != null && dtc.Rows.Count > 0)
                 {
-                    AddressType x = new AddressType
+                    AddressType cus_address = new AddressType
                     {
                         StreetName = new StreetNameType { Value = dtc.Rows[0]["address"].ToString() },
                         BuildingNumber = new BuildingNumberType { Value = dtc.Rows[0]["email"].ToString() },
@@ -631,7 +631,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                         CountrySubentity = new CountrySubentityType { Value = dtc.Rows[0]["gsm"].ToString()  },
                         Country = new CountryType { IdentificationCode = new IdentificationCodeType { Value = "SA" } }
                     };
-                    invoice.AccountingCustomerParty.Party.PostalAddress = x;
+                    invoice.AccountingCustomerParty.Party.PostalAddress = cus_address;
                 }
 
             }
@@ -830,8 +830,8 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             invoice.UBLExtensions[0] = ext3;
             invoice.UBLExtensions = ext2;
-            var save_path1 = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_toSign.xml";
-            stringwriter = new StreamWriter(save_path1);
+            var save_path_to_sign = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_toSign.xml";
+            stringwriter = new StreamWriter(save_path_to_sign);
             xml_setting = get_xml_write_setting();
             writer = XmlWriter.Create(stringwriter, xml_setting);
 
@@ -839,12 +839,12 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             writer.Dispose();
             stringwriter.Close();
 
-            string bb = System.IO.File.ReadAllText(save_path1);
+            string to_sign_text = System.IO.File.ReadAllText(save_path_to_sign);
 
-            byte[] aa= ECDSA_Sign2(hash_invoice2, get_config(vat_conf, "pem"));
+            byte[] signature_value= ECDSA_Sign2(hash_invoice2, get_config(vat_conf, "pem"));
 
 
-            var signedXml = SignDocument2(bb, certificate, aa, hash_invoice2);
+            var signedXml = SignDocument2(to_sign_text, certificate, signature_value, hash_invoice2);
 
 
 
@@ -855,10 +855,10 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             var cert2 = parser2.ReadCertificate(certificate.GetRawCertData());
             var sig_bytes = cert2.GetSignature();
 
-            string pubMM2 = "30-56-30-10-06-07-2A-86-48-CE-3D-02-01-06-05-2B-81-04-00-0A-03-42-00-";
-            pubMM2 += System.BitConverter.ToString(certificate.GetPublicKey());
+            string public_key_hex = "30-56-30-10-06-07-2A-86-48-CE-3D-02-01-06-05-2B-81-04-00-0A-03-42-00-";
+            public_key_hex += System.BitConverter.ToString(certificate.GetPublicKey());
 
-            var p_key = System.Convert.ToBase64String(to_bytes(pubMM2));
+            var p_key = System.Convert.ToBase64String(to_bytes(public_key_hex));
 
             byte[] qr  = f.generate_qr2(dt, System.Convert.ToBase64String(hash_invoice2),
                 System.Convert.ToBase64String(signedXml.Signature.SignatureValue),
@@ -883,7 +883,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             };
             invoice.AdditionalDocumentReference[2] = (qrcode);
 
-            stringwriter = new StreamWriter(save_path1);
+            stringwriter = new StreamWriter(save_path_to_sign);
             xml_setting = get_xml_write_setting();
             writer = XmlWriter.Create(stringwriter, xml_setting);
 
@@ -897,7 +897,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                 string SignedPropertyBase64Hash = Convert.ToBase64String(hash_invoice2);
                 string InvoiceDigestValue = (signedXml.Signature.SignedInfo.References[1] as Reference).GetXml().GetElementsByTagName("DigestValue")[0].InnerText;
 
-                string CipheredValue = Convert.ToBase64String(aa);
+                string CipheredValue = Convert.ToBase64String(signature_value);
 
                 string X509 = signedXml.Signature.KeyInfo.GetXml().GetElementsByTagName("X509Data")[0].InnerText;
 
@@ -919,17 +919,17 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                 sign_ext = sign_ext.Replace("<ds:SignatureValue>xxxxxx</ds:SignatureValue>", "<ds:SignatureValue>" + CipheredValue + "</ds:SignatureValue>");
                 sign_ext = sign_ext.Replace("<ds:X509Certificate>xxxxxx</ds:X509Certificate>", "<ds:X509Certificate>" + X509 + "</ds:X509Certificate>");
                 sign_ext = sign_ext.Replace("<ds:Object>XXXXX</ds:Object>", "<ds:Object>" + signed_props_text + "</ds:Object>");
-                var save_path_tosign = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_signed.xml";
+                var save_path_signed = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_signed.xml";
                 var sour_folder = get_config(vat_conf, "sdk_path");
-                fatoora_sign(save_path, save_path_tosign, sour_folder);
-                fatoora_request_json(save_path_tosign, save_path_tosign.Replace(".xml", ".json"), sour_folder);
-                if (System.IO.File.Exists(save_path1))
-                    System.IO.File.Delete(save_path1);
+                fatoora_sign(save_path, save_path_signed, sour_folder);
+                fatoora_request_json(save_path_signed, save_path_signed.Replace(".xml", ".json"), sour_folder);
+                if (System.IO.File.Exists(save_path_to_sign))
+                    System.IO.File.Delete(save_path_to_sign);
 
-                if (System.IO.File.Exists(save_path_tosign))
+                if (System.IO.File.Exists(save_path_signed))
                 {
                     f.excute_query_update_del("update sys_conf set value_='" + Convert.ToBase64String(hash_invoice) + "' where id=20");
-                    f.excute_query_update_del("update bills set xml_file='" + save_path_tosign.Replace(path_folder, "").Replace("'", "''") + "' where id=" + dt.Rows[0]["bill_id"].ToString());
+                    f.excute_query_update_del("update bills set xml_file='" + save_path_signed.Replace(path_folder, "").Replace("'", "''") + "' where id=" + dt.Rows[0]["bill_id"].ToString());
                 }
             }
         }
@@ -1161,14 +1161,14 @@ invoice.AccountingSupplierParty = new SupplierPartyType
     {
 
 
-        string crypto2 = string.Empty;
+        string hex = string.Empty;
         foreach (byte x in crypto)
-            crypto2 += String.Format("{0:x2}", x);
+            hex += String.Format("{0:x2}", x);
 
 
-        byte[] crypto3 = System.Text.Encoding.UTF8.GetBytes(crypto2);
-         string m2= Convert.ToBase64String(crypto3);
-        return System.Text.Encoding.UTF8.GetBytes(m2);
+        byte[] hex_bytes = System.Text.Encoding.UTF8.GetBytes(hex);
+         string base64= Convert.ToBase64String(hex_bytes);
+        return System.Text.Encoding.UTF8.GetBytes(base64);
     }
 
 
