@@ -10,7 +10,6 @@ using System.Web;
 using iTextSharp.text;
 using iTextSharp.text.html;
 using iTextSharp.text.pdf;
-using static DB.fun;
 using Font = iTextSharp.text.Font;
 using Rectangle = iTextSharp.text.Rectangle;
 
@@ -1690,9 +1689,8 @@ and a.p_id={2}
     {
 
 
-        string val = dictionary.Where(w => w.Key.Equals(key_name))
+        return dictionary.Where(w => w.Key.Equals(key_name))
             .ToDictionary(k => k.Key, v => v.Value).First().Value.ToString();
-        return val;
     }
 
     public string sql_num(string value)
@@ -2045,7 +2043,7 @@ and a.p_id={2}
         HttpContext.Current.Response.Cache.SetCacheability(HttpCacheability.Private);
         ContentDisposition cd = new ContentDisposition();
         cd.FileName = "Invoice.pdf";
-        cd.DispositionType = DispositionTypeNames.Attachment.ToString();
+        cd.DispositionType = DispositionTypeNames.Attachment;
         HttpContext.Current.Response.AddHeader("Content-Disposition", string.Format("inline;filename={0}-{1}.pdf", file_name, tr_id));
         byte[] pdf_data = PDFData.ToArray();
         HttpContext.Current.Response.OutputStream.Write(pdf_data, 0, pdf_data.Length);
