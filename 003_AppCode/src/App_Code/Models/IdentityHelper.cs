@@ -29,13 +29,13 @@ namespace Dortenor
 		public static string GetResetPasswordRedirectUrl(string code, HttpRequest request)
 		{
 			var absoluteUri = "/Account/ResetPassword.aspx?" + CodeKey + "=" + HttpUtility.UrlEncode(code);
-			return new Uri(request.Url, absoluteUri).AbsoluteUri.ToString();
+			return new Uri(request.Url, absoluteUri).AbsoluteUri;
 		}
 
 		public static string GetUserConfirmationRedirectUrl(string code, string userId, HttpRequest request)
 		{
 			var absoluteUri = "/Account/Confirm.aspx?" + CodeKey + "=" + HttpUtility.UrlEncode(code) + "&" + UserIdKey + "=" + HttpUtility.UrlEncode(userId);
-			return new Uri(request.Url, absoluteUri).AbsoluteUri.ToString();
+			return new Uri(request.Url, absoluteUri).AbsoluteUri;
 		}
 
 		private static bool IsLocalUrl(string url)
