@@ -105,7 +105,7 @@ where b.comp_id='{0}' and b.id='{1}' and b.tr_type='{2}' order by t.id", t(comp_
             return tlv(bill.Rows[0], Encoding.UTF8.GetBytes(hash), Encoding.UTF8.GetBytes(signature), public_key, cert_signature);
         }
 
-        // receipt footer (sys_conf 8); C# does not allow a method get_thermal_remarks() beside this property
+        // receipt footer (sys_conf 8)
         public string thermal_remarks
         {
             get { return get_sys_conf("8") ?? ""; }
