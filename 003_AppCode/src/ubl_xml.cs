@@ -744,8 +744,8 @@ invoice.AccountingSupplierParty = new SupplierPartyType
             }
 
             var _rnd = new Random();
-            string level = "_" + _rnd.Next();
-            var save_path = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_invoice.xml";
+            string file_suffix = "_" + _rnd.Next();
+            var save_path = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + file_suffix + "_invoice.xml";
             var xml_setting = get_xml_write_setting();
 
             var stringwriter = new StreamWriter(save_path);
@@ -755,15 +755,15 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             writer.Dispose();
             stringwriter.Close();
-            string cannonicalizedXMLContent = System.IO.File.ReadAllText(save_path);
+            string invoice_text = System.IO.File.ReadAllText(save_path);
 
-            cannonicalizedXMLContent = cannonicalizedXMLContent.Replace("<cac:AdditionalDocumentReference />", "");
-            cannonicalizedXMLContent = cannonicalizedXMLContent.Replace("<cac:Signature />", "");
-            cannonicalizedXMLContent = cannonicalizedXMLContent.Replace("<ext:UBLExtensions />", "");
-            System.IO.File.WriteAllText(save_path, cannonicalizedXMLContent);
-            cannonicalizedXMLContent = cannonicalizedXMLContent.Replace("\r\n", "\n");
-            var hash_invoice = C14N_256Hash(cannonicalizedXMLContent, 0);
-            var hash_invoice2 = C14N_256Hash(cannonicalizedXMLContent, 1);
+            invoice_text = invoice_text.Replace("<cac:AdditionalDocumentReference />", "");
+            invoice_text = invoice_text.Replace("<cac:Signature />", "");
+            invoice_text = invoice_text.Replace("<ext:UBLExtensions />", "");
+            System.IO.File.WriteAllText(save_path, invoice_text);
+            invoice_text = invoice_text.Replace("\r\n", "\n");
+            var hash_invoice = C14N_256Hash(invoice_text, 0);
+            var hash_invoice2 = C14N_256Hash(invoice_text, 1);
             var certificate = new X509Certificate2(X509Certificate.CreateFromCertFile(get_config(vat_conf, "cert")));
             var pem = Convert.FromBase64String(System.IO.File.ReadAllText(get_config(vat_conf, "pem")));
 
@@ -830,7 +830,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
 
             invoice.UBLExtensions[0] = ext3;
             invoice.UBLExtensions = ext2;
-            var save_path_to_sign = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_toSign.xml";
+            var save_path_to_sign = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + file_suffix + "_toSign.xml";
             stringwriter = new StreamWriter(save_path_to_sign);
             xml_setting = get_xml_write_setting();
             writer = XmlWriter.Create(stringwriter, xml_setting);
@@ -919,7 +919,7 @@ invoice.AccountingSupplierParty = new SupplierPartyType
                 sign_ext = sign_ext.Replace("<ds:SignatureValue>xxxxxx</ds:SignatureValue>", "<ds:SignatureValue>" + CipheredValue + "</ds:SignatureValue>");
                 sign_ext = sign_ext.Replace("<ds:X509Certificate>xxxxxx</ds:X509Certificate>", "<ds:X509Certificate>" + X509 + "</ds:X509Certificate>");
                 sign_ext = sign_ext.Replace("<ds:Object>XXXXX</ds:Object>", "<ds:Object>" + signed_props_text + "</ds:Object>");
-                var save_path_signed = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + level + "_signed.xml";
+                var save_path_signed = path_folder + (dt.Rows[0]["bill_id"]) + "_" + bill_date + file_suffix + "_signed.xml";
                 var sour_folder = get_config(vat_conf, "sdk_path");
                 fatoora_sign(save_path, save_path_signed, sour_folder);
                 fatoora_request_json(save_path_signed, save_path_signed.Replace(".xml", ".json"), sour_folder);
