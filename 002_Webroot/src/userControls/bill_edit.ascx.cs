@@ -132,7 +132,7 @@ public partial class userControls_bill_edit : dortenor.ControlBase
                 hf_b_tr_id.Set("cbVal", null);
                 if (Request.QueryString["t"] != null) { Session["tr_type"] = Request.QueryString["t"]; check_permissions(); }
                 else
-                    VerifyPermission(15);
+                    VerifyPermission(class_permision.bill_s);
 
                 reset_table();
                 ASPxFormLayout1.DataBind();
@@ -212,9 +212,9 @@ public partial class userControls_bill_edit : dortenor.ControlBase
 
         if (ASPxGridView1.IsCallback) return;
         if (Session["tr_type"].ToString() == "1")
-            VerifyPermission(15);
+            VerifyPermission(class_permision.bill_s);
         else
-            VerifyPermission(16);
+            VerifyPermission(class_permision.bill_p);
     }
 
     private void check_permissions_thread()
