@@ -432,9 +432,8 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
         if (comp_id == null) return;
         string query = string.Format(sql_search + " where (a.phone||a.acc_id::text||a.acc_name) like '%{1}%'", comp_id, sql_text(e.Filter));
         DataTable dt_ = db.Get_Data(query);
-        ASPxComboBox comboBox = (ASPxComboBox)cus_name;
-        comboBox.DataSource = dt_;
-        comboBox.DataBind();
+        cus_name.DataSource = dt_;
+        cus_name.DataBind();
 
     }
     protected void ASPxComboBox_OnItemRequestedByValue_SQL(object source, ListEditItemRequestedByValueEventArgs e) { }
@@ -447,9 +446,8 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
 
         string query = string.Format(sql_search, comp_id);
         DataTable dt_ = db.Get_Data(query);
-        ASPxComboBox comboBox = (ASPxComboBox)cus_name;
-        comboBox.DataSource = dt_;
-        comboBox.DataBind();
+        cus_name.DataSource = dt_;
+        cus_name.DataBind();
 
 
 
