@@ -1300,12 +1300,12 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
     protected void OnItemsRequestedByFilterConditionX(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int v = this.GetCurrentCountry();
+        int item_id = this.GetCurrentItemId();
         string param = this.GetCurrentParam();
-        if (v != -1)
+        if (item_id != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = v.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id.ToString();
             comboBox.DataSource = SqlDataSource_units;
             comboBox.DataBind();
             return;
@@ -1332,7 +1332,7 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
             return;
         }
     }
-    private int GetCurrentCountry()
+    private int GetCurrentItemId()
     {
         object v = null;
         if (h_item_id.TryGet("cbVal", out v))
