@@ -1031,7 +1031,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             {
                 byte[] data_ = dt_comp.Rows[0]["logo"] as byte[];
                 if (data_ != null)
-                    json_.logo = Convert.ToBase64String(dt_comp.Rows[0]["logo"] as byte[]);
+                    json_.logo = Convert.ToBase64String(data_);
                 json_.name = dt_comp.Rows[0]["name"].ToString();
                 json_.address = dt_comp.Rows[0]["address"].ToString();
                 json_.gsm = dt_comp.Rows[0]["gsm"].ToString();
