@@ -1220,14 +1220,14 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
     {
         if (p_amount.Text.Length == 0)
         { label_error.Text = ""; return; }
-        double p_cus_last = GetTotalSummaryValue_total();
+        double bill_total = GetTotalSummaryValue_total();
         double n_amount = double.Parse(p_amount.Text) - GetTotalSummaryValue_total();
         if (n_amount < 0)
         {
             label_error.Text = "المبلغ المدفوع أقل من قيمة الفاتورة";
             return;
         }
-        else if (n_amount == 0 || p_cus_last == 0)
+        else if (n_amount == 0 || bill_total == 0)
         {
             label_error.Text = "";
             return;
