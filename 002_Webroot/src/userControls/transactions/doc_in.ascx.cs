@@ -181,10 +181,8 @@ public partial class userControls_transactions_doc_in : dortenor.ControlBase
 
     string update_p_remarks()
     {
-        string t;
-        t = string.Format("update tr_p_temps set remarks='{2}' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='{3}' ",
+        return string.Format("update tr_p_temps set remarks='{2}' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='{3}' ",
                     user_id, Session["session_id"], sql_str(remarks.Text), sql_str(tr_id.Text));
-        return t;
     }
 
     void get_temp_TRS(string session_id,string comp_id_, string user_id_,string tr_id_,
@@ -617,8 +615,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
         DB.fun f = define_db();
         string sp = @"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
                 and p_id={0} and session_id='{1}' and user_id={2} and b.comp_id={3} order by no_ limit 1";
-        string username = f.excute_query(sp, Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
-        return username;
+        return f.excute_query(sp, Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
     }
     void bill_save(bool reset)
     {
