@@ -368,10 +368,10 @@ date(case when length('{19}')=0 then null else '{19}' end)
 ";
 
         string st2 = update_p_remarks();
-        int x= f.excute_query_update_del(st, s);
-        if (x > 0)
+        int result= f.excute_query_update_del(st, s);
+        if (result > 0)
             f.excute_query_update_del(st2);
-        return x;
+        return result;
     }
     int update_row(OrderedDictionary NewValues,OrderedDictionary Keys)
     {
@@ -430,10 +430,10 @@ remarks='{4}',bill_id='{5}',cash_id=(select id from customers where name='{6}' a
 where no_='{16}' and session_id='{11}' and user_id={10};";
 
         string st2 = update_p_remarks();
-        int x = f.excute_query_update_del(st, s);
-        if (x > 0)
+        int result = f.excute_query_update_del(st, s);
+        if (result > 0)
             f.excute_query_update_del(st2);
-        return x;
+        return result;
      }
 
     int delete_row( OrderedDictionary NewValues , OrderedDictionary Keys)
@@ -698,20 +698,20 @@ cash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,ch
            from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' 
 order by p_id desc limit 1 ";
 
-        int x = 0;
+        int result = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
         {
             if (pageEdit)
-                x = f.ExecuteTransaction(new string[] { st, st2, st3, st4 }, s);
+                result = f.ExecuteTransaction(new string[] { st, st2, st3, st4 }, s);
         }
         else if (pageAdd)
-                x = f.ExecuteTransaction(new string[] { st, st3, st4 }, s);
+                result = f.ExecuteTransaction(new string[] { st, st3, st4 }, s);
         else
         {
             redirect_login();
             return;
         }
-        if (x > 0)
+        if (result > 0)
         {
             if (reset)
             {
@@ -757,14 +757,14 @@ order by p_id desc limit 1 ";
 where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
 ";
 
-        int x = f.ExecuteTransaction(new string[] { s },
+        int result = f.ExecuteTransaction(new string[] { s },
         tr_id.Text, GetTotalSummaryValue(),
        
         remarks.Text, doc_ref_no.Text,
         date_.Text, "-3", int.Parse(ASPxRadioButtonList2.Value.ToString()),
        fund_name.Text, Session["session_id"], user_id, comp_id
         );
-        if (x > 0)
+        if (result > 0)
         {
             tr_id.Text = "";
             reset_fields(true);
@@ -997,11 +997,11 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
                 double bill_total = 0;
                   bill_total= f.get_doc_account_pending(Session["session_id"].ToString(), user_id,
                                         tr_id.Text,comp_id);
-                double temp = double.Parse(e.NewValues["amount"].ToString());
+                double row_amount = double.Parse(e.NewValues["amount"].ToString());
                 if (!e.IsNewRow)
                     bill_total -= double.Parse(e.OldValues["amount"].ToString());
                 double rem_bal = acc_bal - bill_total;
-                if (bill_total + temp > acc_bal)
+                if (bill_total + row_amount > acc_bal)
                     e.Errors[ASPxGridView1.Columns["amount"]] = "رصيد " + fund_name.Text + " المتبقي: " + rem_bal;
             }
         }
