@@ -914,7 +914,6 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
     {
         get_user_info();
         restore_fund_name();
-        DB.fun f = define_db();
         ASPxGridView gridView = sender as ASPxGridView;
         foreach (ASPxDataDeleteValues values in e.DeleteValues)
             delete_row(values.Values, values.Keys);
