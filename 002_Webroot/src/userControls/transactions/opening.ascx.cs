@@ -65,12 +65,12 @@ public class userControls_transactions_opening : ControlBase
     protected void Page_Load(object sender, EventArgs e)
     {
         get_user_info();
-        VerifyPermission(4);
+        VerifyPermission(TransType.TRANSACTIONS_OPENING);
 
         if (!IsPostBack)
         {
             get_user_info();
-            VerifyPermission(4);
+            VerifyPermission(TransType.TRANSACTIONS_OPENING);
 
             if (Session["mobile"] != null)
                 ASPxFormLayout1.SettingsAdaptivity.AdaptivityMode = FormLayoutAdaptivityMode.SingleColumnWindowLimit;
