@@ -246,10 +246,10 @@ public class userControls_transactions_opening : ControlBase
             if (parameters[11]==null)
                 parameters[11] = SqlBoolean.Null;
 
-            string c1 = "";
+            string update_sql = "";
 
             if (l_cr_db.Value.ToString().Equals("1"))
-                c1 = @"update transactions 
+                update_sql = @"update transactions 
             set cus_id='{0}',date_='{1}'
             ,""in""='{2}',out='{3}',remarks='{4}',bill_id='{5}'
             ,t_cus_id=(select id from customers where name='{6}' and comp_id={7})
@@ -258,14 +258,14 @@ comp_id={7},
            curr_id={8},cc_cus_id={11} where id={9} and bill_id=-1 and comp_id={7} and check_user(r_user_id,{10})";
 
             else
-                c1 = @"update transactions 
+                update_sql = @"update transactions 
             set t_cus_id='{0}',date_='{1}'
             ,""in""='{2}',out='{3}',remarks='{4}',bill_id='{5}'
             ,cus_id=(select id from customers where name='{6}' and comp_id={7})
             ,fund_id=(select id from customers where name='{6}' and comp_id={7}),user_id={10},
            curr_id={8},cc_cus_id={11} where id={9} and bill_id=-1 and comp_id={7} and check_user(r_user_id,{10})";
 
-            result = f.excute_query_update_del(c1, parameters);
+            result = f.excute_query_update_del(update_sql, parameters);
 
             if (result <= 0)
             {
@@ -289,11 +289,10 @@ comp_id={7},
                         tr_id.Text,comp_id,user_id
             };
 
-            string c1 = "";
-            c1 = @"delete from transactions where id={0} and comp_id={1} 
+            string delete_sql = @"delete from transactions where id={0} and comp_id={1} 
 and bill_id=-1 and check_user(r_user_id,{2})";
 
-            int result = f.excute_query_update_del(c1, parameters);
+            int result = f.excute_query_update_del(delete_sql, parameters);
 
             if (result <= 0)
             {
@@ -321,12 +320,12 @@ and bill_id=-1 and check_user(r_user_id,{2})";
         if (parameters1[10] == null)
             parameters1[10] = SqlBoolean.Null;
         
-        string c = @"insert into transactions
+        string insert_sql = @"insert into transactions
 (cus_id,date_,""in"",out,remarks,bill_id,fund_id,curr_id,r_user_id,user_id,comp_id,cc_cus_id) 
 values('{0}','{1}','{2}','{3}','{4}','{5}'
             ,(select id from customers where name='{6}' and comp_id={7}),{8},{9},{9},{7},{10})";
 
-        int result1 = f.excute_query_update_del(c, parameters1);
+        int result1 = f.excute_query_update_del(insert_sql, parameters1);
 
         if (result1 > 0)
         {
