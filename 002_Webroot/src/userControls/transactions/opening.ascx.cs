@@ -383,7 +383,7 @@ values('{0}','{1}','{2}','{3}','{4}','{5}'
         var popup = callback.FindControl("ASPxPopupControl_add_curr") as ASPxPopupControl;
         var panel = popup.FindControl("ASPxPanel1") as ASPxPanel;
 
-        var tb_acc = panel.FindControl("curr_name_") as ASPxTextBox;
+        var tb_curr = panel.FindControl("curr_name_") as ASPxTextBox;
         var tb_date = panel.FindControl("curr_price_date_") as ASPxTextBox;
         var tb_price = panel.FindControl("curr_price_value") as ASPxSpinEdit;
         var hf_comp_id = panel.FindControl("hf_comp_id") as ASPxHiddenField;
@@ -391,7 +391,7 @@ values('{0}','{1}','{2}','{3}','{4}','{5}'
 
         popup.ShowOnPageLoad = true;
 
-        tb_acc.Text = curr.Text;
+        tb_curr.Text = curr.Text;
         tb_date.Text = date_.Text;
         tb_price.Focus();
     }
