@@ -229,7 +229,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "6")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql6(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -259,7 +258,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "7")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql7(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -287,7 +285,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "9")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql9(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -325,7 +322,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "10")
         {
             
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql10(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -355,7 +351,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "11")
         {
 
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql11(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
