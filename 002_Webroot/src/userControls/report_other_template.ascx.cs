@@ -1199,8 +1199,8 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                         if(!cus_name.Equals(row_acc))
                         {
                             Session["opening_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "_id").ToString();
-                            string[] field_names1 = { "_id", "b_id", "cus_name", "date_", "cr_amount", "db_amount", "org_remarks", "curr_name", "fund_name" };
-                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names1) as object[];
+                            string[] field_names = { "_id", "b_id", "cus_name", "date_", "cr_amount", "db_amount", "org_remarks", "curr_name", "fund_name" };
+                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names) as object[];
                             ASPxGridView1.JSProperties["cp_redirect"] = true;
                             ASPxGridView1.JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
                             
@@ -1208,8 +1208,8 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                         else
                         {
                             Session["opening_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "_id").ToString();
-                            string[] field_names1 = { "_id", "cus_id", "other_account", "date_", "db_amount", "cr_amount", "org_remarks", "curr_name", "fund_name" };
-                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names1) as object[];
+                            string[] field_names = { "_id", "cus_id", "other_account", "date_", "db_amount", "cr_amount", "org_remarks", "curr_name", "fund_name" };
+                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names) as object[];
                             ASPxGridView1.JSProperties["cp_redirect"] = true;
                             ASPxGridView1.JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
                             
