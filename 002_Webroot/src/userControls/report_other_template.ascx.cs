@@ -1245,8 +1245,7 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                 else if (Request.QueryString["id"] == "13")
                 {
                     ASPxGridView1.JSProperties["cp_redirect"] = true;
-                    string redir_url = get_tr_url();
-                    ASPxGridView1.JSProperties["cp_redirect_url"] = redir_url;
+                    ASPxGridView1.JSProperties["cp_redirect_url"] = get_tr_url();
                 }
             }
 
