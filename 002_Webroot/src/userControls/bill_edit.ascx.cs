@@ -132,7 +132,7 @@ public partial class userControls_bill_edit : dortenor.ControlBase
                 hf_b_tr_id.Set("cbVal", null);
                 if (Request.QueryString["t"] != null) { Session["tr_type"] = Request.QueryString["t"]; check_permissions(); }
                 else
-                    VerifyPermission(15);
+                    VerifyPermission(class_permision.bill_s);
 
                 reset_table();
                 ASPxFormLayout1.DataBind();
@@ -212,9 +212,9 @@ public partial class userControls_bill_edit : dortenor.ControlBase
 
         if (ASPxGridView1.IsCallback) return;
         if (Session["tr_type"].ToString() == "1")
-            VerifyPermission(15);
+            VerifyPermission(class_permision.bill_s);
         else
-            VerifyPermission(16);
+            VerifyPermission(class_permision.bill_p);
     }
 
     private void check_permissions_thread()
@@ -432,9 +432,8 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
         if (comp_id == null) return;
         string query = string.Format(sql_search + " where (a.phone||a.acc_id::text||a.acc_name) like '%{1}%'", comp_id, sql_text(e.Filter));
         DataTable dt_ = db.Get_Data(query);
-        ASPxComboBox comboBox = (ASPxComboBox)cus_name;
-        comboBox.DataSource = dt_;
-        comboBox.DataBind();
+        cus_name.DataSource = dt_;
+        cus_name.DataBind();
 
     }
     protected void ASPxComboBox_OnItemRequestedByValue_SQL(object source, ListEditItemRequestedByValueEventArgs e) { }
@@ -447,9 +446,8 @@ where bill_id={0}  ", tr_id_, comp_id_, session_id, user_id_);
 
         string query = string.Format(sql_search, comp_id);
         DataTable dt_ = db.Get_Data(query);
-        ASPxComboBox comboBox = (ASPxComboBox)cus_name;
-        comboBox.DataSource = dt_;
-        comboBox.DataBind();
+        cus_name.DataSource = dt_;
+        cus_name.DataBind();
 
 
 
@@ -1033,7 +1031,7 @@ where id={0} and comp_id='{10}'  and tr_type={6} and check_user(r_user_id,{9})
             {
                 byte[] data_ = dt_comp.Rows[0]["logo"] as byte[];
                 if (data_ != null)
-                    json_.logo = Convert.ToBase64String(dt_comp.Rows[0]["logo"] as byte[]);
+                    json_.logo = Convert.ToBase64String(data_);
                 json_.name = dt_comp.Rows[0]["name"].ToString();
                 json_.address = dt_comp.Rows[0]["address"].ToString();
                 json_.gsm = dt_comp.Rows[0]["gsm"].ToString();
@@ -1222,14 +1220,14 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
     {
         if (p_amount.Text.Length == 0)
         { label_error.Text = ""; return; }
-        double p_cus_last = GetTotalSummaryValue_total();
+        double bill_total = GetTotalSummaryValue_total();
         double n_amount = double.Parse(p_amount.Text) - GetTotalSummaryValue_total();
         if (n_amount < 0)
         {
             label_error.Text = "المبلغ المدفوع أقل من قيمة الفاتورة";
             return;
         }
-        else if (n_amount == 0 || p_cus_last == 0)
+        else if (n_amount == 0 || bill_total == 0)
         {
             label_error.Text = "";
             return;
@@ -1302,12 +1300,12 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
     protected void OnItemsRequestedByFilterConditionX(object source, ListEditItemsRequestedByFilterConditionEventArgs e)
     {
         ASPxComboBox comboBox = source as ASPxComboBox;
-        int v = this.GetCurrentCountry();
+        int item_id = this.GetCurrentItemId();
         string param = this.GetCurrentParam();
-        if (v != -1)
+        if (item_id != -1)
         {
             h_item_id.Set("cbVal", "-1");
-            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = v.ToString();
+            SqlDataSource_units.SelectParameters["item_id"].DefaultValue = item_id.ToString();
             comboBox.DataSource = SqlDataSource_units;
             comboBox.DataBind();
             return;
@@ -1334,7 +1332,7 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
             return;
         }
     }
-    private int GetCurrentCountry()
+    private int GetCurrentItemId()
     {
         object v = null;
         if (h_item_id.TryGet("cbVal", out v))

@@ -229,7 +229,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "6")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql6(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -259,7 +258,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "7")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql7(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -287,7 +285,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "9")
         {
             refresh_items_calc();
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql9(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -325,7 +322,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "10")
         {
             
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql10(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -355,7 +351,6 @@ public partial class userControls_report_other_template : dortenor.ControlBase
         else if (Request.QueryString["id"] == "11")
         {
 
-            DB.fun db_local = define_db();
             SqlDataSource1.SelectParameters.Clear();
             SqlDataSource1.SelectCommand = get_sql11(f_date, t_date);
             SqlDataSource1.SelectParameters.Add("comp_id", Session["comp_id"].ToString());
@@ -1204,8 +1199,8 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                         if(!cus_name.Equals(row_acc))
                         {
                             Session["opening_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "_id").ToString();
-                            string[] field_names1 = { "_id", "b_id", "cus_name", "date_", "cr_amount", "db_amount", "org_remarks", "curr_name", "fund_name" };
-                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names1) as object[];
+                            string[] field_names = { "_id", "b_id", "cus_name", "date_", "cr_amount", "db_amount", "org_remarks", "curr_name", "fund_name" };
+                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names) as object[];
                             ASPxGridView1.JSProperties["cp_redirect"] = true;
                             ASPxGridView1.JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
                             
@@ -1213,8 +1208,8 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                         else
                         {
                             Session["opening_tr_id"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, "_id").ToString();
-                            string[] field_names1 = { "_id", "cus_id", "other_account", "date_", "db_amount", "cr_amount", "org_remarks", "curr_name", "fund_name" };
-                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names1) as object[];
+                            string[] field_names = { "_id", "cus_id", "other_account", "date_", "db_amount", "cr_amount", "org_remarks", "curr_name", "fund_name" };
+                            Session["tr_row"] = ASPxGridView1.GetRowValues(ASPxGridView1.FocusedRowIndex, field_names) as object[];
                             ASPxGridView1.JSProperties["cp_redirect"] = true;
                             ASPxGridView1.JSProperties["cp_redirect_url"] = "add_open_tr.aspx";
                             
@@ -1250,8 +1245,7 @@ and COALESCE(a.e_date::text,'')=trim(?) " + date_query("a.date_", f_date, t_date
                 else if (Request.QueryString["id"] == "13")
                 {
                     ASPxGridView1.JSProperties["cp_redirect"] = true;
-                    string redir_url = get_tr_url();
-                    ASPxGridView1.JSProperties["cp_redirect_url"] = redir_url;
+                    ASPxGridView1.JSProperties["cp_redirect_url"] = get_tr_url();
                 }
             }
 

@@ -181,10 +181,8 @@ public partial class userControls_transactions_doc_in : dortenor.ControlBase
 
     string update_p_remarks()
     {
-        string t;
-        t = string.Format("update tr_p_temps set remarks='{2}' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='{3}' ",
+        return string.Format("update tr_p_temps set remarks='{2}' where (remarks is null or remarks='') and user_id={0} and session_id='{1}' and p_id='{3}' ",
                     user_id, Session["session_id"], sql_str(remarks.Text), sql_str(tr_id.Text));
-        return t;
     }
 
     void get_temp_TRS(string session_id,string comp_id_, string user_id_,string tr_id_,
@@ -370,10 +368,10 @@ date(case when length('{19}')=0 then null else '{19}' end)
 ";
 
         string st2 = update_p_remarks();
-        int x= f.excute_query_update_del(st, s);
-        if (x > 0)
+        int result= f.excute_query_update_del(st, s);
+        if (result > 0)
             f.excute_query_update_del(st2);
-        return x;
+        return result;
     }
     int update_row(OrderedDictionary NewValues,OrderedDictionary Keys)
     {
@@ -432,10 +430,10 @@ remarks='{4}',bill_id='{5}',cash_id=(select id from customers where name='{6}' a
 where no_='{16}' and session_id='{11}' and user_id={10};";
 
         string st2 = update_p_remarks();
-        int x = f.excute_query_update_del(st, s);
-        if (x > 0)
+        int result = f.excute_query_update_del(st, s);
+        if (result > 0)
             f.excute_query_update_del(st2);
-        return x;
+        return result;
      }
 
     int delete_row( OrderedDictionary NewValues , OrderedDictionary Keys)
@@ -617,8 +615,7 @@ where no_='{16}' and session_id='{11}' and user_id={10};";
         DB.fun f = define_db();
         string sp = @"select b.name from tr_p_temps a,customers b where a.cash_id=b.id
                 and p_id={0} and session_id='{1}' and user_id={2} and b.comp_id={3} order by no_ limit 1";
-        string username = f.excute_query(sp, Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
-        return username;
+        return f.excute_query(sp, Session["doc_tr_id"], Session["session_id"], user_id, comp_id);
     }
     void bill_save(bool reset)
     {
@@ -701,20 +698,20 @@ cash_id,curr_mod ,param1,param2,user_id,{11},{10} ,cc_cus_id,pay_id,cheque_no,ch
            from tr_p_temps where p_id={0} and session_id='{8}' and user_id='{9}' 
 order by p_id desc limit 1 ";
 
-        int x = 0;
+        int result = 0;
         if (hf_opt.Get("cbVal").ToString() == "2")
         {
             if (pageEdit)
-                x = f.ExecuteTransaction(new string[] { st, st2, st3, st4 }, s);
+                result = f.ExecuteTransaction(new string[] { st, st2, st3, st4 }, s);
         }
         else if (pageAdd)
-                x = f.ExecuteTransaction(new string[] { st, st3, st4 }, s);
+                result = f.ExecuteTransaction(new string[] { st, st3, st4 }, s);
         else
         {
             redirect_login();
             return;
         }
-        if (x > 0)
+        if (result > 0)
         {
             if (reset)
             {
@@ -760,14 +757,14 @@ order by p_id desc limit 1 ";
 where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
 ";
 
-        int x = f.ExecuteTransaction(new string[] { s },
+        int result = f.ExecuteTransaction(new string[] { s },
         tr_id.Text, GetTotalSummaryValue(),
        
         remarks.Text, doc_ref_no.Text,
         date_.Text, "-3", int.Parse(ASPxRadioButtonList2.Value.ToString()),
        fund_name.Text, Session["session_id"], user_id, comp_id
         );
-        if (x > 0)
+        if (result > 0)
         {
             tr_id.Text = "";
             reset_fields(true);
@@ -917,7 +914,6 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
     {
         get_user_info();
         restore_fund_name();
-        DB.fun f = define_db();
         ASPxGridView gridView = sender as ASPxGridView;
         foreach (ASPxDataDeleteValues values in e.DeleteValues)
             delete_row(values.Values, values.Keys);
@@ -1000,11 +996,11 @@ where p_id={0} and comp_id='{10}' and bill_id=-3 and p_id<>0 and tr_type={6}
                 double bill_total = 0;
                   bill_total= f.get_doc_account_pending(Session["session_id"].ToString(), user_id,
                                         tr_id.Text,comp_id);
-                double temp = double.Parse(e.NewValues["amount"].ToString());
+                double row_amount = double.Parse(e.NewValues["amount"].ToString());
                 if (!e.IsNewRow)
                     bill_total -= double.Parse(e.OldValues["amount"].ToString());
                 double rem_bal = acc_bal - bill_total;
-                if (bill_total + temp > acc_bal)
+                if (bill_total + row_amount > acc_bal)
                     e.Errors[ASPxGridView1.Columns["amount"]] = "رصيد " + fund_name.Text + " المتبقي: " + rem_bal;
             }
         }
