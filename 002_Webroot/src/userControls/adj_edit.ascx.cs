@@ -1,6 +1,6 @@
 using System;
 
-// placeholder: the first commit does not hold this control of pages/add_adj.aspx
+// placeholder for the editor of pages/add_adj.aspx, which this program does not include
 public class userControls_adj_edit : stock_edit
 {
     protected void Page_Load(object sender, EventArgs e)

@@ -1,6 +1,6 @@
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/contact_us.aspx
+// placeholder for the control of pages/contact_us.aspx, which this program does not include
 public class userControls_contacts : ControlBase
 {
 }

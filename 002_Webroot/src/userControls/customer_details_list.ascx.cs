@@ -2,7 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/report_customer_details.aspx;
+// placeholder for the control of pages/report_customer_details.aspx, which this program does not include;
 // the account the trial balance and the bill editor put into cus_details_id/cus_details_name goes into the session keys
 // print_account reads, over all dates ("%") unless a date range is already held
 public class userControls_customer_details_list : ControlBase

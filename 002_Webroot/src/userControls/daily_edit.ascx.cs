@@ -2,7 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/add_daily.aspx;
+// placeholder for the editor of pages/add_daily.aspx, which this program does not include;
 // the entry of query `id`, or the one the reports' drills put into daily_tr_id, goes into the session key print_daily reads
 public class userControls_daily_edit : ControlBase
 {

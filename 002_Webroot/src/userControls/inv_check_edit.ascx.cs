@@ -2,7 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/add_inv_check.aspx;
+// placeholder for the editor of pages/add_inv_check.aspx, which this program does not include;
 // the reconciliation named by the query string goes into the session keys print_inv_check reads; a link to the print
 // shows when they name bills
 public class userControls_inv_check_edit : ControlBase

@@ -1,6 +1,6 @@
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/item_price.aspx
+// placeholder for the control of pages/item_price.aspx, which this program does not include
 public class userControls_item_price : ControlBase
 {
 }

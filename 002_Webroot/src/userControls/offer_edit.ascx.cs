@@ -1,6 +1,6 @@
 using System;
 
-// placeholder: the first commit does not hold this control of pages/add_offer.aspx
+// placeholder for the editor of pages/add_offer.aspx, which this program does not include
 public class userControls_offer_edit : stock_edit
 {
     protected void Page_Load(object sender, EventArgs e)

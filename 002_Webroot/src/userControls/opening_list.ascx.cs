@@ -1,6 +1,6 @@
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/report_opening.aspx
+// placeholder for the control of pages/report_opening.aspx, which this program does not include
 public class userControls_opening_list : ControlBase
 {
 }

@@ -1,6 +1,6 @@
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/reports_others.aspx
+// placeholder for the control of pages/reports_others.aspx, which this program does not include
 public class userControls_reports_others : ControlBase
 {
 }

@@ -2,7 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using dortenor;
 
-// placeholder base of the stock editors the first commit does not hold (move_edit, adj_edit, inv_edit, offer_edit):
+// placeholder base of the stock editors this program does not include (move_edit, adj_edit, inv_edit, offer_edit):
 // the document of query `id` goes into the session key its print reads; the stock balance the page methods read
 // is loaded as bill_edit loads it; a link to the print shows when the key holds a document
 public class stock_edit : ControlBase

@@ -1,6 +1,6 @@
 using dortenor;
 
-// placeholder: the first commit does not hold this control of pages/upgrade.aspx
+// placeholder for the control of pages/upgrade.aspx, which this program does not include
 public class userControls_upgrade_uc : ControlBase
 {
 }
