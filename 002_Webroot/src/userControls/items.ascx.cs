@@ -32,11 +32,11 @@ public partial class userControls_items : dortenor.ControlBase
             get_user_info();
             hf.Set("cbVal", "0");
             VerifyPermission(9);
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = pageDelete;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = pageDelete;
 
             ASPxComboBox1.DataBind();
             ASPxComboBox1.SelectedIndex = 0;
@@ -214,7 +214,7 @@ public partial class userControls_items : dortenor.ControlBase
 
             float cell_padding = float.Parse(ConfigurationManager.AppSettings["a4_cell_padding"]);
 
-            iTextSharp.text.Image img = ((iTextSharp.text.Image)code128.CreateImageWithBarcode(cb, BaseColor.BLACK, BaseColor.BLACK));
+            iTextSharp.text.Image img = code128.CreateImageWithBarcode(cb, BaseColor.BLACK, BaseColor.BLACK);
             img.ScaleToFit((PageSize.A4.Width / cnt_per_row) - cell_padding, (PageSize.A4.Height / (2 * (cnt_all / cnt_per_row))) - cell_padding*2);
 
 
