@@ -302,17 +302,17 @@ public partial class userControls_items : dortenor.ControlBase
             graph.Clear(System.Drawing.Color.White);
 
 
-            using SkiaSharp.SKBitmap bitmap0 = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
-            using Bitmap bitmap2 = iTextSharp5Compat.ToDrawingBitmap(bitmap0);
-            iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
-            graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
-            System.Drawing.Rectangle rectf2
+            using SkiaSharp.SKBitmap barcode_image = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
+            using Bitmap barcode_bitmap = iTextSharp5Compat.ToDrawingBitmap(barcode_image);
+            iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(barcode_bitmap, System.Drawing.Imaging.ImageFormat.Png);
+            graph.DrawImage(barcode_bitmap, 0, 0, cell_w, (int)(cell_h*0.4f));
+            System.Drawing.Rectangle text_rect
                 = new System.Drawing.Rectangle(0, (int)(cell_h*0.4f), (int)cell_w, (int)(cell_h *0.6f));
-            using var stringFormat2 = new System.Drawing.StringFormat();
-            stringFormat2.LineAlignment = System.Drawing.StringAlignment.Center;
-            stringFormat2.Alignment = System.Drawing.StringAlignment.Center;
-            using var font2 = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
-            graph.DrawString(barcode, font2, System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
+            using var stringFormat = new System.Drawing.StringFormat();
+            stringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
+            stringFormat.Alignment = System.Drawing.StringAlignment.Center;
+            using var font = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
+            graph.DrawString(barcode, font, System.Drawing.SystemBrushes.WindowText, text_rect, stringFormat);
 
 
             bitmap.Save(MapPath("~/UploadFiles/" + dt.Rows[0]["id"] + "_item.png"));
