@@ -108,13 +108,13 @@ public partial class userControls_bills_list : ControlBase
         if (Request.QueryString["t"] != null)
         {
             if (Request.QueryString["t"].ToString() == "1")
-                VerifyPermission(15);
+                VerifyPermission(class_permision.bill_s);
             else
-                VerifyPermission(16);
+                VerifyPermission(class_permision.bill_p);
         }
         else
         {
-            VerifyPermission(15);
+            VerifyPermission(class_permision.bill_s);
         }
            
     }
