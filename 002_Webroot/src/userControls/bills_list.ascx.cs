@@ -74,9 +74,7 @@ public partial class userControls_bills_list : ControlBase
         string xml_file = container.Grid.GetRowValues(visibleIndex, "xml_file").ToString();
 
         string id = container.Grid.GetRowValues(visibleIndex, "id").ToString();
-        string d = "~/pages/download_.aspx?name={0}&fid={1}&&id={2}";
-        string u = string.Format(d, xml_name, xml_file, id);
-        hyperLink.NavigateUrl =   u;
+        hyperLink.NavigateUrl = string.Format("~/pages/download_.aspx?name={0}&fid={1}&&id={2}", xml_name, xml_file, id);
         hyperLink.Text = string.Format(xml_name); 
     }
 
@@ -87,9 +85,7 @@ public partial class userControls_bills_list : ControlBase
         try
         {
             ASPxGridView1.ClearSort();
-            int variant = layoutIndex;
-
-            switch (variant)
+            switch (layoutIndex)
             {
                 case 0:
                     ASPxGridView1.GroupBy(ASPxGridView1.Columns["bill_type_name"]);
@@ -133,9 +129,7 @@ public partial class userControls_bills_list : ControlBase
         switch (e.Item.Name)
         {
             case "ExportToPDF":
-                 DB.fun my_DB_1 = new DB.fun();
-
-                my_DB_1.export_pdf(this, Exporter, title);
+                new DB.fun().export_pdf(this, Exporter, title);
                 break;
             case "ExportToXLS":
                 this.Exporter.WriteXlsToResponse(title);
@@ -162,8 +156,7 @@ public partial class userControls_bills_list : ControlBase
                 {
 
 
-                    DB.fun my_DB_2 = define_db();
-                    byte[] imgBytes = my_DB_2.generate_qr(Session["comp_id"].ToString(), Session["p_tr_id"].ToString(), Session["tr_type"].ToString());
+                    byte[] imgBytes = define_db().generate_qr(Session["comp_id"].ToString(), Session["p_tr_id"].ToString(), Session["tr_type"].ToString());
                     Session["qr_code"] = Convert.ToBase64String(imgBytes);
                      
 
@@ -260,10 +253,10 @@ public partial class userControls_bills_list : ControlBase
                 if (dt1.Rows.Count > 0)
                 {
 
-                    byte[] stuff = dt1.Rows[0]["logo"] as byte[];
+                    byte[] logo = dt1.Rows[0]["logo"] as byte[];
 
-                    if (stuff != null)
-                    { bj.logo = Convert.ToBase64String(dt1.Rows[0]["logo"] as byte[]); }
+                    if (logo != null)
+                    { bj.logo = Convert.ToBase64String(logo); }
                 
 
                     bj.name = dt1.Rows[0]["name"].ToString();
@@ -313,7 +306,7 @@ public partial class userControls_bills_list : ControlBase
 
 
 
-                string jj = Newtonsoft.Json.JsonConvert.SerializeObject(bj);
+                string bill_json = Newtonsoft.Json.JsonConvert.SerializeObject(bj);
 
 
                 Random random = new Random();
@@ -324,7 +317,7 @@ public partial class userControls_bills_list : ControlBase
 where user_id={0} and session_id='{1}'", Session["user_id"].ToString(), Session["session_id"].ToString()));
 
                 my_DB.excute_query_update_del(String.Format(@"insert into thr_bills(user_id,session_id,json_,file_name) 
-values({0},'{1}','{2}',{3}) ", Session["user_id"].ToString(), Session["session_id"].ToString(), jj.Replace("'", "''"),
+values({0},'{1}','{2}',{3}) ", Session["user_id"].ToString(), Session["session_id"].ToString(), bill_json.Replace("'", "''"),
 randomNumber));
 
                 ASPxGridView1.JSProperties["cp_print_file"] = randomNumber;
