@@ -47,13 +47,13 @@ id as acc_id, name as acc_name, parent_id::text,
     protected void Page_Load(object sender, EventArgs e)
     {
         reset_sessions_info();
-        VerifyPermission(1);
+        VerifyPermission(TransType.ACCOUNT_TREE);
         comp_id = Session["comp_id"].ToString();
         user_id = Session["user_id"].ToString();
         if (!IsPostBack)
         {
             reset_sessions_info();
-            VerifyPermission(1);
+            VerifyPermission(TransType.ACCOUNT_TREE);
             ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
             ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible = pageAdd;
             ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;

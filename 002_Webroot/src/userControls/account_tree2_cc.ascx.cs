@@ -29,11 +29,11 @@ public partial class userControls_account_tree2_cc : dortenor.ControlBase
         reset_sessions_info();
         comp_id = Session["comp_id"].ToString();
         user_id = Session["user_id"].ToString();
-        VerifyPermission(27);
+        VerifyPermission(class_permision.chart);
         if (!IsPostBack)
         {
             reset_sessions_info();
-            VerifyPermission(27);
+            VerifyPermission(class_permision.chart);
             ASPxGridView1.SettingsDataSecurity.AllowInsert = pageAdd;
             ASPxGridView1.SettingsDataSecurity.AllowEdit = pageEdit;
            comp_id = Session["comp_id"].ToString();

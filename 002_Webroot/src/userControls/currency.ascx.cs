@@ -15,10 +15,10 @@ public partial class userControls_currency : ControlBase
     {
 
 
-        VerifyPermission(14); 
+        VerifyPermission(TransType.CURRENCY); 
         if (!IsPostBack)
         {
-            VerifyPermission(14);
+            VerifyPermission(TransType.CURRENCY);
 
             ASPxGridView1.SettingsDataSecurity.AllowInsert = pageAdd;
             ASPxGridView1.SettingsDataSecurity.AllowEdit = pageEdit;
