@@ -59,8 +59,7 @@ public partial class userControls_cost_details_list : dortenor.ControlBase
         try
         {
             ASPxGridView1.ClearSort();
-            int index = layoutIndex;
-            switch (index)
+            switch (layoutIndex)
             {
 
 
@@ -135,8 +134,7 @@ public partial class userControls_cost_details_list : dortenor.ControlBase
             case ("ExportToPDF"):
 
 
-                DB.fun fn1 = new DB.fun();
-                fn1.export_pdf(this, Exporter, inp_cus_name.Text);
+                new DB.fun().export_pdf(this, Exporter, inp_cus_name.Text);
                 break;
 
             case "ExportToXLS":
