@@ -34,9 +34,7 @@ public partial class userControls_setting_others : dortenor.ControlBase
 
             thermal_printer_name.Items.Clear();
 
-            System.Drawing.Printing.PrinterSettings.StringCollection s = System.Drawing.Printing.PrinterSettings.InstalledPrinters;
-
-            foreach (string printer in s)
+            foreach (string printer in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
                 thermal_printer_name.Items.Add(printer);
             
                 fetch_date();
