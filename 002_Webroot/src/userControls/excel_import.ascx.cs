@@ -55,8 +55,7 @@ public partial class userControls_excel_import : dortenor.ControlBase
 
         db.ExecuteTransaction(new string[] { str ,str2});
         
-        string str3 = "alter table excel_log add f9 text,add f10 text";
-        db.excute_query(str3);
+        db.excute_query("alter table excel_log add f9 text,add f10 text");
 
 
 
@@ -145,7 +144,7 @@ public partial class userControls_excel_import : dortenor.ControlBase
                                                                                    1,
                                                                                    0);
             Microsoft.Office.Interop.Excel.Worksheet sheet = (Microsoft.Office.Interop.Excel.Worksheet)workBook.Sheets[1];
-            Microsoft.Office.Interop.Excel.Range range = (Microsoft.Office.Interop.Excel.Range)sheet.UsedRange;
+            Microsoft.Office.Interop.Excel.Range range = sheet.UsedRange;
 
             int noOfRow = range.Rows.Count;
             int noOfCol = range.Columns.Count;
