@@ -143,8 +143,7 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
             {
                 if (db.excute_query(" select count(*) from excel_log where user_id=" + Session["user_id"].ToString()) != "0")
                 {
-                    string fileName = "add_account_tree.aspx";
-                    ASPxWebControl.RedirectOnCallback(fileName);
+                    ASPxWebControl.RedirectOnCallback("add_account_tree.aspx");
                 }
             }
             else
@@ -159,7 +158,6 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
     }
     protected void ASPxButton1_Command(object sender, CommandEventArgs e)
     {
-        string fileName = "~/UploadFiles/Account_Sample.xlsx";
-        Response.Redirect(fileName);
+        Response.Redirect("~/UploadFiles/Account_Sample.xlsx");
     }
 }
