@@ -51,16 +51,16 @@ public partial class userControls_excel_import_account : dortenor.ControlBase
     {
         string extension = System.IO.Path.GetExtension(e.UploadedFile.FileName);
 
-        string fileName = System.IO.Path.ChangeExtension(System.IO.Path.GetRandomFileName(), extension);
-        string resultFileUrl = UploadDirectory + fileName;
+        string randomFileName = System.IO.Path.ChangeExtension(System.IO.Path.GetRandomFileName(), extension);
+        string resultFileUrl = UploadDirectory + randomFileName;
         string resultFilePath = MapPath(resultFileUrl);
 
         e.UploadedFile.SaveAs(resultFilePath);
-        string fileName2 = e.UploadedFile.FileName;
+        string fileName = e.UploadedFile.FileName;
         string fileUrl = ResolveClientUrl(resultFileUrl);
         long fileSize = e.UploadedFile.ContentLength / 1024;
 
-        e.CallbackData = fileName2 + "|" + fileUrl + "|" + (fileSize.ToString() + " KB");
+        e.CallbackData = fileName + "|" + fileUrl + "|" + (fileSize.ToString() + " KB");
         process_data(resultFilePath);
     }
     private void process_data(string file_name)
