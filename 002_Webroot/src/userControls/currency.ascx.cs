@@ -39,7 +39,6 @@ public partial class userControls_currency : ControlBase
         e.NewValues["f_date"] = DateTime.Now.Date;
 
 
-        DB.fun my_DB_203 = define_db(); ;
         if (Session["curr_id"] != null && !Session["curr_id"].ToString().Equals("0"))
             e.NewValues["curr_id"] = int.Parse(Session["curr_id"].ToString());
     }
@@ -119,12 +118,7 @@ public partial class userControls_currency : ControlBase
     private void update_curr_tr()
     {
 
-        DB.fun my_DB_4 = define_db(); ;
-
-
-        string query = "select update_curr_trs()";
-
-        my_DB_4.excute_query_update_del(query);
+        define_db().excute_query_update_del("select update_curr_trs()");
 
 
     }
