@@ -126,11 +126,11 @@ public partial class userControls_currency : ControlBase
     {
 
 
-        System.Threading.ThreadStart pdfThreadRef = new System.Threading.ThreadStart(update_curr_tr);
-        System.Threading.Thread pdfThread = new System.Threading.Thread(pdfThreadRef);
+        System.Threading.ThreadStart updateThreadStart = new System.Threading.ThreadStart(update_curr_tr);
+        System.Threading.Thread updateThread = new System.Threading.Thread(updateThreadStart);
 
         // Start the thread
-        pdfThread.Start();
+        updateThread.Start();
 
     }
 }
