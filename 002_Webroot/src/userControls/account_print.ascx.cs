@@ -32,8 +32,7 @@ public class userControls_account_print : dortenor.ControlBase
     private void load_crystal()
     {
 
-        print_pdf obj = new print_pdf();
-        obj.GenerateAccount(Session["inp_cus_id"].ToString(), Session["comp_id"].ToString(), Session["inp_cus_name"].ToString(),
+        new print_pdf().GenerateAccount(Session["inp_cus_id"].ToString(), Session["comp_id"].ToString(), Session["inp_cus_name"].ToString(),
             Session["inp_f_date"].ToString(), Session["inp_t_date"].ToString(),false);
         return;
 

@@ -31,8 +31,7 @@ public class userControls_adj_print : dortenor.ControlBase
 
     private void load_crystal()
     {
-        print_pdf obj = new print_pdf();
-        obj.GenerateInvoice(Session["adj_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 4);
+        new print_pdf().GenerateInvoice(Session["adj_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 4);
 
     }
 }

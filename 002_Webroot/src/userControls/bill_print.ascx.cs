@@ -39,8 +39,7 @@ public class userControls_bill_print : dortenor.ControlBase
         string bill_size = get_sys_conf("10");
         if (bill_size == "0")
         {
-            print_pdf obj = new print_pdf();
-            obj.GenerateInvoice(Session["p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(),0);
+            new print_pdf().GenerateInvoice(Session["p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(),0);
             return;
         }
 

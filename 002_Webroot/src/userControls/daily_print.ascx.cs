@@ -29,8 +29,7 @@ public class userControls_daily_print : dortenor.ControlBase
     }
     private void load_crystal()
     {
-        print_pdf obj = new print_pdf();
-        obj.GenerateDoc(Session["daily_p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), "-2");
+        new print_pdf().GenerateDoc(Session["daily_p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), "-2");
         Session["daily_p_tr_id"] = null;
     }
 }

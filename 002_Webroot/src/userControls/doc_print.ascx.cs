@@ -30,8 +30,7 @@ public class userControls_doc_print : dortenor.ControlBase
     }
     private void load_crystal()
     {
-        print_pdf obj = new print_pdf();
-        obj.GenerateDoc(Session["doc_p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), "-3");
+        new print_pdf().GenerateDoc(Session["doc_p_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), "-3");
         Session["doc_p_tr_id"] = null;
     }
 }

@@ -41,7 +41,6 @@ public class userControls_inv_check_print : dortenor.ControlBase
         keyValues.Add("f_bill_no", Session["p_f_bill_no"].ToString());
         keyValues.Add("t_bill_no", Session["p_t_bill_no"].ToString());
         keyValues.Add("p_date", Session["p_date"].ToString());
-        print_pdf obj = new print_pdf();
-        obj.GenerateInvoice(Session["p_br_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 7,keyValues);
+        new print_pdf().GenerateInvoice(Session["p_br_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 7,keyValues);
     }
 }

@@ -31,8 +31,7 @@ public class userControls_move_print : dortenor.ControlBase
 
     private void load_crystal()
     {
-        print_pdf obj = new print_pdf();
-        obj.GenerateInvoice(Session["move_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 3);
+        new print_pdf().GenerateInvoice(Session["move_tr_id"].ToString(), Session["comp_id"].ToString(), Session["user_id"].ToString(), 3);
 
     }
 }
