@@ -206,9 +206,7 @@ public partial class userControls_bills_list : ControlBase
                         if (get_sys_conf("18") == "0" || Session["qr_code"]==null )
                             Session["qr_code"] = "0";
 
-                        ReceiptPrint my_ReceiptPrint = new Printer.ReceiptPrint();
-
-                        my_ReceiptPrint.Print(printer, Session["p_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), Session["comp_id"].ToString()
+                        new Printer.ReceiptPrint().Print(printer, Session["p_tr_id"].ToString(), int.Parse(Session["tr_type"].ToString()), Session["comp_id"].ToString()
                             , Session["qr_code"].ToString(), MapPath("~/UploadFiles/"));
                         
 

@@ -322,8 +322,7 @@ public partial class userControls_items : dortenor.ControlBase
             if (port.Length > 0)
             {
                 if (get_sys_conf("18") == "0" || Session["barcode"] == null ) Session["barcode"] = "0";
-                Printer.ReceiptPrint obj_print = new Printer.ReceiptPrint();
-                obj_print.Print_barcode(port, Session["barcode"].ToString(), MapPath("~/UploadFiles/"));
+                new Printer.ReceiptPrint().Print_barcode(port, Session["barcode"].ToString(), MapPath("~/UploadFiles/"));
             }
         }
     }
