@@ -32,11 +32,11 @@ public partial class userControls_items : dortenor.ControlBase
             get_user_info();
             hf.Set("cbVal", "0");
             VerifyPermission(9);
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import")).ClientVisible = pageAdd;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit")).ClientVisible = pageEdit;
-            ((DevExpress.Web.MenuItem)ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete")).ClientVisible = pageDelete;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("New2").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Import").ClientVisible = pageAdd;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Edit").ClientVisible = pageEdit;
+            ASPxGridView1.Toolbars.FindByName("toolbar").Items.FindByName("Delete").ClientVisible = pageDelete;
 
             ASPxComboBox1.DataBind();
             ASPxComboBox1.SelectedIndex = 0;
@@ -214,7 +214,7 @@ public partial class userControls_items : dortenor.ControlBase
 
             float cell_padding = float.Parse(ConfigurationManager.AppSettings["a4_cell_padding"]);
 
-            iTextSharp.text.Image img = ((iTextSharp.text.Image)code128.CreateImageWithBarcode(cb, BaseColor.BLACK, BaseColor.BLACK));
+            iTextSharp.text.Image img = code128.CreateImageWithBarcode(cb, BaseColor.BLACK, BaseColor.BLACK);
             img.ScaleToFit((PageSize.A4.Width / cnt_per_row) - cell_padding, (PageSize.A4.Height / (2 * (cnt_all / cnt_per_row))) - cell_padding*2);
 
 
@@ -302,17 +302,17 @@ public partial class userControls_items : dortenor.ControlBase
             graph.Clear(System.Drawing.Color.White);
 
 
-            using SkiaSharp.SKBitmap bitmap0 = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
-            using Bitmap bitmap2 = iTextSharp5Compat.ToDrawingBitmap(bitmap0);
-            iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(bitmap2, System.Drawing.Imaging.ImageFormat.Png);
-            graph.DrawImage(bitmap2, 0, 0, cell_w, (int)(cell_h*0.4f));
-            System.Drawing.Rectangle rectf2
+            using SkiaSharp.SKBitmap barcode_image = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
+            using Bitmap barcode_bitmap = iTextSharp5Compat.ToDrawingBitmap(barcode_image);
+            iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(barcode_bitmap, System.Drawing.Imaging.ImageFormat.Png);
+            graph.DrawImage(barcode_bitmap, 0, 0, cell_w, (int)(cell_h*0.4f));
+            System.Drawing.Rectangle text_rect
                 = new System.Drawing.Rectangle(0, (int)(cell_h*0.4f), (int)cell_w, (int)(cell_h *0.6f));
-            using var stringFormat2 = new System.Drawing.StringFormat();
-            stringFormat2.LineAlignment = System.Drawing.StringAlignment.Center;
-            stringFormat2.Alignment = System.Drawing.StringAlignment.Center;
-            using var font2 = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
-            graph.DrawString(barcode, font2, System.Drawing.SystemBrushes.WindowText, rectf2, stringFormat2);
+            using var stringFormat = new System.Drawing.StringFormat();
+            stringFormat.LineAlignment = System.Drawing.StringAlignment.Center;
+            stringFormat.Alignment = System.Drawing.StringAlignment.Center;
+            using var font = new System.Drawing.Font("Arial", 8, System.Drawing.FontStyle.Regular);
+            graph.DrawString(barcode, font, System.Drawing.SystemBrushes.WindowText, text_rect, stringFormat);
 
 
             bitmap.Save(MapPath("~/UploadFiles/" + dt.Rows[0]["id"] + "_item.png"));
@@ -322,8 +322,7 @@ public partial class userControls_items : dortenor.ControlBase
             if (port.Length > 0)
             {
                 if (get_sys_conf("18") == "0" || Session["barcode"] == null ) Session["barcode"] = "0";
-                Printer.ReceiptPrint obj_print = new Printer.ReceiptPrint();
-                obj_print.Print_barcode(port, Session["barcode"].ToString(), MapPath("~/UploadFiles/"));
+                new Printer.ReceiptPrint().Print_barcode(port, Session["barcode"].ToString(), MapPath("~/UploadFiles/"));
             }
         }
     }
