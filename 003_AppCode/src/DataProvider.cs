@@ -18,7 +18,7 @@ public static class DataProvider
     }
 
     // names of the item's units, base unit first
-    public static IEnumerable<string> GetCities(int item_id)
+    public static IEnumerable<string> GetUnits(int item_id)
     {
         return list(string.Format("select b.name from unit_item a,units b where a.unit_id=b.id and a.item_id={0} order by a.u_val,b.name", item_id));
     }

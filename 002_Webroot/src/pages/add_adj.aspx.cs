@@ -129,7 +129,7 @@ public class pages_add_adj : PageBase
     [System.Web.Services.WebMethod]
     public static IEnumerable ProcessRequest_units(int item_id_)
     {
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
     [System.Web.Services.WebMethod]

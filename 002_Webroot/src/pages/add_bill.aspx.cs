@@ -110,7 +110,7 @@ public partial class pages_add_bill : PageBase
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
         if (!get_permissions(class_permision.bill_s)[0] && !get_permissions(class_permision.bill_p)[0]) return null;
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
     [System.Web.Services.WebMethod]

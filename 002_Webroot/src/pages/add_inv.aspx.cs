@@ -96,7 +96,7 @@ public partial class pages_add_inv : PageBase
     {
         if (!get_permissions(8)[0])
             return null;
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
     [WebMethod]
     public static System.Collections.IEnumerable ProcessRequest_end_date(int br_id_,int item_id_)

@@ -86,7 +86,7 @@ public partial class pages_add_move : PageBase
     public static System.Collections.IEnumerable ProcessRequest_units(int item_id_)
     {
         if (!get_permissions(6)[0]) return null;
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
     [System.Web.Services.WebMethod]

@@ -65,7 +65,7 @@ public partial class pages_add_offer : PageBase
     {
         if (!get_permissions(class_permision.offers)[0])
             return null;
-        return DataProvider.GetCities(item_id_);
+        return DataProvider.GetUnits(item_id_);
     }
 
     private static string sql_text(string value)
