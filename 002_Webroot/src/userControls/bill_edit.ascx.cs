@@ -1221,7 +1221,7 @@ values({0},'{1}','{2}',{3}) ", user_id, Session["session_id"].ToString(), sql_te
         if (p_amount.Text.Length == 0)
         { label_error.Text = ""; return; }
         double bill_total = GetTotalSummaryValue_total();
-        double n_amount = double.Parse(p_amount.Text) - GetTotalSummaryValue_total();
+        double n_amount = double.Parse(p_amount.Text) - bill_total;
         if (n_amount < 0)
         {
             label_error.Text = "المبلغ المدفوع أقل من قيمة الفاتورة";
