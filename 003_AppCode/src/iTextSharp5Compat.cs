@@ -37,8 +37,6 @@ public static class iTextSharp5Compat
                 return Image.GetInstance(ms.ToArray());
             }
         }
-
-        public static Image GetInstance(System.Drawing.Image image, ImageFormat format) => GetInstance(image, (BaseColor)null);
     }
 
     // the port draws barcodes into a SkiaSharp bitmap: the same picture as a System.Drawing one

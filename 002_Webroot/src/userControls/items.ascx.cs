@@ -304,7 +304,6 @@ public partial class userControls_items : dortenor.ControlBase
 
             using SkiaSharp.SKBitmap barcode_image = code128.CreateDrawingImage(System.Drawing.Color.Black, System.Drawing.Color.White);
             using Bitmap barcode_bitmap = iTextSharp5Compat.ToDrawingBitmap(barcode_image);
-            iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(barcode_bitmap, System.Drawing.Imaging.ImageFormat.Png);
             graph.DrawImage(barcode_bitmap, 0, 0, cell_w, (int)(cell_h*0.4f));
             System.Drawing.Rectangle text_rect
                 = new System.Drawing.Rectangle(0, (int)(cell_h*0.4f), (int)cell_w, (int)(cell_h *0.6f));
